@@ -1,0 +1,23 @@
+using Oblatix.CyveTor.Common.DataAccess;
+using Oblatix.CyveTor.Plugins;
+using Oblatix.CyveTor.Plugins.Activities;
+using Oblatix.CyveTor.Plugins.Groups;
+using Oblatix.CyveTor.Plugins.Timelines;
+using Oblatix.CyveTor.Shared.Plugins;
+using Oblatix.CyveTor.Shared.Plugins.ServiceProviders.Manager;
+
+namespace CommonPlugins.Core
+{
+    [Plugin]
+    public class PhoneCallsTimelinePlugin
+    {
+        private const string TimelineTypeName = "CyveTor/PhoneCalls";
+
+        public PhoneCallsTimelinePlugin(ITimelineTypeRegistry timelineTypeRegistry, ITranslator translator, PluginContext pluginContext)
+        {
+            timelineTypeRegistry.RegisterTimeline(new TimelineType(pluginContext.Spec, TimelineTypeName, () => translator.GetTranslation("PhoneCalls")));
+            timelineTypeRegistry.RegisterTimelineEntityFactory(TimelineTypeName, () => new SingleGroupActivity());
+            timelineTypeRegistry.RegisterTimelineEntityFactory(TimelineTypeName, () => new Group());
+        }
+    }
+}

@@ -1,0 +1,34 @@
+namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Statistics
+{
+	public class SourceDbGroupStatisticsGroup
+	{
+		private int _GroupStatisticsGroupId;
+		private int _GroupStatisticsId;
+		private int? _GroupId;
+		private int? _FolderId;
+
+		public int GroupStatisticsGroupId
+		{
+			get { return _GroupStatisticsGroupId; }
+			set { _GroupStatisticsGroupId = value; }
+		}
+
+		public int GroupStatisticsId
+		{
+			get { return _GroupStatisticsId; }
+			set { _GroupStatisticsId = value; }
+		}
+
+		public int? GroupId
+		{
+			get { return _GroupId; }
+			set { _GroupId = value; }
+		}
+
+		public int? FolderId
+		{
+			get { return _FolderId; }
+			set { _FolderId = value; }
+		}
+	}
+}

@@ -1,0 +1,30 @@
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagShortcuts;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagShortcuts;
+using System.Linq;
+using System.Threading;
+
+namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagShortcuts
+{
+    public class TagShortcut
+    {
+        public string[] Tags { get; set; }
+        public string Notes { get; set; }
+        public char Key { get; set; }
+    }
+}
+
+internal class TagShortcutMapper
+{
+    public static TagShortcut[] ToTagShortcuts(SourceDatabaseReader sourceDatabaseReader, CancellationToken cancellationToken)
+    {
+        return sourceDatabaseReader.GetSourceTagShortcutsAsEnumerable(cancellationToken)
+            .Select(ip => new TagShortcut
+            {
+                Tags = ip.Tags,
+                Notes = ip.Notes,
+                Key = ip.Key
+            })
+            .ToArray();
+    }
+}

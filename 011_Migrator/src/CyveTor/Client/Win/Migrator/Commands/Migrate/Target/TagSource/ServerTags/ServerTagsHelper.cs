@@ -1,0 +1,27 @@
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
+using Newtonsoft.Json;
+
+namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.ServerTags
+{
+    public static class ServerTagsHelper
+    {
+        public static SourceTagSourceInstanceDocument MigrateDocument(SourceTagSourceInstanceDocument document, MigrationInfo migrationInfo)
+        {
+            var settings = (SourceServerTagSourceSettings)JsonConvert.DeserializeObject(document.Settings, typeof(SourceServerTagSourceSettings));
+            ServerTagSourceSettings productSettings;
+            if (migrationInfo.ServerId == settings.ServerId)
+            {
+                productSettings = new ServerTagSourceSettings(string.Empty);
+            }
+            else
+            {
+                return null;
+            }
+
+            document.Settings = productSettings.ConvertToJson(AppJsonConvenrtSettings.snake_case_naming_strategy);
+
+            return document;
+        }
+    }
+}

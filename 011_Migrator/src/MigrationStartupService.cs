@@ -1,0 +1,854 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Oblatix.CyveTor.Shared;
+using Oblatix.CyveTor.Shared.AppSettings;
+using Oblatix.CyveTor.Shared.DeviceInformation;
+using Oblatix.CyveTor.Shared.Helpers;
+using Oblatix.CyveTor.Shared.StartupServices;
+using Oblatix.CyveTor.Shared.SystemInformation;
+using CyveTor.Client.Win.Migrator.Commands.Migrate;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.RecentSearch;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Statistics;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource;
+using CyveTor.Client.Win.Migrator.Infrastructure;
+using Shared.Storage;
+using Shared.Storage.AppSettings;
+using Shared.Storage.Databases;
+using Shared.Storage.Databases.Sql;
+using Shared.Storage.Databases.Sql.Timelines;
+using Shared.Storage.DocumentDb.Sql;
+using Shared.Storage.QuickBooksSettings;
+using Shared.Storage.Serialization.Dtos;
+using Shared.Storage.Sqlite;
+using Shared.Storage.Timelines;
+using Shared.Storage.Timelines.ChangeLogs;
+using Shared.Storage.Timelines.ChangeLogs.Indexes.EntityKey;
+using Shared.Storage.Timelines.ChangeLogs.Schema;
+using Shared.Storage.Timesheets;
+
+internal partial class MigrationStartupService : IStartupService
+{
+	private readonly TargetCoreDatabase coreDatabase;
+	private readonly IDeviceInfoReader deviceInfoReader;
+	private readonly ISqlDatabase sourceCoreDatabase;
+
+	private readonly ITimelineService timelineService;
+	private readonly IChangeLogEntityKeyIndexDatabase timelinesIndexesDatabase;
+	private readonly GlobalAppSettings globalAppSettings;
+	private readonly ProgressReport progressReporter;
+	private readonly StatisticsDatabase statisticsDatabase;
+	private readonly TimesheetDatabase timesheetsDatabase;
+	private readonly LastActiveTagDatabase lastActiveTagDatabase;
+	private readonly RecentSearchesDatabase recentSearchesDatabase;
+	private readonly QuickBooksSettingsDatabase quickBooksSettingsDatabase;
+	private readonly SettingsDatabase settingsDatabase;
+	private readonly TagSourceInstanceDatabase tagSourceInstanceDatabase;
+	private readonly TagCombinationListDatabase tagCombinationListDatabase;
+	private readonly ITextMapper textMapper;
+
+	private readonly SourceDatabaseReader sourceCoreDatabaseReader;
+
+	private const double Percentage = 100.0 * 95 / 100;
+
+	public MigrationStartupService(
+		MigrateConfiguration migrateConfiguration,
+		SqliteSqlDatabaseProvider databaseProvider,
+		TargetCoreDatabase coreDatabase,
+		IDeviceInfoReader deviceInfoReader,
+		ITimelineService timelineService,
+		IChangeLogEntityKeyIndexDatabase timelinesIndexesDatabase,
+		GlobalAppSettings globalAppSettings,
+		ProgressReport progressReporter,
+		StatisticsDatabase statisticsDatabase,
+		TimesheetDatabase timesheetsDatabase,
+		LastActiveTagDatabase lastActiveTagDatabase,
+		RecentSearchesDatabase recentSearchesDatabase,
+		QuickBooksSettingsDatabase quickBooksSettingsDatabase,
+		SettingsDatabase settingsDatabase,
+		TagSourceInstanceDatabase tagSourceInstanceDatabase,
+		TagCombinationListDatabase tagCombinationListDatabase,
+		ITextMapper textMapper)
+	{
+		this.coreDatabase = coreDatabase;
+		this.deviceInfoReader = deviceInfoReader;
+		this.timelineService = timelineService;
+		this.timelinesIndexesDatabase = timelinesIndexesDatabase;
+		this.globalAppSettings = globalAppSettings;
+		this.progressReporter = progressReporter;
+		this.statisticsDatabase = statisticsDatabase;
+		this.timesheetsDatabase = timesheetsDatabase;
+		this.lastActiveTagDatabase = lastActiveTagDatabase;
+		this.recentSearchesDatabase = recentSearchesDatabase;
+		this.quickBooksSettingsDatabase = quickBooksSettingsDatabase;
+		this.settingsDatabase = settingsDatabase;
+		this.tagSourceInstanceDatabase = tagSourceInstanceDatabase;
+		this.tagCombinationListDatabase = tagCombinationListDatabase;
+		this.textMapper = textMapper;
+		this.sourceCoreDatabase = databaseProvider.Get(new SqlConnectionInfo(globalAppSettings.Get<string>("Database"), migrateConfiguration.GetSourceDatabaseConnectionString(), (SqlConnectionPoolInfo)null));
+		this.sourceCoreDatabaseReader = new SourceDatabaseReader(migrateConfiguration.GetTableNameMappings(), migrateConfiguration.GetSourceDatabaseConnectionString());
+	}
+
+	public async Task<StartupServiceStartResult> StartAsync(CancellationToken cancellationToken)
+	{
+		var migrationInfo = new MigrationInfo();
+
+		await UpdateGlobalSettings(cancellationToken).ConfigureAwait(false);
+		await MigrateSettings(migrationInfo, cancellationToken).ConfigureAwait(false);
+		await GetViewTimelines(migrationInfo, cancellationToken).ConfigureAwait(false);
+		await MigrateTimesheets(migrationInfo, cancellationToken).ConfigureAwait(false);
+		await MigrateRecentSearches(migrationInfo, cancellationToken).ConfigureAwait(false);
+
+		return StartupServiceStartResult.Ok;
+	}
+
+	private async Task UpdateGlobalSettings(CancellationToken cancellationToken)
+	{
+		using (UseLifetimeDispose("Global settings"))
+		{
+			var databaseSettings = sourceCoreDatabaseReader.ReadDatabaseSettings(cancellationToken);
+
+			if (databaseSettings == null)
+			{
+				Log("Source database settings were not found");
+				return;
+			}
+
+			if (!string.IsNullOrEmpty(databaseSettings.DataFolder))
+			{
+				bool? isDefaultDataFolder = databaseSettings.IsDefaultDataFolder;
+
+				if (isDefaultDataFolder == false || (isDefaultDataFolder == null && databaseSettings.DataFolder != SystemEnvironment.Current.DataFolder))
+				{
+					using (var updater = await globalAppSettings.BeginUpdate(cancellationToken).ConfigureAwait(false))
+					{
+						updater.Set("DataFolder", databaseSettings.DataFolder);
+						await updater.Save(cancellationToken).ConfigureAwait(false);
+					}
+				}
+			}
+
+			using (var transaction = await sourceCoreDatabase.BeginTransaction(cancellationToken).ConfigureAwait(false))
+			{
+				await coreDatabase.SaveDatabaseSettings(transaction, databaseSettings.Values, cancellationToken).ConfigureAwait(false);
+				transaction.Commit();
+			}
+		}
+	}
+
+	private async Task<Tuple<ChangeLog, EntityKeyItem[]>> BuildTimelineChanges(
+		IDatabaseTransaction transaction,
+		SourceTimeline sourceTimeline,
+		Timeline timeline,
+		int activitiesCount,
+		int totalActivitiesCount,
+		Dictionary<int, int> activitiesMap,
+		CancellationToken cancellationToken)
+	{
+		using (UseLifetimeDispose("Timeline"))
+		{
+			Log("Migrating timeline: {0}", timeline.Schema.Key);
+
+			if (activitiesCount == 0)
+			{
+				return null;
+			}
+
+			Action<long> reportProgress = progressReporter.ProgressFor(activitiesCount, Percentage * activitiesCount / totalActivitiesCount);
+
+			var changeLog = await coreDatabase.CreateChangeLog(transaction, timeline.Id, cancellationToken).ConfigureAwait(false);
+
+			var foldersMap = new Dictionary<int, int>();
+			var groupsMap = new Dictionary<int, int>();
+			var groupListsMap = new Dictionary<int, int>();
+			var groupsByKeyMap = new Dictionary<int, string>();
+			var changesQueue = new ConcurrentQueue<Change>();
+			var entityIdsByExternalKeyMap = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+			var groupListIdsByKeyMap = new Dictionary<string, int>();
+			int lastBatchId = 0;
+			int migratedActivities = 0;
+			var entityKeyItems = new List<EntityKeyItem>();
+
+			Action<Change> collectChange = change =>
+			{
+				changesQueue.Enqueue(change);
+
+				if (change.EntityType != EntityTypes.Activity)
+				{
+					entityKeyItems.Add(CreateEntityKeyItem(change, timeline.Schema));
+				}
+			};
+
+			var changes = MigrateChanges(sourceTimeline.SchemaKey, timeline.Schema, foldersMap, groupsMap, groupsByKeyMap, entityIdsByExternalKeyMap, cancellationToken);
+
+			var firstSortKey = changes.FirstOrDefault()?.SortKey;
+			var lastSortKey = changes.LastOrDefault()?.SortKey;
+			int lastId = changes.Any() ? changes.Max(c => c.Id) : 0;
+
+			EnumerableHelper.Each(changes, collectChange);
+
+			var cacheChanges = MigrateCacheChanges(sourceTimeline.SchemaKey, sourceTimeline.Id, foldersMap, lastSortKey, lastId, cancellationToken);
+
+			firstSortKey = firstSortKey ?? cacheChanges.FirstOrDefault()?.SortKey;
+			lastSortKey = cacheChanges.LastOrDefault()?.SortKey ?? lastSortKey;
+			lastId = cacheChanges.Any() ? cacheChanges.Max(c => c.Id) : lastId;
+
+			EnumerableHelper.Each(cacheChanges, collectChange);
+
+			Func<Task> writeChanges = async () =>
+			{
+				using (UseLifetimeDispose("Write changes"))
+				{
+					var result = await WriteChanges(transaction, changesQueue, lastBatchId, changeLog.BatchSize, changeLog.ChangeLog.Name, false, cancellationToken).ConfigureAwait(false);
+
+					lastBatchId = result.Item1;
+					migratedActivities += result.Item2;
+					reportProgress(migratedActivities);
+				}
+			};
+
+			Task writeTask = null;
+			IDisposable readLifetime = UseLifetimeDispose("Read activities");
+
+			try
+			{
+				foreach (var activities in EnumerableHelper.Batch(sourceCoreDatabaseReader.ReadActivities(sourceTimeline.Id, cancellationToken), Constants.GetInt(17)))
+				{
+					readLifetime.Dispose();
+					readLifetime = null;
+
+					using (UseLifetimeDispose("Convert activities"))
+					{
+						var activityChanges = MigrateActivities(sourceTimeline.SchemaKey, timeline.Schema, activities, foldersMap, groupsMap, groupListsMap, groupsByKeyMap, entityIdsByExternalKeyMap, groupListIdsByKeyMap, activitiesMap, lastSortKey, lastId, cancellationToken);
+
+						firstSortKey = firstSortKey ?? activityChanges.First().SortKey;
+						lastSortKey = activityChanges.Last().SortKey;
+						lastId = activityChanges.Max(c => c.Id);
+
+						EnumerableHelper.Each(activityChanges, collectChange);
+					}
+
+					using (UseLifetimeDispose("Wait for write"))
+					{
+						if (writeTask != null)
+						{
+							await writeTask.ConfigureAwait(false);
+						}
+					}
+
+					writeTask = Task.Run(writeChanges, cancellationToken);
+
+					readLifetime = UseLifetimeDispose("Read activities");
+				}
+			}
+			finally
+			{
+				readLifetime?.Dispose();
+			}
+
+			using (UseLifetimeDispose("Wait for write"))
+			{
+				if (writeTask != null)
+				{
+					await writeTask.ConfigureAwait(false);
+				}
+			}
+
+			using (UseLifetimeDispose("Write remaining changes"))
+			{
+				var result = await WriteChanges(transaction, changesQueue, lastBatchId, changeLog.BatchSize, changeLog.ChangeLog.Name, true, cancellationToken).ConfigureAwait(false);
+
+				lastBatchId = result.Item1;
+			}
+
+			reportProgress(activitiesCount);
+
+			if (firstSortKey != null)
+			{
+				var updatedChangeLog = new SqlChangeLog(changeLog.ChangeLog.WithSortKeys(firstSortKey, lastSortKey, null).WithLastId(lastId), changeLog.BatchSize);
+
+				changeLog = await coreDatabase.UpdateChangeLog(transaction, updatedChangeLog, cancellationToken).ConfigureAwait(false);
+			}
+
+			if (lastBatchId > 0)
+			{
+				await coreDatabase.SetSequence(transaction, "ChangeLog_" + changeLog.ChangeLog.Name + "_Data", lastBatchId, cancellationToken).ConfigureAwait(false);
+			}
+
+			return Tuple.Create(changeLog.ChangeLog, entityKeyItems.ToArray());
+		}
+	}
+
+	private async Task MigrateSettings(MigrationInfo migrationInfo, CancellationToken cancellationToken)
+	{
+		await ImportDynamicSettings(migrationInfo, cancellationToken).ConfigureAwait(false);
+		await MigrateStatistics(cancellationToken).ConfigureAwait(false);
+		await MigrateActiveTags(cancellationToken).ConfigureAwait(false);
+		await MigrateTagSources(migrationInfo, cancellationToken).ConfigureAwait(false);
+		await MigrateQuickBooksSettings(cancellationToken).ConfigureAwait(false);
+	}
+
+	private async Task MigrateStatistics(CancellationToken cancellationToken)
+	{
+		using (UseLifetimeDispose("Statistics"))
+		{
+			Log("Migrating statistics");
+
+			foreach (var statisticsGroup in sourceCoreDatabaseReader.ReadStatisticsGroups(cancellationToken))
+			{
+				await statisticsDatabase.Add(statisticsGroup, cancellationToken).ConfigureAwait(false);
+			}
+		}
+	}
+
+	private async Task MigrateTimesheets(MigrationInfo migrationInfo, CancellationToken cancellationToken)
+	{
+		using (UseLifetimeDispose("Timesheets"))
+		{
+			Log("Migrating timesheets");
+
+			foreach (var timesheet in sourceCoreDatabaseReader.ReadTimesheets(migrationInfo, cancellationToken))
+			{
+				await timesheetsDatabase.Add(timesheet, cancellationToken).ConfigureAwait(false);
+			}
+		}
+	}
+
+	private async Task MigrateActiveTags(CancellationToken cancellationToken)
+	{
+		using (UseLifetimeDispose("Active tags"))
+		{
+			Log("Migrating active tags");
+
+			var lastActiveTagController = sourceCoreDatabaseReader.ReadLastActiveTagController(cancellationToken);
+
+			if (lastActiveTagController != null)
+			{
+				await lastActiveTagDatabase.SaveController(lastActiveTagController, cancellationToken).ConfigureAwait(false);
+			}
+
+			var lastStopwatchTag = sourceCoreDatabaseReader.ReadLastStopwatchTag(cancellationToken);
+
+			if (lastStopwatchTag != null)
+			{
+				await lastActiveTagDatabase.SaveStopwatchTag(lastStopwatchTag, cancellationToken).ConfigureAwait(false);
+			}
+
+			var lastTimerDurations = sourceCoreDatabaseReader.ReadLastTimerDurations(cancellationToken);
+
+			if (lastTimerDurations != null)
+			{
+				await lastActiveTagDatabase.SaveTimerDurations(lastTimerDurations, cancellationToken).ConfigureAwait(false);
+			}
+
+			var lastPomodoroTag = sourceCoreDatabaseReader.ReadLastPomodoroTag(cancellationToken);
+
+			if (lastPomodoroTag != null)
+			{
+				await lastActiveTagDatabase.SavePomodoroTag(lastPomodoroTag, cancellationToken).ConfigureAwait(false);
+			}
+		}
+	}
+
+	private async Task MigrateRecentSearches(MigrationInfo migrationInfo, CancellationToken cancellationToken)
+	{
+		using (UseLifetimeDispose("Recent searches"))
+		{
+			Log("Migrating recent searches");
+
+			var recentSearches = sourceCoreDatabaseReader.ReadRecentSearches(migrationInfo, cancellationToken);
+
+			if (recentSearches != null)
+			{
+				await recentSearchesDatabase.Save(recentSearches, cancellationToken).ConfigureAwait(false);
+			}
+		}
+	}
+
+	private async Task MigrateQuickBooksSettings(CancellationToken cancellationToken)
+	{
+		using (UseLifetimeDispose("QuickBooks settings"))
+		{
+			Log("Migrating QuickBooks settings");
+
+			var quickBooksSettings = sourceCoreDatabaseReader.ReadQuickBooksSettings(cancellationToken);
+
+			if (quickBooksSettings != null)
+			{
+				await quickBooksSettingsDatabase.Save(quickBooksSettings, cancellationToken).ConfigureAwait(false);
+			}
+		}
+	}
+
+	private async Task ImportDynamicSettings(MigrationInfo migrationInfo, CancellationToken cancellationToken)
+	{
+		using (UseLifetimeDispose("Dynamic settings"))
+		{
+			Log("Migrating dynamic settings");
+
+			var dynamicSettings = new DynamicSettings();
+
+			MigrateClientInfo(migrationInfo, ref dynamicSettings, cancellationToken);
+			MigrateTagShortcuts(ref dynamicSettings, cancellationToken);
+			MigratePinnedTags(ref dynamicSettings, cancellationToken);
+			MigrateDisplayedTags(ref dynamicSettings, cancellationToken);
+
+			await settingsDatabase.Save(dynamicSettings, cancellationToken).ConfigureAwait(false);
+		}
+	}
+
+	private void MigrateTagShortcuts(ref DynamicSettings settings, CancellationToken cancellationToken)
+	{
+		using (UseLifetimeDispose("Tag shortcuts"))
+		{
+			var shortcuts = sourceCoreDatabaseReader.ReadTagShortcuts(cancellationToken);
+
+			if (shortcuts.Any())
+			{
+				settings = settings.Set("TagShortcuts", shortcuts);
+			}
+		}
+	}
+
+	private void MigratePinnedTags(ref DynamicSettings settings, CancellationToken cancellationToken)
+	{
+		using (UseLifetimeDispose("Pinned tags"))
+		{
+			var pinnedTags = sourceCoreDatabaseReader.ReadPinnedTags(cancellationToken);
+
+			if (pinnedTags != null)
+			{
+				settings = settings.Set("PinnedTags", pinnedTags);
+			}
+		}
+	}
+
+	private void MigrateDisplayedTags(ref DynamicSettings settings, CancellationToken cancellationToken)
+	{
+		using (UseLifetimeDispose("Displayed tags"))
+		{
+			var displayedTags = sourceCoreDatabaseReader.ReadIntSetting("DisplayedTags", cancellationToken);
+			if (displayedTags == null || displayedTags == 0) return;
+			settings = settings.Set("DisplayedTags", displayedTags.Value);
+		}
+	}
+
+	private void MigrateClientInfo(MigrationInfo migrationInfo, ref DynamicSettings settings, CancellationToken cancellationToken)
+	{
+		using (UseLifetimeDispose("Clientinfo"))
+		{
+			var clientInfo = sourceCoreDatabaseReader.ReadClientInfo(textMapper, migrationInfo, cancellationToken);
+
+			int? masterServerId = clientInfo.Item1;
+
+			var servers = clientInfo.Item2;
+
+			if (servers.Any() == false)
+			{
+				return;
+			}
+
+			migrationInfo.SetMasterServerInfo(masterServerId);
+
+			var primaryServer = servers.First(s => s.ServerUrlType == null);
+
+			var otherServers = servers.Except(new[] { primaryServer }).ToArray();
+
+			settings = settings.Set("MasterServer", primaryServer);
+
+			settings = settings.Set("OtherServers", otherServers);
+		}
+	}
+
+	private async Task MigrateTagSources(MigrationInfo migrationInfo, CancellationToken cancellationToken)
+	{
+		using (UseLifetimeDispose("Tag sources"))
+		{
+			Log("Migrating tag sources");
+
+			var tagSourceInstances = sourceCoreDatabaseReader.ReadTagSourceInstances(migrationInfo, cancellationToken);
+			var tagSourceInstanceIdsMap = new Dictionary<int, int>();
+
+			foreach (var tagSourceInstance in tagSourceInstances)
+			{
+				int sourceInstanceId = tagSourceInstance.Item1;
+
+				var savedInstance = await tagSourceInstanceDatabase.Add(tagSourceInstance.Item2, cancellationToken).ConfigureAwait(false);
+
+				tagSourceInstanceIdsMap.Add(sourceInstanceId, savedInstance.Id);
+			}
+
+			foreach (var tagCombinationList in sourceCoreDatabaseReader.ReadTagCombinationLists(tagSourceInstanceIdsMap, cancellationToken))
+			{
+				await tagCombinationListDatabase.Add(tagCombinationList, cancellationToken).ConfigureAwait(false);
+			}
+		}
+	}
+
+	private Change[] MigrateChanges(
+		string schemaKey,
+		ChangeLogSchema changeLogSchema,
+		Dictionary<int, int> foldersMap,
+		Dictionary<int, int> groupsMap,
+		Dictionary<int, string> groupsByKeyMap,
+		Dictionary<string, int> entityIdsByExternalKeyMap,
+		CancellationToken cancellationToken)
+	{
+		using (UseLifetimeDispose("Changes"))
+		{
+			if (schemaKey == ChangeLogSchemas.Document.Key)
+			{
+				var folderKeys = new[]
+				{
+					DocumentFolderKeys.GetKeyHash(DocumentFolderKeys.WebSites),
+					DocumentFolderKeys.GetKeyHash(DocumentFolderKeys.Files)
+				};
+
+				var allFolders = sourceCoreDatabaseReader.ReadDataFolders(folderKeys, cancellationToken).ToDictionary(t => t.Id);
+				var missingFolders = folderKeys.Where(key => allFolders.Values.All(f => f.Key != key)).Select(DocumentFolderKeys.GetDisplayKeyFromKeyHash).ToArray();
+
+				if (missingFolders.Any())
+				{
+					throw new SourceDataIsInvalidException($"Unable to find folders: {string.Join(",", missingFolders)} in source database");
+				}
+
+				var folderSessions = new List<Change>();
+
+				RandomSequence sortKeyPolicy = null;
+				int changeLogOrder = 0;
+
+				foreach (var folder in folderKeys.Select(key => allFolders.Values.First(f => f.Key == key)))
+					AddFolderChanges(schemaKey, folder.Id, foldersMap, allFolders, folderSessions, ref sortKeyPolicy, ref changeLogOrder);
+				return folderSessions.ToArray();
+			}
+
+			if (schemaKey == ChangeLogSchemas.ComputerUsage.Key)
+			{
+				var groupKeys = new[]
+				{
+					ComputerUsageKeys.GetKeyHash(ComputerUsageKeys.Active),
+					ComputerUsageKeys.GetKeyHash(ComputerUsageKeys.Away),
+					ComputerUsageKeys.GetKeyHash(ComputerUsageKeys.SessionLocked),
+					ComputerUsageKeys.GetKeyHash(ComputerUsageKeys.PowerOff)
+				};
+
+				var allGroups = sourceCoreDatabaseReader.ReadGroups(groupKeys, cancellationToken).ToDictionary(t => t.Id);
+				var missingGroups = groupKeys.Where(key => allGroups.Values.All(g => g.Key != key)).Select(ComputerUsageKeys.GetDisplayKeyFromKeyHash).ToArray();
+
+				if (missingGroups.Any())
+				{
+					throw new SourceDataIsInvalidException($"Unable to find groups: {string.Join(",", missingGroups)} in source database");
+				}
+
+				var changeSessions = new List<Change>();
+				RandomSequence sortKeyPolicy = null;
+				int changeLogOrder = 0;
+				var folderIds = allGroups.Values.Where(t => t.FolderId.HasValue).Select(t => t.FolderId.Value).Distinct().Where(id => !foldersMap.ContainsKey(id)).ToArray();
+				var folders = new Dictionary<int, SourceFolder>();
+
+				if (folderIds.Any())
+				{
+					folders.AddRange(sourceCoreDatabaseReader.ReadFolders(folderIds, cancellationToken).ToDictionary(t => t.Id));
+				}
+
+				foreach (var group in groupKeys.Select(key => allGroups.Values.First(g => g.Key == key)))
+				{
+					AddGroupChanges(schemaKey, changeLogSchema, group.Id, foldersMap, groupsMap, groupsByKeyMap, allGroups, folders, changeSessions, entityIdsByExternalKeyMap, ref sortKeyPolicy, ref changeLogOrder);
+				}
+				return changeSessions.ToArray();
+			}
+
+			return new Change[0];
+		}
+	}
+
+	private Change[] MigrateCacheChanges(
+		string schemaKey,
+		int timelineId,
+		Dictionary<int, int> foldersMap,
+		RandomSequence sortKeyPolicy,
+		int changeLogOrder,
+		CancellationToken cancellationToken)
+	{
+		using (UseLifetimeDispose("Compute cached changelog folders"))
+		{
+			var cacheFolders = sourceCoreDatabaseReader.ReadFoldersForTimelineCache(timelineId, cancellationToken).ToArray();
+
+			var folderIds = cacheFolders.Select(t => t.Id).Distinct().Where(id => !foldersMap.ContainsKey(id)).ToArray();
+
+			if (folderIds.Any() == false)
+			{
+				return new Change[0];
+			}
+
+			var folders = new List<Change>();
+
+			foreach (var folder in cacheFolders)
+				AddFolderChanges(schemaKey, folder.Id, foldersMap, cacheFolders.Where(f => folderIds.Contains(f.Id)).ToDictionary(f => f.Id), folders, ref sortKeyPolicy, ref changeLogOrder);
+
+			return folders.ToArray();
+		}
+	}
+
+	private async Task<Tuple<int, int>> WriteChanges(
+		IDatabaseTransaction transaction,
+		ConcurrentQueue<Change> changesQueue,
+		int lastBatchId,
+		int batchSize,
+		string changeLogName,
+		bool writeAll,
+		CancellationToken cancellationToken)
+	{
+		int batchId = lastBatchId;
+		int activityChanges = 0;
+
+		var changeSetEnumerable = new List<Change[]>();
+
+		while (changesQueue.Count >= (writeAll ? 1 : batchSize))
+		{
+			changeSetEnumerable.Add(changesQueue.DequeueRange(changesQueue.Count >= batchSize ? batchSize : 1).ToArray());
+		}
+
+		var changeSets = changeSetEnumerable
+			.Select((changeSet, order) => new { order, changes = changeSet })
+			.AsParallel()
+			.Select(data => new
+			{
+				data.order,
+				data.changes,
+				bytes = SerializeChanges(data.changes.Select(ChangeDto.CreateFrom).ToArray())
+			})
+			.OrderBy(changeSet => changeSet.order).ToArray();
+
+		foreach (var changeSet in changeSets)
+		{
+			batchId++;
+
+			await coreDatabase.AppendChanges(transaction, changeLogName, batchId, changeSet.bytes, cancellationToken).ConfigureAwait(false);
+
+			await coreDatabase.UpdateLastSortKey(transaction, changeLogName, changeSet.changes.Last().SortKey.Value, batchId, cancellationToken).ConfigureAwait(false);
+
+			activityChanges += changeSet.changes.Count(change => change.EntityType == EntityTypes.Activity);
+		}
+
+		return Tuple.Create(batchId, activityChanges);
+	}
+
+	private Change[] MigrateActivities(
+		string schemaKey,
+		ChangeLogSchema changeLogSchema,
+		SourceActivity[] activities,
+		Dictionary<int, int> groupIdSet,
+		Dictionary<int, int> folderIdsByKey,
+		Dictionary<int, int> groupIdsByKey,
+		Dictionary<int, string> groupsByKeyMap,
+		Dictionary<string, int> entityIdsByExternalKeyMap,
+		Dictionary<string, int> groupListIdsByKeyMap,
+		Dictionary<int, int> activitiesMap,
+		RandomSequence sortKeyPolicy,
+		int changeLogOrder,
+		CancellationToken cancellationToken)
+	{
+		cancellationToken.ThrowIfCancellationRequested();
+
+		var groupListIds = activities.Where(a => a.GroupListId.HasValue).Select(a => a.GroupListId.Value).Distinct().Where(id => !groupIdsByKey.ContainsKey(id)).ToArray();
+		var groupListsById = new Dictionary<int, SourceGroupList>();
+
+		if (groupListIds.Any())
+		{
+			EnumerableHelper.Each(sourceCoreDatabaseReader.ReadGroupLists(groupListIds, cancellationToken), groupList => groupListsById.Add(groupList.Id, groupList));
+
+			var missingGroupListIds = groupListIds.Where(id => !groupListsById.ContainsKey(id)).ToArray();
+
+			if (missingGroupListIds.Any())
+			{
+				Log("Unable to find group lists: " + string.Join(",", missingGroupListIds) + " in source database");
+			}
+		}
+
+		cancellationToken.ThrowIfCancellationRequested();
+
+		var groupIds = activities.Where(a => a.GroupId.HasValue).Select(a => a.GroupId.Value)
+			.Concat(groupListsById.Values.SelectMany(groupList => groupList.GroupIds))
+			.Distinct().Where(id => !folderIdsByKey.ContainsKey(id)).ToArray();
+		var groupsById = new Dictionary<int, SourceGroup>();
+
+		if (groupIds.Any())
+		{
+			EnumerableHelper.Each(sourceCoreDatabaseReader.ReadGroupsByIds(groupIds, cancellationToken), group => groupsById.Add(group.Id, group));
+
+			var missingGroupIds = groupIds.Where(id => !groupsById.ContainsKey(id)).ToArray();
+
+			if (missingGroupIds.Any())
+			{
+				Log("Unable to find groups: " + string.Join(",", missingGroupIds) + " in source database");
+			}
+		}
+
+		cancellationToken.ThrowIfCancellationRequested();
+
+		var folderIds = groupsById.Values.Where(g => g.FolderId.HasValue).Select(g => g.FolderId.Value).Distinct().Where(id => !groupIdSet.ContainsKey(id)).ToArray();
+		var foldersById = new Dictionary<int, SourceFolder>();
+
+		if (folderIds.Any())
+		{
+			EnumerableHelper.Each(sourceCoreDatabaseReader.ReadFolders(folderIds, cancellationToken), folder => foldersById.Add(folder.Id, folder));
+
+			var missingFolderIds = folderIds.Where(id => !foldersById.ContainsKey(id)).ToArray();
+
+			if (missingFolderIds.Any())
+			{
+				Log("Unable to find folders: " + string.Join(",", missingFolderIds) + " in source database");
+			}
+		}
+
+		var activitySessions = new List<Change>();
+
+		foreach (var activity in activities)
+		{
+			if (activity.GroupId.HasValue)
+			{
+				if (AddGroupChanges(schemaKey, changeLogSchema, activity.GroupId.Value, groupIdSet, folderIdsByKey, groupsByKeyMap, groupsById, foldersById, activitySessions, entityIdsByExternalKeyMap, ref sortKeyPolicy, ref changeLogOrder) == false)
+				{
+					continue;
+				}
+			}
+
+			if (activity.GroupListId.HasValue)
+			{
+				if (AddGroupListChanges(schemaKey, changeLogSchema, activity.GroupListId.Value, groupIdSet, folderIdsByKey, groupIdsByKey, groupsByKeyMap, groupListsById, groupsById, foldersById, activitySessions, entityIdsByExternalKeyMap, groupListIdsByKeyMap, ref sortKeyPolicy, ref changeLogOrder) == false)
+				{
+					continue;
+				}
+			}
+
+			var activityValues = CreateActivityValues(schemaKey, activity, groupsByKeyMap, folderIdsByKey, groupIdsByKey, activitiesMap);
+
+			if (activityValues == null)
+			{
+				continue;
+			}
+
+			sortKeyPolicy = sortKeyPolicy.GetNext();
+			changeLogOrder = changeLogOrder + 1;
+
+			var activityChange = new Change(sortKeyPolicy, EntityTypes.Activity, changeLogOrder, activityValues);
+
+			activitySessions.Add(activityChange);
+
+			if (changeLogSchema.Key == ChangeLogSchemas.Application.Key)
+			{
+				activitiesMap.Add(activity.Id, activityChange.Id);
+			}
+		}
+
+		return activitySessions.ToArray();
+	}
+
+	private bool AddGroupListChanges(
+		string schemaKey,
+		ChangeLogSchema changeLogSchema,
+		int groupListId,
+		Dictionary<int, int> foldersMap,
+		Dictionary<int, int> groupsMap,
+		Dictionary<int, int> groupListsMap,
+		Dictionary<int, string> groupsByKeyMap,
+		Dictionary<int, SourceGroupList> groupListsById,
+		Dictionary<int, SourceGroup> groupsById,
+		Dictionary<int, SourceFolder> foldersById,
+		List<Change> changes,
+		Dictionary<string, int> entityIdsByExternalKeyMap,
+		Dictionary<string, int> groupListIdsByKeyMap,
+		ref RandomSequence sortKeyPolicy,
+		ref int changeLogOrder)
+	{
+		if (!groupListsById.TryGetValue(groupListId, out var groupList))
+		{
+			return groupListsMap.ContainsKey(groupListId);
+		}
+
+		foreach (int groupId in groupList.GroupIds)
+		{
+			if (AddGroupChanges(schemaKey, changeLogSchema, groupId, foldersMap, groupsMap, groupsByKeyMap, groupsById, foldersById, changes, entityIdsByExternalKeyMap, ref sortKeyPolicy, ref changeLogOrder) == false)
+			{
+				return false;
+			}
+		}
+
+		var groupListValues = CreateGroupListValues(groupList, groupsMap);
+
+		var groupListExternalKey = string.Join(",", groupListValues.GetValue<int[]>(changeLogSchema.Entities[EntityTypes.GroupList].KeyName));
+
+		if (groupListIdsByKeyMap.ContainsKey(groupListExternalKey))
+		{
+			int existingGroupListId = groupListIdsByKeyMap[groupListExternalKey];
+			groupListsById.Remove(groupList.Id);
+			groupListsMap.Add(groupList.Id, existingGroupListId);
+			return true;
+		}
+
+		sortKeyPolicy = sortKeyPolicy.GetNext();
+		var groupListChange = new Change(sortKeyPolicy, EntityTypes.GroupList, ++changeLogOrder, groupListValues);
+
+		changes.Add(groupListChange);
+		groupListIdsByKeyMap.Add(groupListExternalKey, groupListChange.Id);
+		groupListsById.Remove(groupList.Id);
+		groupListsMap.Add(groupList.Id, groupListChange.Id);
+
+		return true;
+	}
+
+	private static bool AddFolderChanges(
+		string schemaKey,
+		int folderId,
+		Dictionary<int, int> foldersMap,
+		Dictionary<int, SourceFolder> foldersById,
+		List<Change> folderSessions,
+		ref RandomSequence sortKeyPolicy,
+		ref int changeLogOrder)
+	{
+		if (!foldersById.TryGetValue(folderId, out var folder))
+		{
+			return foldersMap.ContainsKey(folderId);
+		}
+
+		sortKeyPolicy = sortKeyPolicy.GetNext();
+		var folderChange = new Change(sortKeyPolicy, EntityTypes.Folder, ++changeLogOrder, CreateFolderValues(schemaKey, folder));
+
+		folderSessions.Add(folderChange);
+		foldersById.Remove(folder.Id);
+		foldersMap.Add(folder.Id, folderChange.Id);
+
+		return true;
+	}
+
+	public static EntityKeyItem CreateEntityKeyItem(Change change, ChangeLogSchema changeLogSchema)
+	{
+		string keyName = changeLogSchema.Entities[change.EntityType].KeyName;
+
+		if (keyName != null)
+		{
+			return new EntityKeyItem(change.EntityType, Convert.ToString(change.Values[keyName]), change.SortKey.Value, change.Id);
+		}
+
+		return null;
+	}
+
+	private static IEnumerable<SourceTimeline> OrderTimelines(IEnumerable<SourceTimeline> timelines)
+	{
+		return timelines
+			.OrderBy(t => t.DataFolderKey == "Default" ? 0 : 1)
+			.ThenBy(t => t.SchemaKey == ChangeLogSchemas.Application.Key ? 0 : 1);
+	}
+
+	public Task StopAsync(CancellationToken cancellationToken)
+	{
+		return Task.FromResult(true);
+	}
+}

@@ -1,0 +1,6 @@
+internal struct Point
+{
+	public int X;
+
+	public int Y;
+}

@@ -1,0 +1,14 @@
+using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
+using global::Oblatix.CyveTor.Shared.Plugins;
+
+namespace Plugins.Acrobat
+{
+    [Plugin]
+    public class PluginRegistrator
+    {
+        public PluginRegistrator(IServiceRegistry serviceRegistry)
+        {
+            serviceRegistry.RegisterInstance<IDocumentRetreiver>((IDocumentRetreiver)DocumentRetreiverFactory.Invoke());
+        }
+    }
+}

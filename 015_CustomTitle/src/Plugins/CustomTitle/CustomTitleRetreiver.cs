@@ -1,0 +1,293 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Oblatix.CyveTor.Shared;
+using JumpList;
+using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
+
+namespace Plugins.CustomTitle
+{
+    [DocumentRetreiver(DocumentCacheOption = DocumentCacheOption.Cache, CallOrder = 11)]
+    public class CustomTitleRetreiver : IDocumentRetreiver, IDisposable
+    {
+        private readonly string commonRulesDir;
+        private readonly string localRulesDir;
+        private readonly JumpListRecentFileRetriever jumpListRecentFileRetriever;
+        private readonly RecentFileCache recentFileCache;
+        private readonly object thisLock = new object();
+        private CustomTitleFileWatcher fileWatcher;
+        private string commonRulesFilePath;
+        private string localRulesFilePath;
+        private RuleEntry[] rulesCache;
+
+        private string filePath_ZZZ_cus_title_csv_json
+        {
+            get
+            {
+                if (this.commonRulesFilePath == null)
+                {
+                    this.commonRulesFilePath = this.GetCommonRulesFilePath();
+                    this.Start();
+                }
+
+                return this.commonRulesFilePath;
+            }
+        }
+
+        private string localFilePath_ZZZ_cus_title_csv_json
+        {
+            get
+            {
+                if (this.localRulesFilePath == null) // 這裡判斷 null, 就只有第一次執行時會執行到
+                    this.localRulesFilePath = this.GetLocalRulesFilePath();
+
+                return this.localRulesFilePath;
+            }
+        }
+
+        private RuleEntry[] rules
+        {
+            get
+            {
+                if (this.rulesCache == null)
+                {
+                    this.rulesCache = GetRules(this.filePath_ZZZ_cus_title_csv_json)
+                        .Union(GetRules(this.localFilePath_ZZZ_cus_title_csv_json))
+                        .ToArray();
+                }
+
+                return this.rulesCache;
+            }
+        }
+
+        public string GetCommonRulesFilePath()
+        {
+            return Path.Combine(this.commonRulesDir, "CustomTitleRules_ZZZ_cus_title_csv.csv");
+        }
+
+        public string GetLocalRulesFilePath()
+        {
+            return Path.Combine(this.localRulesDir, "CustomTitleRules_ZZZ_cus_title_csv.csv");
+        }
+
+        public CustomTitleRetreiver(string commonRulesDir, string localRulesDir, JumpListRecentFileRetriever jumpListRecentFileRetriever)
+        {
+            this.commonRulesDir = commonRulesDir;
+            this.localRulesDir = localRulesDir;
+            this.jumpListRecentFileRetriever = jumpListRecentFileRetriever;
+            this.recentFileCache = new RecentFileCache();
+        }
+
+        public DocumentInfo GetDocument(ApplicationInfo application)
+        {
+            lock (this.thisLock)
+            {
+                if (this.rules == null)
+                    return null;
+
+                // 檢查快取
+                var cachedDoc = this.recentFileCache.TryGet(application);
+                if (cachedDoc != null)
+                    return cachedDoc;
+
+                // 取得最新的命中規則
+                foreach (var rule in this.rules.Where(v => string.Compare(v.Pattern, application.ProcessName, StringComparison.OrdinalIgnoreCase) == 0))
+                {
+                    string title = "";
+                    string folderName = "";
+                    if (rule.Condition != null)
+                    {
+                        if (!this.TryReplace(application.Title, rule.Substitution, rule.Condition, out title))
+                            continue;
+                    }
+                    else
+                    {
+                        var match = Regex.Match(application.Title, rule.Substitution);
+                        if (match.Success && match.Groups.Count >= 2)
+                        {
+                            for (int i = 1; i < match.Groups.Count; i++)
+                            {
+                                title = match.Groups[i].Value.Trim(); // 去除頭尾空白
+                                if (!string.IsNullOrEmpty(title))
+                                    break;
+                            }
+                        }
+                    }
+
+                    if (rule.Suffix != null)
+                    {
+                        if (rule.Label != null)
+                        {
+                            if (!this.TryReplace(application.Title, rule.Suffix, rule.Label, out folderName))
+                                continue;
+                        }
+                        else
+                        {
+                            var match = Regex.Match(application.Title, rule.Suffix);
+                            if (match.Success && match.Groups.Count >= 2)
+                            {
+                                for (int i = 1; i < match.Groups.Count; i++)
+                                {
+                                    folderName = match.Groups[i].Value.Trim(); // 去除頭尾空白
+                                    if (!string.IsNullOrEmpty(folderName))
+                                        break;
+                                }
+                            }
+                        }
+                    }
+                    else
+                    {
+                        folderName = title;
+                    }
+
+                    if (string.IsNullOrEmpty(title))
+                        continue;
+
+                    if (this.jumpListRecentFileRetriever != null)
+                    {
+                        var (recentFile, containsKey) = this.jumpListRecentFileRetriever.TryGetRecentFilePath(title, application.ProcessName);
+                        var doc = new DocumentInfo { Title = title, Path = recentFile ?? folderName, PathKind = PathKind.File };
+
+                        if (containsKey && (recentFile != null || this.recentFileCache.ShouldEvenCacheDocWithNoPath))
+                            this.recentFileCache.Set(application, doc);
+
+                        return doc;
+                    }
+                    else
+                    {
+                        var doc = new DocumentInfo { Title = title, Path = folderName, PathKind = PathKind.File };
+                        this.recentFileCache.Set(application, doc);
+                        return doc;
+                    }
+                }
+            }
+
+            return null;
+        }
+
+        private bool TryReplace(string input, string pattern, string replacement, out string output)
+        {
+            int replaceCounter = 0;
+            MatchEvaluator FuncReplacement = (Match match) =>
+            {
+                replaceCounter++;
+                return match.Result(replacement);
+            };
+
+            output = Regex.Replace(input, pattern, FuncReplacement);
+            return replaceCounter > 0;
+        }
+
+        public void Dispose()
+        {
+            lock (this.thisLock)
+            {
+                this.Stop();
+            }
+        }
+
+        private void Start()
+        {
+            try
+            {
+                this.Stop();
+                this.fileWatcher = new CustomTitleFileWatcher(this.filePath_ZZZ_cus_title_csv_json);
+                this.fileWatcher.Changed += this.fileWatcherOnChanged;
+                this.fileWatcher.Start();
+            }
+            catch (Exception ex)
+            {
+                Oblatix.CyveTor.Shared.Trace.Log(ex);
+            }
+        }
+
+        private void Stop()
+        {
+            var fileWatcher = this.fileWatcher;
+            if (fileWatcher != null)
+                fileWatcher.Stop();
+            if (this.fileWatcher != null)
+                this.fileWatcher.Changed -= this.fileWatcherOnChanged;
+            this.fileWatcher = null;
+        }
+
+        private void fileWatcherOnChanged(object sender, EventArgs eventArgs)
+        {
+            lock (this.thisLock)
+                this.rulesCache = null;
+        }
+
+        private static RuleEntry[] GetRules(string filePath)
+        {
+            try
+            {
+                // 讀取 process name or title status and rename or untitled
+                string text = "";
+                if (File.Exists(filePath))
+                    text = File.ReadAllText(filePath);
+
+                var rules = text
+                    .Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries)
+                    .Where(x => !x.StartsWith("#") && x.IndexOfAny(new[] { ',' }) > 0) // 有指定 csv 分隔符, 才會算是有寫入 _Array.
+                    .Select(x =>
+                    {
+                        var values = x.Split(new[] { "," }, StringSplitOptions.None);
+
+                        return new RuleEntry
+                        {
+                            Pattern = values[0].Trim(),
+                            Substitution = values[1].Trim(),
+                            Condition = GetNonEmptyPart(values, 2),
+                            Suffix = GetNonEmptyPart(values, 3),
+                            Label = GetNonEmptyPart(values, 4),
+                        };
+                    })
+                    .ToArray();
+
+                return rules;
+            }
+            catch (Exception ex)
+            {
+                Oblatix.CyveTor.Shared.Trace.Log(ex);
+            }
+
+            return new RuleEntry[] { };
+        }
+
+        internal static string GetNonEmptyPart(string[] parts, int index)
+        {
+            if (parts.Length <= index)
+                return null;
+
+            string input = parts[index];
+            string m;
+            if (input == null)
+                m = null;
+            else
+                m = input.Trim();
+
+            string part = m;
+            if (part != null && !string.IsNullOrEmpty(part))
+                return part;
+
+            return null;
+        }
+
+        private class RuleEntry
+        {
+            // 就是 process name
+            public string Pattern { get; set; }
+
+            public string Substitution { get; set; }
+
+            public string Condition { get; set; }
+
+            // foller pattern
+            public string Suffix { get; set; }
+
+            // only for replace folderPatternParser use, patternParser == null 時不作用
+            public string Label { get; set; }
+        }
+    }
+}

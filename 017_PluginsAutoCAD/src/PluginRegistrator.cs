@@ -1,0 +1,14 @@
+using Oblatix.CyveTor.Shared.Plugins;
+using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
+
+namespace Plugins.AutoCAD
+{
+    [Plugin]
+    public class PluginRegistrator
+    {
+        public PluginRegistrator(IServiceRegistry serviceRegistry)
+        {
+            serviceRegistry.RegisterInstance<IDocumentRetreiver>(new RobotStructuralAnalysisRetriever());
+        }
+    }
+}

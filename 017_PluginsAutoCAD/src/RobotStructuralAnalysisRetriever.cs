@@ -1,0 +1,63 @@
+#nullable enable
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.InteropServices;
+using Oblatix.CyveTor.Common.Win32.COM;
+using Oblatix.CyveTor.Common.Win32.Processes;
+using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
+using CyveTor.Client.Tracker.Win.EventTracking.Publishers.ApplicationTracking.Handlers.DocumentTracking;
+
+namespace Plugins.AutoCAD
+{
+    [DocumentRetreiver(DocumentCacheOption = DocumentCacheOption.KeepAliveForFiveMinutesAfterAppCloses)]
+    public class RobotStructuralAnalysisRetriever : DocumentRetreiverBase
+    {
+        const uint E_PENDING = 0x8001010A;
+
+        private readonly Dictionary<string, DocumentInfo> m_lastOpenedDocuments = new Dictionary<string, DocumentInfo>();
+
+        protected override bool CheckForProcess(ApplicationInfo application)
+        {
+            return application.ProcessName.Equals("Robot", StringComparison.InvariantCultureIgnoreCase);
+        }
+
+        private DocumentInfo? GetDocumentNameFromAcadDocument()
+        {
+            dynamic? app = null;
+            dynamic? acadDoc = null;
+            try
+            {
+                app = Activator.CreateInstance(Type.GetTypeFromProgID("Robot.Application"));
+                dynamic robot = ReflectionDynamicWrapperExtension.AsReflectionDynamic(app);
+
+                if (robot == null || robot.Visible == 0)
+                    throw new InvalidOperationException("Robot Structural Analysis is not running.");
+
+                acadDoc = robot?.Project;
+                dynamic? doc = acadDoc != null ? ReflectionDynamicWrapperExtension.AsReflectionDynamic(acadDoc) : null;
+
+                var name = (string)doc?.FileName;
+                
+                if (string.IsNullOrEmpty(name))
+                    return null;
+
+                var docInfo = new DocumentInfo();
+
+                docInfo.FilePath = name;
+                docInfo.FileName = Path.GetFileName(name);
+                docInfo.DocumentGroupName = "Robot Structural Analysis";
+
+                return docInfo;
+            }
+            finally
+            {
+                // Releasing COM objects, we don't need them anymore.
+                if (acadDoc != null)
+                    Marshal.ReleaseComObject(acadDoc);
+                if (app != null)
+                    Marshal.ReleaseComObject(app);
+            }
+        }
+    }
+}
