@@ -1,4 +1,3 @@
-using Oblatix.CyveTor.Common.DataAccess;
 using Oblatix.CyveTor.Plugins;
 using Oblatix.CyveTor.Plugins.Activities;
 using Oblatix.CyveTor.Plugins.Groups;

@@ -2,7 +2,6 @@ using Oblatix.CyveTor.Client.Plugins;
 using Oblatix.CyveTor.Client.Plugins.ServerSourceType;
 using Oblatix.CyveTor.Plugins;
 using Oblatix.CyveTor.Shared.ObjectBuilding;
-using Oblatix.CyveTor.Common.Plugins.ServerSourceType;
 using Oblatix.CyveTor.Shared.Plugins;
 
 namespace ClientPlugins.Core

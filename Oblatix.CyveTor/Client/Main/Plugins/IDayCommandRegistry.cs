@@ -1,0 +1,7 @@
+namespace Oblatix.CyveTor.Client.Main.Plugins
+{
+    public interface IDayCommandRegistry
+    {
+        void RegisterCommand<T>(TimelineCommandLocation location, int order = 0);
+    }
+}

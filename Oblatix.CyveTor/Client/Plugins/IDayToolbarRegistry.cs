@@ -1,0 +1,9 @@
+namespace Oblatix.CyveTor.Client.Plugins
+{
+    public interface IDayToolbarRegistry
+    {
+        void RegisterToolbarGroup<T>(int order);
+
+        void RegisterToolbarCommand<T>(string groupName, int order);
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Oblatix.CyveTor.Plugins.Activities
+{
+    public class SingleGroupActivity : Activity
+    {
+        public SingleGroupActivity(Func<Activity, string> getDefaultDisplayName = null) : base(getDefaultDisplayName)
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Oblatix.CyveTor.Plugins
+{
+    public interface ITranslator
+    {
+        string GetTranslation(string key);
+    }
+}

@@ -1,0 +1,8 @@
+using Oblatix.CyveTor.Plugins.Groups;
+
+namespace Oblatix.CyveTor.Plugins.Timelines.Documents
+{
+    public class DocumentGroup : Group
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Oblatix.CyveTor.Shared.Ioc
+{
+    public interface IServiceLocator
+    {
+        T GetInstance<T>() where T : class;
+    }
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using System.Linq;
+using Oblatix.CyveTor.Shared.Tags.Labels;
+
+namespace Oblatix.CyveTor.Shared.Tags
+{
+    public static class TagUtil
+    {
+        public static IEnumerable<string> GetDisplayNameWithoutLabels(IEnumerable<string> tags)
+        {
+            return tags.Where(t => !TagLabels.IsLabel(t));
+        }
+    }
+}
