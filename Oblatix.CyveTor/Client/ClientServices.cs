@@ -3,6 +3,7 @@ using Oblatix.CyveTor.Client.ActivityTimelines;
 using Oblatix.CyveTor.Client.Main.Plugins;
 using Oblatix.CyveTor.Client.Plugins;
 using Oblatix.CyveTor.Common.Core;
+using Oblatix.CyveTor.Common.Servers.Repositories;
 using Oblatix.CyveTor.Plugins;
 using Oblatix.CyveTor.Plugins.Timelines;
 using Oblatix.CyveTor.Shared.AppSettings;
@@ -26,6 +27,7 @@ namespace Oblatix.CyveTor.Client
                 builder.RegisterType<SourceTypeRegistry>().AsSelf().As<ISourceTypeRegistry>().SingleInstance();
                 builder.RegisterType<DayCommandRegistry>().AsSelf().As<IDayCommandRegistry>().SingleInstance();
                 builder.RegisterType<DayToolbarRegistry>().AsSelf().As<IDayToolbarRegistry>().SingleInstance();
+                builder.RegisterType<PasswordProtector>().As<IPE>().SingleInstance();
             });
         }
     }
