@@ -6,7 +6,6 @@ using Oblatix.CyveTor.Shared.Ioc;
 using Oblatix.CyveTor.Shared.ObjectBuilding;
 using Oblatix.CyveTor.Shared.Plugins;
 using Oblatix.CyveTor.Plugins.Timelines;
-using Oblatix.CyveTor.Plugins.TimelineSourceAddresses;
 using System.Net.Http;
 using ClientPlugins.Timelines.WebSource.Wizard;
 
