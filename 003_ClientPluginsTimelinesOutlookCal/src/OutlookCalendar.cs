@@ -21,6 +21,8 @@ namespace ClientPlugins.Timelines.OutlookCalendar
 
     public class OutlookCalendarTimeline : Timeline
     {
+        public const string TimelineFactoryAddressPrefix = OutlookCalendarLoaderPlugin.TimelineTypeName;
+
         public OutlookCalendarTimeline(TimelineType timelineType, string typeName, string genericTypeName, Func<Timeline, string> getDefaultDisplayName) : base(timelineType, typeName, genericTypeName, getDefaultDisplayName)
         {
         }

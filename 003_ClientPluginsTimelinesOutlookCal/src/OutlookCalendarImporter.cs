@@ -38,7 +38,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                 catch (COMException ex)
                 {
                     ApplicationLog.WriteError(ex);
-                    outlook = Activator.CreateInstance(Type.GetTypeFromProgID("Outlook.Application"));
+                    outlook = Activator.CreateInstance(Type.GetTypeFromProgID("Outlook.Application") ?? MarshalEx.FindProgIdType("Outlook.Application"));
                 }
 
                 var session = InvokeMember(outlook, "Session", System.Reflection.BindingFlags.GetProperty);
@@ -63,7 +63,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                         group.SourceId = group.DisplayName;
                         outlookGroups.Add(group);
                     }
-                    Marshal.ReleaseComObject(categories);
+                    if (Marshal.IsComObject(categories)) Marshal.ReleaseComObject(categories);
                 }
                 catch (COMException)
                 {
@@ -83,7 +83,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                         defaultFolder = InvokeMember(session, "GetFolderFromID", System.Reflection.BindingFlags.InvokeMethod, outlookCalendar.OutlookCalendarId);
                     }
 
-                    var defaultFolderItems = InvokeMember(defaultFolder, "Items", System.Reflection.BindingFlags.GetField);
+                    var defaultFolderItems = InvokeMember(defaultFolder, "Items", System.Reflection.BindingFlags.GetProperty);
 
                     var group = getNewGroup();
                     group.Color = outlookCalendar.Color;
@@ -156,22 +156,22 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                             }
                         activities.Add(activity);
                         }
-                        Marshal.ReleaseComObject(appointmentItem);
+                        if (Marshal.IsComObject(appointmentItem)) Marshal.ReleaseComObject(appointmentItem);
                         appointmentItem = InvokeMember(restrictedItems, "GetNext", System.Reflection.BindingFlags.InvokeMethod);
                     }
 
-                    Marshal.ReleaseComObject(restrictedItems);
-                    Marshal.ReleaseComObject(defaultFolder);
+                    if (Marshal.IsComObject(restrictedItems)) Marshal.ReleaseComObject(restrictedItems);
+                    if (Marshal.IsComObject(defaultFolder)) Marshal.ReleaseComObject(defaultFolder);
                 }
 
-                Marshal.ReleaseComObject(mapiNamespace);
-                Marshal.ReleaseComObject(session);
+                if (Marshal.IsComObject(mapiNamespace)) Marshal.ReleaseComObject(mapiNamespace);
+                if (Marshal.IsComObject(session)) Marshal.ReleaseComObject(session);
                 return activities.ToArray();
             }
             finally
             {
                 if (outlook != null)
-                    Marshal.ReleaseComObject(outlook);
+                    if (Marshal.IsComObject(outlook)) Marshal.ReleaseComObject(outlook);
             }
         }
 
@@ -181,7 +181,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar
             object outlook = null;
             try
             {
-                outlook = Activator.CreateInstance(Type.GetTypeFromProgID("Outlook.Application"));
+                outlook = Activator.CreateInstance(Type.GetTypeFromProgID("Outlook.Application") ?? MarshalEx.FindProgIdType("Outlook.Application"));
                 var mapiNamespace = InvokeMember(outlook, "GetNamespace", System.Reflection.BindingFlags.InvokeMethod,
                     "MAPI");
 
@@ -190,15 +190,15 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                 var outlookCalendarFolders = new List<OutlookCalendarFolder>();
                 AddFolderItems(outlookCalendarFolders, "", folders, 0);
 
-                Marshal.ReleaseComObject(mapiNamespace);
-                Marshal.ReleaseComObject(folders);
+                if (Marshal.IsComObject(mapiNamespace)) Marshal.ReleaseComObject(mapiNamespace);
+                if (Marshal.IsComObject(folders)) Marshal.ReleaseComObject(folders);
 
                 return outlookCalendarFolders;
             }
             finally
             {
                 if (outlook != null)
-                    Marshal.ReleaseComObject(outlook);
+                    if (Marshal.IsComObject(outlook)) Marshal.ReleaseComObject(outlook);
             }
         }
         
@@ -235,7 +235,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                         AddFolderItems(outlookCalendarFolders, nextCurrentRootFolderpath, subFolders, level + 1);
                     }
 
-                    Marshal.ReleaseComObject(subFolders);
+                    if (Marshal.IsComObject(subFolders)) Marshal.ReleaseComObject(subFolders);
                 }
                 catch (Exception ex)
                 {
@@ -243,7 +243,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                 }
                 finally
                 {
-                    Marshal.ReleaseComObject(innerFolder);
+                    if (Marshal.IsComObject(innerFolder)) Marshal.ReleaseComObject(innerFolder);
                     innerFolder = InvokeMember(mapiNamespaceFolder, "GetNext", System.Reflection.BindingFlags.InvokeMethod);
                 }
             }

@@ -26,6 +26,7 @@ public static class Program
     {
         "CommonPlugins.Core",
         "ClientPlugins.Core",
+        "ClientPlugins.Timelines.OutlookCalendar",
     };
 
     public static async Task<int> Main(string[] args)
@@ -41,6 +42,7 @@ public static class Program
 
         var settings = new GlobalAppSettings(dataDirectory, null);
         var container = ClientServices.CreateContainer(settings);
+        Assembly.Load(new AssemblyName("DesktopPrograms"));
         new PluginLoader(container, Path.Combine(dataDirectory, "Plugins")).Load(PluginAssemblies.Select(name => Assembly.Load(new AssemblyName(name))));
 
         try

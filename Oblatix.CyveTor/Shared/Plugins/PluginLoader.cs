@@ -33,7 +33,7 @@ namespace Oblatix.CyveTor.Shared.Plugins
                 var spec = new PluginSpec(assembly);
                 var context = new PluginContext(spec, Path.Combine(_contentRoot, spec.Name));
 
-                var pluginTypes = assembly.GetTypes()
+                var pluginTypes = assembly.GetLoadableTypes()
                     .Where(t => t.IsClass && !t.IsAbstract && t.GetCustomAttribute<PluginAttribute>() != null)
                     .OrderBy(t => t.FullName);
 

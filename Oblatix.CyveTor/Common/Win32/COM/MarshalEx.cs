@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using Oblatix.CyveTor.Shared.Plugins;
 
 namespace Oblatix.CyveTor.Common.Win32.COM
 {
@@ -31,7 +32,7 @@ namespace Oblatix.CyveTor.Common.Win32.COM
         {
             return AppDomain.CurrentDomain.GetAssemblies()
                 .Where(a => !a.IsDynamic)
-                .SelectMany(a => a.GetExportedTypes())
+                .SelectMany(a => a.GetLoadableTypes().Where(t => t.IsPublic))
                 .FirstOrDefault(t => string.Equals(t.GetCustomAttribute<ProgIdAttribute>()?.Value, progId, StringComparison.OrdinalIgnoreCase));
         }
 
