@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -34,7 +33,7 @@ namespace Oblatix.CyveTor.Shared.Plugins
                 var spec = new PluginSpec(assembly);
                 var context = new PluginContext(spec, Path.Combine(_contentRoot, spec.Name));
 
-                var pluginTypes = GetLoadableTypes(assembly)
+                var pluginTypes = assembly.GetLoadableTypes()
                     .Where(t => t.IsClass && !t.IsAbstract && t.GetCustomAttribute<PluginAttribute>() != null)
                     .OrderBy(t => t.FullName);
 
@@ -42,19 +41,6 @@ namespace Oblatix.CyveTor.Shared.Plugins
                 {
                     _plugins.Add(_container.Build(pluginType, ConstructorParameter.Create(context)));
                 }
-            }
-        }
-
-        /// <summary>The assembly's types; where some cannot load (WPF views where WPF is not there), those that can.</summary>
-        private static IEnumerable<Type> GetLoadableTypes(Assembly assembly)
-        {
-            try
-            {
-                return assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException exception)
-            {
-                return exception.Types.Where(t => t != null);
             }
         }
     }
