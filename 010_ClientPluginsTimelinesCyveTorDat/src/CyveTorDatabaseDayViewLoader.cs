@@ -48,7 +48,7 @@ namespace ClientPlugins.Timelines.CyveTorDatabase
                         using (SqlCeConnection connection = _databaseReader.OpenConnection(databaseInfo.Path, databaseInfo.Password))
                         {
                             int timestamp = _databaseReader.GetTimestamp(connection);
-                            TimeSpan dayStartShift = _globalAppSettings.GetSnapshot(null).GetDayStartShiftAsTimeSpan();
+                            TimeSpan dayStartShift = _globalAppSettings.GetSnapshot().GetDayStartShiftAsTimeSpan();
                             var query = new DbActivityQuery().WithTimelineIds(databaseDistinctTimelinesDictionary.Keys.Distinct().ToArray()).WithFromDate(fromLocalTime.AsStartDate(dayStartShift)).WithToDate(toLocalTime.AsEndDate(dayStartShift));
                             var activities = _databaseReader.GetActivities(connection, query, databaseDistinctTimelinesDictionary, folders, groups, groupLists).GroupBy(a => a.Timeline.TimelineId).ToDictionary(g => g.Key, g => g.ToArray());
                             var foldersQuery = new DbFolderQuery().WithTimelineIds(query.TimelineIds);

@@ -13,6 +13,7 @@ using Oblatix.CyveTor.Plugins.Timelines;
 using Oblatix.CyveTor.Shared;
 using Oblatix.CyveTor.Shared.Database;
 using Oblatix.CyveTor.Shared.Logging;
+using Group = Oblatix.CyveTor.Plugins.Groups.Group;
 
 namespace ClientPlugins.Timelines.CyveTorDatabase
 {

@@ -20,12 +20,15 @@ using Oblatix.CyveTor.Shared.Plugins;
 
 // The short host of the plug-ins: it does the client window's part (which is WPF and does not run here) and no more.
 // Usage: PluginHost [--data-dir D] plugins | day <timeline.json> <yyyy-MM-dd> | search <timeline.json> <from> <to> [query]
+//        | updates <timeline.json> <yyyy-MM-dd> <timestamp>
 public static class Program
 {
     private static readonly string[] PluginAssemblies =
     {
         "CommonPlugins.Core",
         "ClientPlugins.Core",
+        "ClientPlugins.Timelines.CyveTorDatabase",
+        "ClientPlugins.Timelines.CyveTorSqLiteDatabase",
     };
 
     public static async Task<int> Main(string[] args)
@@ -54,6 +57,8 @@ public static class Program
                     return await PrintDay(container, settings, ReadTimeline(container, arguments[1]), ParseDate(arguments[2]));
                 case "search" when arguments.Count == 4 || arguments.Count == 5:
                     return Search(container, ReadTimeline(container, arguments[1]), ParseDate(arguments[2]), ParseDate(arguments[3]), arguments.ElementAtOrDefault(4));
+                case "updates" when arguments.Count == 4:
+                    return await PrintUpdates(container, settings, ReadTimeline(container, arguments[1]), ParseDate(arguments[2]), int.Parse(arguments[3], CultureInfo.InvariantCulture));
                 default:
                     Console.Error.WriteLine("usage: PluginHost [--data-dir D] plugins | day <timeline.json> <yyyy-MM-dd> | search <timeline.json> <from> <to> [query]");
                     return 2;
@@ -126,6 +131,30 @@ public static class Program
         }
 
         PrintActivities(result.Activities.OrderBy(a => a.StartTime));
+        return 0;
+    }
+
+    private static async Task<int> PrintUpdates(ServiceContainer container, GlobalAppSettings settings, Timeline timeline, DateTime date, int timestamp)
+    {
+        var updater = container.GetInstance<SourceTypeRegistry>().DayViewUpdaters[timeline.SourceTypeName];
+        var dayStartShift = settings.GetSnapshot().GetDayStartShiftAsTimeSpan();
+        var completion = new TaskCompletionSource<Tuple<DayViewUpdateResult, Exception>>();
+
+        updater.BeginGetUpdates(new Dictionary<Timeline, object> { { timeline, timestamp } }, date + dayStartShift, date.AddDays(1) + dayStartShift,
+            (results, exception) => completion.TrySetResult(Tuple.Create(results.Values.FirstOrDefault(), exception)),
+            (results, exception) => completion.TrySetResult(Tuple.Create((DayViewUpdateResult)null, exception ?? new InvalidOperationException("The source loaded the day anew."))));
+
+        var (result, error) = await completion.Task.WaitAsync(TimeSpan.FromMinutes(1));
+        if (error != null)
+        {
+            Console.Error.WriteLine($"ERROR: {error.GetBaseException().Message}");
+            return 1;
+        }
+
+        Console.WriteLine($"{timeline.DisplayName} changes after timestamp {timestamp} (timestamp {result.Timestamp ?? "-"})");
+        PrintActivities(result.UpdatedActivities.OrderBy(a => a.StartTime));
+        Console.WriteLine($"  updated groups: {string.Join(", ", result.UpdatedGroups.Select(g => g.DisplayName))}; group lists: {result.UpdatedGroupLists.Length}; folders: {string.Join(", ", result.UpdatedFolders.Select(f => f.DisplayName))}");
+        Console.WriteLine($"  deleted activities: {string.Join(", ", result.DeletedActivityIds)}; groups: {string.Join(", ", result.DeletedGroupIds)}; group lists: {string.Join(", ", result.DeletedGroupListIds)}; folders: {string.Join(", ", result.DeletedFolderIds)}");
         return 0;
     }
 
