@@ -1,6 +1,5 @@
 using Oblatix.CyveTor.Common.TagSources;
 using Oblatix.CyveTor.Shared.AppSettings;
-using Oblatix.CyveTor.Common.Ioc;
 using Oblatix.CyveTor.Common.Messaging;
 
 namespace Oblatix.CyveTor.Common.Servers.ServerTags

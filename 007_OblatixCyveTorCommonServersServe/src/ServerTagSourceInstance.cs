@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Oblatix.CyveTor.Common.Ioc;
 using Oblatix.CyveTor.Common.Plugins.Timelines.Tags;
 using Oblatix.CyveTor.Common.ServerHttp;
 using Oblatix.CyveTor.Common.TagSources;

@@ -1,9 +1,14 @@
+using System;
+using System.Reactive.Linq;
 using Autofac;
 using Oblatix.CyveTor.Client.ActivityTimelines;
 using Oblatix.CyveTor.Client.Main.Plugins;
 using Oblatix.CyveTor.Client.Plugins;
+using Oblatix.CyveTor.Common;
 using Oblatix.CyveTor.Common.Core;
 using Oblatix.CyveTor.Common.Servers.Repositories;
+using Oblatix.CyveTor.Common.TagSources;
+using Oblatix.CyveTor.Common.Timelines;
 using Oblatix.CyveTor.Plugins;
 using Oblatix.CyveTor.Plugins.Timelines;
 using Oblatix.CyveTor.Shared.AppSettings;
@@ -28,7 +33,17 @@ namespace Oblatix.CyveTor.Client
                 builder.RegisterType<DayCommandRegistry>().AsSelf().As<IDayCommandRegistry>().SingleInstance();
                 builder.RegisterType<DayToolbarRegistry>().AsSelf().As<IDayToolbarRegistry>().SingleInstance();
                 builder.RegisterType<PasswordProtector>().As<IPE>().SingleInstance();
+                builder.RegisterType<EventHub>().As<IEventHub>().SingleInstance();
+                builder.Register(c => ObserveEvents<TimelineChangesAddedEvent>(c.Resolve<IEventHub>())).SingleInstance();
+                builder.RegisterType<ViewTimelineCache>().As<IViewTimelineCache>().SingleInstance();
+                builder.RegisterType<TagSourceCache>().AsSelf().As<ITagSourceCache>().SingleInstance();
+                builder.RegisterType<TagSourceService>().SingleInstance();
             });
+        }
+
+        private static IObservable<T> ObserveEvents<T>(IEventHub eventHub)
+        {
+            return Observable.Create<T>(observer => eventHub.Subscribe<T>(observer.OnNext));
         }
     }
 }

@@ -30,7 +30,7 @@ namespace Shared.Storage
 
         public override int GetHashCode()
         {
-            return HashCode.Combine(Sequence, RandomValue);
+            return unchecked(Sequence * 397 ^ RandomValue);
         }
 
         public override string ToString()

@@ -11,6 +11,7 @@ using Oblatix.CyveTor.Client.ActivityTimelines;
 using Oblatix.CyveTor.Client.Main.Plugins;
 using Oblatix.CyveTor.Client.Plugins;
 using Oblatix.CyveTor.Client.Views.DayView;
+using Oblatix.CyveTor.Common.TagSources;
 using Oblatix.CyveTor.Plugins.Activities;
 using Oblatix.CyveTor.Plugins.Timelines;
 using Oblatix.CyveTor.Shared.AppSettings;
@@ -19,13 +20,15 @@ using Oblatix.CyveTor.Shared.Ioc;
 using Oblatix.CyveTor.Shared.Plugins;
 
 // The short host of the plug-ins: it does the client window's part (which is WPF and does not run here) and no more.
-// Usage: PluginHost [--data-dir D] plugins | day <timeline.json> <yyyy-MM-dd> | search <timeline.json> <from> <to> [query]
+// Usage: PluginHost [--data-dir D] plugins | day <timeline.json> <yyyy-MM-dd> | search <timeline.json> <from> <to> [query] | tags
 public static class Program
 {
     private static readonly string[] PluginAssemblies =
     {
         "CommonPlugins.Core",
         "ClientPlugins.Core",
+        "Oblatix.CyveTor.Common.TagSources.LocalTagTimeline",
+        "Oblatix.CyveTor.Common.Servers.ServerTags",
     };
 
     public static async Task<int> Main(string[] args)
@@ -54,8 +57,10 @@ public static class Program
                     return await PrintDay(container, settings, ReadTimeline(container, arguments[1]), ParseDate(arguments[2]));
                 case "search" when arguments.Count == 4 || arguments.Count == 5:
                     return Search(container, ReadTimeline(container, arguments[1]), ParseDate(arguments[2]), ParseDate(arguments[3]), arguments.ElementAtOrDefault(4));
+                case "tags" when arguments.Count == 1:
+                    return await PrintTags(container);
                 default:
-                    Console.Error.WriteLine("usage: PluginHost [--data-dir D] plugins | day <timeline.json> <yyyy-MM-dd> | search <timeline.json> <from> <to> [query]");
+                    Console.Error.WriteLine("usage: PluginHost [--data-dir D] plugins | day <timeline.json> <yyyy-MM-dd> | search <timeline.json> <from> <to> [query] | tags");
                     return 2;
             }
         }
@@ -133,6 +138,33 @@ public static class Program
     {
         var fetcher = container.GetInstance<SourceTypeRegistry>().ActivityFetchers[timeline.SourceTypeName];
         PrintActivities(fetcher.Enumerate(timeline, from.FromUnshiftedDateTime(), to.FromUnshiftedDateTime(), query, true));
+        return 0;
+    }
+
+    private static async Task<int> PrintTags(ServiceContainer container)
+    {
+        var tagSourceService = container.GetInstance<TagSourceService>();
+        tagSourceService.Start(PluginAssemblies.Select(name => Assembly.Load(new AssemblyName(name))));
+        var instances = tagSourceService.GetTagSourceInstances();
+        try
+        {
+            await Task.WhenAll(instances.Where(i => i.TagSource != null).Select(i => i.TagSource.TagSource.RefreshAsync(i.Id))).WaitAsync(TimeSpan.FromMinutes(1));
+        }
+        catch (Exception exception)
+        {
+            Console.Error.WriteLine($"ERROR: {exception.GetBaseException().Message}");
+        }
+
+        foreach (var instance in instances)
+        {
+            var cache = container.GetInstance<TagSourceCache>().Get(instance.Id);
+            Console.WriteLine($"{instance.Name} ({instance.ServiceProviderId}, {(instance.IsApprovedTagSource ? "approved" : "not approved")}) timestamp {cache?.Timestamp ?? "-"}");
+            foreach (var item in cache?.Items ?? new TagSourceItem[0])
+            {
+                Console.WriteLine($"  {string.Join(", ", item.Tags)}{(string.IsNullOrEmpty(item.Notes) ? "" : $" ({item.Notes})")}");
+            }
+        }
+
         return 0;
     }
 

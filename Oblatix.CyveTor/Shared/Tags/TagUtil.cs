@@ -10,5 +10,11 @@ namespace Oblatix.CyveTor.Shared.Tags
         {
             return tags.Where(t => !TagLabels.IsLabel(t));
         }
+
+        /// <summary>The tags of a combination, each once, whatever its casing (the first casing met stays).</summary>
+        public static string[] GetAllSingleTagsInSingleCasingFromTagCombination(IEnumerable<string> tagCombination)
+        {
+            return tagCombination.Distinct(System.StringComparer.OrdinalIgnoreCase).ToArray();
+        }
     }
 }

@@ -1,0 +1,6 @@
+namespace Oblatix.CyveTor.Client.Tagging.Messaging
+{
+    public class GetRecentTagsRequest
+    {
+    }
+}
