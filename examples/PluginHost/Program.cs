@@ -11,6 +11,7 @@ using Oblatix.CyveTor.Client.ActivityTimelines;
 using Oblatix.CyveTor.Client.Main.Plugins;
 using Oblatix.CyveTor.Client.Plugins;
 using Oblatix.CyveTor.Client.Views.DayView;
+using Oblatix.CyveTor.Common.TagSources;
 using Oblatix.CyveTor.Plugins.Activities;
 using Oblatix.CyveTor.Plugins.Timelines;
 using Oblatix.CyveTor.Shared.AppSettings;
@@ -20,7 +21,7 @@ using Oblatix.CyveTor.Shared.Plugins;
 
 // The short host of the plug-ins: it does the client window's part (which is WPF and does not run here) and no more.
 // Usage: PluginHost [--data-dir D] plugins | day <timeline.json> <yyyy-MM-dd> | search <timeline.json> <from> <to> [query]
-//        | updates <timeline.json> <yyyy-MM-dd> <timestamp>
+//        | updates <timeline.json> <yyyy-MM-dd> <timestamp> | tags
 public static class Program
 {
     private static readonly string[] PluginAssemblies =
@@ -31,6 +32,8 @@ public static class Program
         "ClientPlugins.Timelines.OutlookCalendar",
         "ClientPlugins.Timelines.CyveTorDatabase",
         "ClientPlugins.Timelines.CyveTorSqLiteDatabase",
+        "Oblatix.CyveTor.Common.TagSources.LocalTagTimeline",
+        "Oblatix.CyveTor.Common.Servers.ServerTags",
     };
 
     public static async Task<int> Main(string[] args)
@@ -62,8 +65,10 @@ public static class Program
                     return Search(container, ReadTimeline(container, arguments[1]), ParseDate(arguments[2]), ParseDate(arguments[3]), arguments.ElementAtOrDefault(4));
                 case "updates" when arguments.Count == 4:
                     return await PrintUpdates(container, settings, ReadTimeline(container, arguments[1]), ParseDate(arguments[2]), int.Parse(arguments[3], CultureInfo.InvariantCulture));
+                case "tags" when arguments.Count == 1:
+                    return await PrintTags(container);
                 default:
-                    Console.Error.WriteLine("usage: PluginHost [--data-dir D] plugins | day <timeline.json> <yyyy-MM-dd> | search <timeline.json> <from> <to> [query]");
+                    Console.Error.WriteLine("usage: PluginHost [--data-dir D] plugins | day <timeline.json> <yyyy-MM-dd> | search <timeline.json> <from> <to> [query] | updates <timeline.json> <yyyy-MM-dd> <timestamp> | tags");
                     return 2;
             }
         }
@@ -165,6 +170,33 @@ public static class Program
     {
         var fetcher = container.GetInstance<SourceTypeRegistry>().ActivityFetchers[timeline.SourceTypeName];
         PrintActivities(fetcher.Enumerate(timeline, from.FromUnshiftedDateTime(), to.FromUnshiftedDateTime(), query, true));
+        return 0;
+    }
+
+    private static async Task<int> PrintTags(ServiceContainer container)
+    {
+        var tagSourceService = container.GetInstance<TagSourceService>();
+        tagSourceService.Start(PluginAssemblies.Select(name => Assembly.Load(new AssemblyName(name))));
+        var instances = tagSourceService.GetTagSourceInstances();
+        try
+        {
+            await Task.WhenAll(instances.Where(i => i.TagSource != null).Select(i => i.TagSource.TagSource.RefreshAsync(i.Id))).WaitAsync(TimeSpan.FromMinutes(1));
+        }
+        catch (Exception exception)
+        {
+            Console.Error.WriteLine($"ERROR: {exception.GetBaseException().Message}");
+        }
+
+        foreach (var instance in instances)
+        {
+            var cache = container.GetInstance<TagSourceCache>().Get(instance.Id);
+            Console.WriteLine($"{instance.Name} ({instance.ServiceProviderId}, {(instance.IsApprovedTagSource ? "approved" : "not approved")}) timestamp {cache?.Timestamp ?? "-"}");
+            foreach (var item in cache?.Items ?? new TagSourceItem[0])
+            {
+                Console.WriteLine($"  {string.Join(", ", item.Tags)}{(string.IsNullOrEmpty(item.Notes) ? "" : $" ({item.Notes})")}");
+            }
+        }
+
         return 0;
     }
 
