@@ -7,6 +7,7 @@ using Oblatix.CyveTor.Common;
 using Oblatix.CyveTor.Plugins;
 using Oblatix.CyveTor.Plugins.Activities;
 using Oblatix.CyveTor.Plugins.Timelines;
+using Oblatix.CyveTor.Shared.AppSettings;
 using Oblatix.CyveTor.Shared.Ioc;
 using Oblatix.CyveTor.Shared.ObjectBuilding;
 using Oblatix.CyveTor.Shared.Plugins;
@@ -44,7 +45,7 @@ public class GoogleCalendarLoaderPlugin
             return translator.GetTranslation("CyveTor.Plugin.GoogleCalendar.Description");
         }
 
-        serviceRegistry.RegisterInstance(new GoogleCalendarService(pluginContext.ContentDir));
+        serviceRegistry.RegisterInstance(new GoogleCalendarService(pluginContext.ContentDir, serviceLocator.GetInstance<GlobalAppSettings>()));
         serviceRegistry.RegisterInstance<GoogleCalendarImporter>();
 
         var dayViewLoader = objectBuilder.Build<GoogleCalendarDayViewLoader>();
@@ -71,7 +72,7 @@ public class GoogleCalendarLoaderPlugin
             GoogleCalendarLoaderPlugin.TimelineTypeName,
             serviceLocator.GetInstance<AddGoogleCalendarTimelineViewModel>);
         sourceTypeRegistry.RegisterSourceType(
-                new SourceType(GoogleCalendarLoaderPlugin.SourceTypeName, GetTimeLineDisplayName, false)
+                new SourceType(GoogleCalendarLoaderPlugin.SourceTypeName, GetTimeLineDisplayName, 0)
                     .WithHelpTopic(WebTopics.HelpAddGoogleTimeline)
                     .WithIcon32Path("icons\\calendar.png")
                     .WithGetDescription(GetDescription))

@@ -13,6 +13,7 @@ using Google.Apis.Calendar.v3.Data;
 using Google.Apis.Json;
 using Google.Apis.Services;
 using Google.Apis.Util.Store;
+using Oblatix.CyveTor.Shared.AppSettings;
 using Color = System.Windows.Media.Color;
 using ColorConverter = System.Windows.Media.ColorConverter;
 using ClientSecrets = Google.Apis.Auth.OAuth2.ClientSecrets;
@@ -24,8 +25,12 @@ namespace ClientPlugins.Timelines.GoogleCalendar
         private readonly FileDataStore _dataStore;
         private readonly string _clientSecret;
         private readonly string _clientId;
+        private readonly string _baseUri;
         
         private IDictionary<string, ColorDefinition> _COLORS;
+
+        /// <summary>The setting that names the Calendar API's address; the library's own when it has no value.</summary>
+        public const string ApiAddressSettingKey = "GoogleCalendarApiAddress";
 
         public IDictionary<string, ColorDefinition> CalendarColors
         {
@@ -33,8 +38,9 @@ namespace ClientPlugins.Timelines.GoogleCalendar
             set => _COLORS = value;
         }
 
-        public GoogleCalendarService(string keyPath)
+        public GoogleCalendarService(string keyPath, GlobalAppSettings globalAppSettings)
         {
+            _baseUri = globalAppSettings.GetSnapshot().GetOrDefault<string>(ApiAddressSettingKey);
             _clientSecret = Resources.CLIENT_SECRET;
             _clientId = Resources.CLIENT_ID;
             _dataStore = new FileDataStore(keyPath, true);
@@ -47,6 +53,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar
             var service = new CalendarService(new BaseClientService.Initializer
             {
                 HttpClientInitializer = credential,
+                BaseUri = _baseUri,
                 ApplicationName = Resources.APPLICATION_NAME,
             });
 
@@ -92,6 +99,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar
             var service = new CalendarService(new BaseClientService.Initializer
             {
                 HttpClientInitializer = credential,
+                BaseUri = _baseUri,
                 ApplicationName = Resources.APPLICATION_NAME,
             });
 
@@ -130,6 +138,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar
             var service = new CalendarService(new BaseClientService.Initializer
             {
                 HttpClientInitializer = credential,
+                BaseUri = _baseUri,
                 ApplicationName = Resources.APPLICATION_NAME2,
             });
             

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Concurrent;
-using Oblatix.CyveTor.Plugins.Database;
 using Oblatix.CyveTor.Plugins.Groups;
 using Oblatix.CyveTor.Plugins.Timelines;
-using Oblatix.CyveTor.Plugins.TimelinesWindow;
 using ClientPlugins.Timelines.GoogleCalendar.Properties;
 
 namespace ClientPlugins.Timelines.GoogleCalendar

@@ -26,6 +26,7 @@ public static class Program
     {
         "CommonPlugins.Core",
         "ClientPlugins.Core",
+        "ClientPlugins.Timelines.GoogleCalendar",
     };
 
     public static async Task<int> Main(string[] args)

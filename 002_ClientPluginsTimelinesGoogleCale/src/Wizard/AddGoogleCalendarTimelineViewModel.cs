@@ -210,7 +210,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
                     googleCalendarTimeline = (GoogleCalendarTimeline) timelineFactory.Create(
                         Oblatix.CyveTor.Plugins.Timelines.Timeline.CurrentSchemaVersion,
                         GoogleCalendarTimelineInfo.Type);
-                    googleCalendarTimeline.SourceTypeName = Oblatix.CyveTor.Plugins.Timelines.Timeline.CurrentSchemaVersion;
+                    googleCalendarTimeline.SourceTypeName = GoogleCalendarLoaderPlugin.SourceTypeName;
                     googleCalendarTimeline.TimelineKey = timelineKey;
                     googleCalendarTimeline.SourceAddress = "";
                 }

@@ -24,5 +24,13 @@ namespace Oblatix.CyveTor.Shared.Helpers
 
             return int.Parse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture) & 0xFFFFFF;
         }
+
+        /// <summary>The colour of an HTML colour text with its alpha, 0xAARRGGBB; "#RRGGBB" is opaque.</summary>
+        public static int ToArgb(string color)
+        {
+            var hex = color.TrimStart('#');
+            var alpha = hex.Length == 8 ? int.Parse(hex.Substring(0, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture) : 0xFF;
+            return (alpha << 24) | ToRgb(color);
+        }
     }
 }
