@@ -34,14 +34,14 @@ namespace CyveTor.Tests.GoogleCalendar
         }
 
         [Fact]
-        public void DayShowsTheEventsOfTheChosenCalendarsInOneGroupPerCalendar()
+        public async Task DayShowsTheEventsOfTheChosenCalendarsInOneGroupPerCalendar()
         {
             var container = Load(new JObject());
             var loader = container.GetInstance<SourceTypeRegistry>().DayViewLoaders[GoogleCalendarLoaderPlugin.SourceTypeName];
             var completion = new TaskCompletionSource<DayViewLoadResult>();
             loader.BeginLoad(new Dictionary<Timeline, object> { { CreateTimeline(container), null } }, Day, Day.AddDays(1),
                 (results, exception) => _ = exception == null ? completion.TrySetResult(results.Values.Single()) : completion.TrySetException(exception));
-            var activities = completion.Task.Result.Activities.OrderBy(a => a.StartTime).ThenBy(a => a.DisplayName).ToArray();
+            var activities = (await completion.Task).Activities.OrderBy(a => a.StartTime).ThenBy(a => a.DisplayName).ToArray();
 
             Assert.Equal(new[]
             {
