@@ -34,6 +34,7 @@ public static class Program
         "ClientPlugins.Timelines.CyveTorSqLiteDatabase",
         "Oblatix.CyveTor.Common.TagSources.LocalTagTimeline",
         "Oblatix.CyveTor.Common.Servers.ServerTags",
+        "ClientPlugins.Timelines.GoogleCalendar",
     };
 
     public static async Task<int> Main(string[] args)
