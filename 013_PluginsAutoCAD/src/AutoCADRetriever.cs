@@ -20,6 +20,8 @@ namespace Plugins.AutoCAD
             return application.Title.Contains("AutoCAD", StringComparison.InvariantCultureIgnoreCase);
         }
 
+        protected override DocumentInfo GetDocumentInfo(ApplicationInfo application) => GetActiveDocument();
+
         private readonly Dictionary<string, DocumentInfo> _openDocuments = new Dictionary<string, DocumentInfo>();
         
         private DocumentInfo GetActiveDocument()
@@ -47,7 +49,7 @@ namespace Plugins.AutoCAD
             }
             finally
             {
-                if (oAcadApp != null)
+                if (oAcadApp != null && Marshal.IsComObject(oAcadApp))
                     Marshal.ReleaseComObject(oAcadApp);
             }
         }

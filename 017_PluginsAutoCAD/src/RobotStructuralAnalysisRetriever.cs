@@ -22,13 +22,15 @@ namespace Plugins.AutoCAD
             return application.ProcessName.Equals("Robot", StringComparison.InvariantCultureIgnoreCase);
         }
 
+        protected override DocumentInfo? GetDocumentInfo(ApplicationInfo application) => GetDocumentNameFromAcadDocument();
+
         private DocumentInfo? GetDocumentNameFromAcadDocument()
         {
             dynamic? app = null;
             dynamic? acadDoc = null;
             try
             {
-                app = Activator.CreateInstance(Type.GetTypeFromProgID("Robot.Application"));
+                app = Activator.CreateInstance(Type.GetTypeFromProgID("Robot.Application") ?? MarshalEx.FindProgIdType("Robot.Application"));
                 dynamic robot = ReflectionDynamicWrapperExtension.AsReflectionDynamic(app);
 
                 if (robot == null || robot.Visible == 0)
@@ -53,9 +55,9 @@ namespace Plugins.AutoCAD
             finally
             {
                 // Releasing COM objects, we don't need them anymore.
-                if (acadDoc != null)
+                if (acadDoc != null && Marshal.IsComObject(acadDoc))
                     Marshal.ReleaseComObject(acadDoc);
-                if (app != null)
+                if (app != null && Marshal.IsComObject(app))
                     Marshal.ReleaseComObject(app);
             }
         }

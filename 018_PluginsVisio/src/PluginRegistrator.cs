@@ -1,4 +1,5 @@
 using Oblatix.CyveTor.Shared.Plugins;
+using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
 
 namespace Plugins.Visio
 {
@@ -7,7 +8,7 @@ namespace Plugins.Visio
     {
         public PluginRegistrator(IServiceRegistry serviceRegistry)
         {
-            serviceRegistry.RegisterInstance(VisioRetriever.GetDocumentRetriever());            
+            serviceRegistry.RegisterInstance<IDocumentRetreiver>(new VisioRetriever());            
         }        
     }
 }

@@ -22,13 +22,15 @@ namespace Plugins.Visio
             return application.Process.ProcessName.StartsWith("VISIO", StringComparison.OrdinalIgnoreCase);            
         }
 
+        protected override DocumentInfo GetDocumentInfo(ApplicationInfo application) => GetDocument();
+
         private DocumentInfo GetDocument()
         {
             dynamic visioApp = null;
 
             try
             {
-                visioApp = Marshal.GetActiveObject("Visio.Application");
+                visioApp = MarshalEx.GetActiveObject("Visio.Application");
                 var activeDocument = ReflectionDynamicWrapperExtension.AsDynamicWrapper(visioApp).ActiveDocument;
 
                 var documentPath = ReflectionDynamicWrapperExtension.AsDynamicWrapper(activeDocument).FullName;
@@ -40,7 +42,7 @@ namespace Plugins.Visio
             }
             finally
             {
-                if (visioApp != null)
+                if (visioApp != null && Marshal.IsComObject(visioApp))
                     Marshal.ReleaseComObject(visioApp);
             }
         }

@@ -5,12 +5,15 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using Autofac;
+using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
 using Newtonsoft.Json.Linq;
 using Oblatix.CyveTor.Client;
 using Oblatix.CyveTor.Client.ActivityTimelines;
 using Oblatix.CyveTor.Client.Main.Plugins;
 using Oblatix.CyveTor.Client.Plugins;
 using Oblatix.CyveTor.Client.Views.DayView;
+using Oblatix.CyveTor.Common.Win32.Processes;
 using Oblatix.CyveTor.Plugins.Activities;
 using Oblatix.CyveTor.Plugins.Timelines;
 using Oblatix.CyveTor.Shared.AppSettings;
@@ -20,12 +23,20 @@ using Oblatix.CyveTor.Shared.Plugins;
 
 // The short host of the plug-ins: it does the client window's part (which is WPF and does not run here) and no more.
 // Usage: PluginHost [--data-dir D] plugins | day <timeline.json> <yyyy-MM-dd> | search <timeline.json> <from> <to> [query]
+//        | document <process name> <window title> [process id] [exe path]
 public static class Program
 {
     private static readonly string[] PluginAssemblies =
     {
         "CommonPlugins.Core",
         "ClientPlugins.Core",
+        "Plugins.Acrobat",
+        "Plugins.AutoCAD",
+        "Plugins.BluebeamRevu",
+        "Plugins.CustomTitle",
+        "Plugins.AutoDeskInventor",
+        "Plugins.RobotStructuralAnalysis",
+        "Plugins.Visio",
     };
 
     public static async Task<int> Main(string[] args)
@@ -42,6 +53,7 @@ public static class Program
         var settings = new GlobalAppSettings(dataDirectory, null);
         var container = ClientServices.CreateContainer(settings);
         new PluginLoader(container, Path.Combine(dataDirectory, "Plugins")).Load(PluginAssemblies.Select(name => Assembly.Load(new AssemblyName(name))));
+        Assembly.Load(new AssemblyName("DesktopPrograms"));
 
         try
         {
@@ -54,8 +66,11 @@ public static class Program
                     return await PrintDay(container, settings, ReadTimeline(container, arguments[1]), ParseDate(arguments[2]));
                 case "search" when arguments.Count == 4 || arguments.Count == 5:
                     return Search(container, ReadTimeline(container, arguments[1]), ParseDate(arguments[2]), ParseDate(arguments[3]), arguments.ElementAtOrDefault(4));
+                case "document" when arguments.Count >= 3 && arguments.Count <= 5:
+                    PrintDocument(container, new ApplicationInfo(new ProcessInfo(arguments[1], arguments.Count > 3 ? int.Parse(arguments[3]) : null, arguments.ElementAtOrDefault(4) ?? string.Empty), arguments[2]));
+                    return 0;
                 default:
-                    Console.Error.WriteLine("usage: PluginHost [--data-dir D] plugins | day <timeline.json> <yyyy-MM-dd> | search <timeline.json> <from> <to> [query]");
+                    Console.Error.WriteLine("usage: PluginHost [--data-dir D] plugins | day <timeline.json> <yyyy-MM-dd> | search <timeline.json> <from> <to> [query] | document <process name> <window title> [process id] [exe path]");
                     return 2;
             }
         }
@@ -96,6 +111,43 @@ public static class Program
         {
             Console.WriteLine($"  {item.Item2.Name}{(item.Item1 == null ? "" : $" in {item.Item1}")}");
         }
+
+        Console.WriteLine("Document retrievers:");
+        foreach (var retreiver in GetDocumentRetreivers(container))
+        {
+            Console.WriteLine($"  {retreiver.GetType().FullName} ({retreiver.GetType().GetCustomAttribute<DocumentRetreiverAttribute>()?.DocumentCacheOption})");
+        }
+    }
+
+    private static IEnumerable<IDocumentRetreiver> GetDocumentRetreivers(ServiceContainer container)
+    {
+        return container.Container.Resolve<IEnumerable<IDocumentRetreiver>>().OrderBy(r => r.GetType().GetCustomAttribute<DocumentRetreiverAttribute>()?.CallOrder ?? 0);
+    }
+
+    // Asks the retrievers in their call order, as the client does for the application in the foreground; the first document found is the one.
+    private static void PrintDocument(ServiceContainer container, ApplicationInfo application)
+    {
+        foreach (var retreiver in GetDocumentRetreivers(container))
+        {
+            DocumentInfo document;
+            try
+            {
+                document = retreiver.GetDocument(application);
+            }
+            catch (Exception exception)
+            {
+                Console.Error.WriteLine($"{retreiver.GetType().Name}: {exception.Message} {exception.GetBaseException().Message}");
+                continue;
+            }
+
+            if (document != null)
+            {
+                Console.WriteLine($"document: {document.Title ?? document.Name} | path: {document.Path} | program: {document.Application} ({retreiver.GetType().Name})");
+                return;
+            }
+        }
+
+        Console.WriteLine("document: none");
     }
 
     private static string Describe<T>(IReadOnlyDictionary<string, T> registrations, string sourceTypeName)
