@@ -16,7 +16,7 @@ using Xunit;
 
 namespace CyveTor.Tests.Timelines
 {
-    [Collection("Desktop program stand-ins")]
+    [Collection("DesktopPrograms")]
     public class OutlookCalendarTests : IDisposable
     {
         private const string Outlook = @"{ ""Categories"": [ { ""Name"": ""Meetings"", ""Color"": 4 }, { ""Name"": ""Travel"", ""Color"": 1 } ],

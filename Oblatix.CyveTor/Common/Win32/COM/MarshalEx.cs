@@ -24,7 +24,7 @@ namespace Oblatix.CyveTor.Common.Win32.COM
             }
 
             var type = FindProgIdType(progId) ?? throw new COMException($"No program of the ProgID '{progId}' is running.", MK_E_UNAVAILABLE);
-            return Activator.CreateInstance(type);
+            return Activator.CreateInstance(type, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DoNotWrapExceptions, null, null, null);
         }
 
         /// <summary>The class of a loaded assembly that carries the ProgID, or null.</summary>
