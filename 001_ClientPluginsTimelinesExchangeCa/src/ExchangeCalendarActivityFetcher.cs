@@ -33,7 +33,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
 		{
 			var dayStartShift = _globalAppSettings.ShiftDayEnabled ? _globalAppSettings.DayStartShift : new TimeSpan(0, 0, 0);
 
-			foreach (var item in ExchangeCalendarImporter.GetEvents((ExchangeCalendarTimeline)timeline, () => _timelineEntityFactory.Create<Group>(timeline), () => _timelineEntityFactory.Create<Activity>(timeline), Helpers.TicksToDate(startDate), Helpers.TicksToDate(endDate), _calendarService, _iIpe.Decrypt, dayStartShift).OrderBy(a => a.EndTime))
+			foreach (var item in ExchangeCalendarImporter.GetEvents((ExchangeCalendarTimeline)timeline, () => _timelineEntityFactory.Create<Group>(timeline), () => _timelineEntityFactory.Create<Activity>(timeline), Helpers.TicksToDate(startDate), Helpers.TicksToDate(endDate), _calendarService, _iIpe.D, dayStartShift).OrderBy(a => a.EndTime))
 			{
 				yield return item;
 			}

@@ -40,7 +40,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
 
                     try
                     {
-                        var activities = ExchangeCalendarImporter.GetEvents((ExchangeCalendarTimeline)timelinesWithTimestamp.Key, () => _timelineEntityFactory.Create<Group>(timelinesWithTimestamp.Key), () => _timelineEntityFactory.Create<Activity>(timelinesWithTimestamp.Key), fromLocalTime, toLocalTime, _calendarService, _iIpe.Decrypt, _globalAppSettings.ShiftDayEnabled ? _globalAppSettings.DayStartShift : new TimeSpan(0, 0, 0));
+                        var activities = ExchangeCalendarImporter.GetEvents((ExchangeCalendarTimeline)timelinesWithTimestamp.Key, () => _timelineEntityFactory.Create<Group>(timelinesWithTimestamp.Key), () => _timelineEntityFactory.Create<Activity>(timelinesWithTimestamp.Key), fromLocalTime, toLocalTime, _calendarService, _iIpe.D, _globalAppSettings.ShiftDayEnabled ? _globalAppSettings.DayStartShift : new TimeSpan(0, 0, 0));
 
                         result = new DayViewLoadResult(activities, new Folder[0], null);
                     }

@@ -12,10 +12,8 @@ using Oblatix.CyveTor.Shared.Plugins;
 using Oblatix.CyveTor.Shared.Plugins.ServiceProviders.Manager;
 using Microsoft.Identity.Client;
 using Oblatix.CyveTor.Client.Views;
-using Oblatix.CyveTor.Plugins.Timelines.Source;
 using Oblatix.CyveTor.Client.Plugins;
 using Oblatix.CyveTor.Shared.AppSettings;
-using Oblatix.CyveTor.Client.AppSettings;
 
 namespace ClientPlugins.Timelines.ExchangeCalendar 
 { 
@@ -31,6 +29,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
 			PluginContext pluginContext, IServiceRegistry serviceRegistry)
 		{
 			_translator = translator;
+            LegacyApi.ExchangeCalendarService.Address = serviceLocator.GetInstance<GlobalAppSettings>().GetSnapshot().GetOrDefault(LegacyApi.ExchangeCalendarService.AddressSettingKey, LegacyApi.ExchangeCalendarService.DefaultAddress);
 
             serviceRegistry.RegisterInstance<Office365Authentication>();
             serviceRegistry.RegisterInstance<Office365Credentials>();

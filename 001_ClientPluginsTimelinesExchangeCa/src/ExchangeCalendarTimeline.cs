@@ -1,5 +1,4 @@
 using Oblatix.CyveTor.Plugins.Timelines;
-using Oblatix.CyveTor.Shared.Extensions;
 using System;
 
 namespace ClientPlugins.Timelines.ExchangeCalendar

@@ -11,6 +11,7 @@ using Oblatix.CyveTor.Client.ActivityTimelines;
 using Oblatix.CyveTor.Client.Main.Plugins;
 using Oblatix.CyveTor.Client.Plugins;
 using Oblatix.CyveTor.Client.Views.DayView;
+using Oblatix.CyveTor.Common.Servers.Repositories;
 using Oblatix.CyveTor.Plugins.Activities;
 using Oblatix.CyveTor.Plugins.Timelines;
 using Oblatix.CyveTor.Shared.AppSettings;
@@ -19,13 +20,14 @@ using Oblatix.CyveTor.Shared.Ioc;
 using Oblatix.CyveTor.Shared.Plugins;
 
 // The short host of the plug-ins: it does the client window's part (which is WPF and does not run here) and no more.
-// Usage: PluginHost [--data-dir D] plugins | day <timeline.json> <yyyy-MM-dd> | search <timeline.json> <from> <to> [query]
+// Usage: PluginHost [--data-dir D] plugins | day <timeline.json> <yyyy-MM-dd> | search <timeline.json> <from> <to> [query] | protect <password>
 public static class Program
 {
     private static readonly string[] PluginAssemblies =
     {
         "CommonPlugins.Core",
         "ClientPlugins.Core",
+        "ClientPlugins.Timelines.ExchangeCalendar",
     };
 
     public static async Task<int> Main(string[] args)
@@ -52,10 +54,13 @@ public static class Program
                     return 0;
                 case "day" when arguments.Count == 3:
                     return await PrintDay(container, settings, ReadTimeline(container, arguments[1]), ParseDate(arguments[2]));
+                case "protect" when arguments.Count == 2:
+                    Console.WriteLine(container.GetInstance<IPE>().E(arguments[1]));
+                    return 0;
                 case "search" when arguments.Count == 4 || arguments.Count == 5:
                     return Search(container, ReadTimeline(container, arguments[1]), ParseDate(arguments[2]), ParseDate(arguments[3]), arguments.ElementAtOrDefault(4));
                 default:
-                    Console.Error.WriteLine("usage: PluginHost [--data-dir D] plugins | day <timeline.json> <yyyy-MM-dd> | search <timeline.json> <from> <to> [query]");
+                    Console.Error.WriteLine("usage: PluginHost [--data-dir D] plugins | day <timeline.json> <yyyy-MM-dd> | search <timeline.json> <from> <to> [query] | protect <password>");
                     return 2;
             }
         }
@@ -156,7 +161,7 @@ public static class Program
         timeline.DisplayName = (string)description["DisplayName"];
         foreach (var property in (description["Properties"] as JObject)?.Properties() ?? Enumerable.Empty<JProperty>())
         {
-            timeline.Properties[property.Name] = property.Value;
+            timeline.Properties[property.Name] = property.Value is JValue value ? value.Value : property.Value;
         }
 
         return timeline;

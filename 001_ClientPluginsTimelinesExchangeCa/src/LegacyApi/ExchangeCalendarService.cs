@@ -8,9 +8,16 @@ namespace ClientPlugins.Timelines.ExchangeCalendar.LegacyApi
 {
     public class ExchangeCalendarService
     {
+        public const string AddressSettingKey = "ExchangeCalendar.ExchangeWebServiceAddress";
+
+        public const string DefaultAddress = "https://webmail.example/ews/exchange.asmx";
+
+        // The service's address: the default unless the setting names another (set when the plug-in loads).
+        public static string Address { get; set; } = DefaultAddress;
+
         public static IEnumerable<CalendarItemType> GetCalendarItems(string username, string password, DateTime from, DateTime to)
         {
-            var uri = new Uri("https://webmail.example/ews/exchange.asmx");
+            var uri = new Uri(Address);
 
             var basicHttpBinding = new BasicHttpBinding();
             basicHttpBinding.Security.Mode = BasicHttpSecurityMode.Transport;

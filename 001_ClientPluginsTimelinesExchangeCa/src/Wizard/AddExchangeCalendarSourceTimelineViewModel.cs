@@ -1,16 +1,14 @@
 using System;
+using System.Linq;
 using Oblatix.CyveTor.Client.Main.Views;
 using Oblatix.CyveTor.Client.Views;
 using Oblatix.CyveTor.Common;
 using Oblatix.CyveTor.Common.Core;
 using Oblatix.CyveTor.Common.Localization;
 using Oblatix.CyveTor.Common.Servers.Repositories;
-using Oblatix.CyveTor.Common.Tags;
-using Oblatix.CyveTor.Client.Views.TimelineEditor;
 using Oblatix.CyveTor.Plugins;
 using Oblatix.CyveTor.Shared;
 using Oblatix.CyveTor.Shared.AppSettings;
-using Oblatix.CyveTor.Shared.Extensions;
 using Oblatix.CyveTor.Shared.Helpers;
 using Oblatix.CyveTor.Shared.Logging;
 using System.Threading.Tasks;
@@ -213,6 +211,35 @@ namespace ClientPlugins.Timelines.ExchangeCalendar.Wizard
             {
                 ConnectionStatusVisible = true;
                 return false;
+            }
+
+            ExchangeCalendarTimeline timeline;
+            if (State.EditedTimeline == null)
+            {
+                timeline = (ExchangeCalendarTimeline)_timelineFactory.Create(Oblatix.CyveTor.Plugins.Timelines.Timeline.CurrentSchemaVersion, ExchangeCalendarLoaderPluginConstants.TimelineTypeName);
+                timeline.SourceTypeName = ExchangeCalendarLoaderPluginConstants.SourceTypeName;
+                timeline.SourceAddress = "";
+            }
+            else
+            {
+                timeline = (ExchangeCalendarTimeline)State.EditedTimeline;
+            }
+
+            timeline.DisplayName = !string.IsNullOrEmpty(Title) ? Title : Translation.Current["Office365"];
+            timeline.UpdateInterval = TimeSpan.FromSeconds(int.Parse(UpdateInterval));
+            timeline.Color = SelectedColorInARGB;
+            timeline.AccessToken = _credentials.AccessToken;
+            timeline.ValidUntilUtc = _credentials.ValidUntil.ToString("o");
+            timeline.SerializedTokenCache = _credentials.SerializedTokenCache.Select(b => (int)b).ToArray();
+            timeline.SerializedTokenCacheFormat = _credentials.SerializedTokenCacheFormat;
+
+            if (State.EditedTimeline == null)
+            {
+                State.AddTimeline(timeline);
+            }
+            else
+            {
+                State.UpdateTimeline(timeline);
             }
 
             return true;            

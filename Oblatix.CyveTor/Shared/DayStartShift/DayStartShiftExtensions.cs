@@ -25,5 +25,11 @@ namespace Oblatix.CyveTor.Shared.DayStartShift
         {
             return DateTimeHelper.FromUnshiftedDateTime(localTime - dayStartShift - TimeSpan.FromTicks(1));
         }
+
+        /// <summary>The local time less the day start shift: the midnight of the day that a day's start belongs to.</summary>
+        public static DateTime GetShiftedTime(this DateTime localTime, TimeSpan dayStartShift)
+        {
+            return localTime - dayStartShift;
+        }
     }
 }

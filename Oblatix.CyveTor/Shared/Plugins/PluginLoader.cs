@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -33,7 +34,7 @@ namespace Oblatix.CyveTor.Shared.Plugins
                 var spec = new PluginSpec(assembly);
                 var context = new PluginContext(spec, Path.Combine(_contentRoot, spec.Name));
 
-                var pluginTypes = assembly.GetTypes()
+                var pluginTypes = GetLoadableTypes(assembly)
                     .Where(t => t.IsClass && !t.IsAbstract && t.GetCustomAttribute<PluginAttribute>() != null)
                     .OrderBy(t => t.FullName);
 
@@ -41,6 +42,19 @@ namespace Oblatix.CyveTor.Shared.Plugins
                 {
                     _plugins.Add(_container.Build(pluginType, ConstructorParameter.Create(context)));
                 }
+            }
+        }
+
+        // A type whose base lies in an assembly that is not there (a WPF view, where WPF does not run) is left out.
+        private static IEnumerable<Type> GetLoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException exception)
+            {
+                return exception.Types.Where(t => t != null);
             }
         }
     }
