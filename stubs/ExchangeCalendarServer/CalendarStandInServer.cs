@@ -174,10 +174,10 @@ namespace ExchangeCalendarServer
             return parsed;
         }
 
-        // A time without an offset is UTC, as the web service reads it when no time zone is given.
+        // A time without an offset is read in this machine's time zone, the stand-in mailbox's.
         private static DateTime ParseExchangeTime(string text)
         {
-            return DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
+            return DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal | DateTimeStyles.AdjustToUniversal);
         }
 
         public async ValueTask DisposeAsync()
