@@ -19,6 +19,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
 namespace ExchangeCalendarServer
@@ -178,6 +179,12 @@ namespace ExchangeCalendarServer
         private static DateTime ParseExchangeTime(string text)
         {
             return DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal | DateTimeStyles.AdjustToUniversal);
+        }
+
+        /// <summary>Waits until the program is asked to stop (Ctrl+C, SIGTERM).</summary>
+        public Task WaitForShutdownAsync()
+        {
+            return _application.WaitForShutdownAsync();
         }
 
         public async ValueTask DisposeAsync()

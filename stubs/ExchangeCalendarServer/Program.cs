@@ -24,9 +24,7 @@ public static class Program
         {
             Console.WriteLine($"settings: {{ \"ExchangeCalendar.GraphAddress\": \"{server.GraphAddress}\", \"ExchangeCalendar.ExchangeWebServiceAddress\": \"{server.ExchangeWebServiceAddress}\" }}");
             Console.WriteLine($"sign-in: {server.SignInProperties.ToJsonString()}");
-            var stop = new TaskCompletionSource();
-            Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.TrySetResult(); };
-            await stop.Task;
+            await server.WaitForShutdownAsync();
         }
 
         return 0;
