@@ -15,6 +15,7 @@ using Oblatix.CyveTor.Client.Plugins;
 using Oblatix.CyveTor.Client.Views.DayView;
 using Oblatix.CyveTor.Common.TagSources;
 using Oblatix.CyveTor.Common.Win32.Processes;
+using Oblatix.CyveTor.Common.Servers.Repositories;
 using Oblatix.CyveTor.Plugins.Activities;
 using Oblatix.CyveTor.Plugins.Timelines;
 using Oblatix.CyveTor.Shared.AppSettings;
@@ -25,6 +26,7 @@ using Oblatix.CyveTor.Shared.Plugins;
 // The short host of the plug-ins: it does the client window's part (which is WPF and does not run here) and no more.
 // Usage: PluginHost [--data-dir D] plugins | day <timeline.json> <yyyy-MM-dd> | search <timeline.json> <from> <to> [query]
 //        | updates <timeline.json> <yyyy-MM-dd> <timestamp> | tags | document <process name> <window title> [process id] [exe path]
+//        | protect <password>
 public static class Program
 {
     private static readonly string[] PluginAssemblies =
@@ -45,6 +47,7 @@ public static class Program
         "Plugins.AutoDeskInventor",
         "Plugins.RobotStructuralAnalysis",
         "Plugins.Visio",
+        "ClientPlugins.Timelines.ExchangeCalendar",
     };
 
     public static async Task<int> Main(string[] args)
@@ -72,6 +75,9 @@ public static class Program
                     return 0;
                 case "day" when arguments.Count == 3:
                     return await PrintDay(container, settings, ReadTimeline(container, arguments[1]), ParseDate(arguments[2]));
+                case "protect" when arguments.Count == 2:
+                    Console.WriteLine(container.GetInstance<IPE>().E(arguments[1]));
+                    return 0;
                 case "search" when arguments.Count == 4 || arguments.Count == 5:
                     return Search(container, ReadTimeline(container, arguments[1]), ParseDate(arguments[2]), ParseDate(arguments[3]), arguments.ElementAtOrDefault(4));
                 case "updates" when arguments.Count == 4:
@@ -82,7 +88,7 @@ public static class Program
                     PrintDocument(container, new ApplicationInfo(new ProcessInfo(arguments[1], arguments.Count > 3 ? int.Parse(arguments[3]) : null, arguments.ElementAtOrDefault(4) ?? string.Empty), arguments[2]));
                     return 0;
                 default:
-                    Console.Error.WriteLine("usage: PluginHost [--data-dir D] plugins | day <timeline.json> <yyyy-MM-dd> | search <timeline.json> <from> <to> [query] | updates <timeline.json> <yyyy-MM-dd> <timestamp> | tags | document <process name> <window title> [process id] [exe path]");
+                    Console.Error.WriteLine("usage: PluginHost [--data-dir D] plugins | day <timeline.json> <yyyy-MM-dd> | search <timeline.json> <from> <to> [query] | updates <timeline.json> <yyyy-MM-dd> <timestamp> | tags | document <process name> <window title> [process id] [exe path] | protect <password>");
                     return 2;
             }
         }
@@ -271,7 +277,7 @@ public static class Program
         timeline.DisplayName = (string)description["DisplayName"];
         foreach (var property in (description["Properties"] as JObject)?.Properties() ?? Enumerable.Empty<JProperty>())
         {
-            timeline.Properties[property.Name] = property.Value;
+            timeline.Properties[property.Name] = property.Value is JValue value ? value.Value : property.Value;
         }
 
         return timeline;
