@@ -8,6 +8,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using Oblatix.CyveTor.Shared;
 using System.IO;
+using ConsoleWriter = CyveTor.Client.Win.Migrator.Infrastructure.ConsoleWriting.MigratorConsoleWriter;
+using FileCopyHelper = CyveTor.Client.Win.Migrator.Infrastructure.FileHelper;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate
 {
@@ -77,7 +79,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate
 
             using (var box = ConsoleWriter.Progress.Marquee("Initializing database", null))
             {
-                var reportProgress = _progressReport.CreateReporter(
+                var reportProgress = _progressReport.GetReporter(
                     new FileInfo(_sourceDatabasePath).Length, 3d);
 
                 if (!Directory.Exists(currentSettings.TempDirectory))
@@ -120,7 +122,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate
 
         public Task StopAsync(CancellationToken cancellationToken)
         {
-            if (MigrationStartupService.MigrationSucceeded)
+            if (MigrationResult.Completed)
             {
                 var currentSettings = _appSettings.GetSnapshot();
 

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate
 {
-    public class ProgressReport
+    public class ProgressReport : IDisposable
     {
         private readonly List<ProgressSample> details;
         private          int                  currentExtractProgress;
@@ -41,6 +41,11 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate
             currentExtractProgress = progress;
             Console.WriteLine(
                 progress);
+        }
+
+        public void Dispose()
+        {
+            details.Clear();
         }
 
         private class ProgressSample

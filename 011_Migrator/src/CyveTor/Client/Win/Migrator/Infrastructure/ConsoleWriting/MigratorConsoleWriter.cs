@@ -18,5 +18,11 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure.ConsoleWriting
                         _ => throw new ArgumentOutOfRangeException(nameof(entry)),
                     });
         }
+
+        public static class Progress
+        {
+            /// <summary>Work of unknown length; a console of lines shows no marquee, only the numbers reported inside it.</summary>
+            public static IDisposable Marquee(string title, string description) => System.Reactive.Disposables.Disposable.Empty;
+        }
     }
 }
