@@ -25,18 +25,18 @@ internal class ActiveTagMapper
             return null;
         }
 
-        return new LastStopwatchTag(sourceLastStopwatchTag.Tags, sourceLastStopwatchTag.Notes);
+        return new LastStopwatchTag(sourceLastStopwatchTag.LastTags, sourceLastStopwatchTag.LastNotes);
     }
 
     public static LastTimerDurations MapLastTimerDurations(SourceDatabaseReader sourceDatabaseReader, CancellationToken cancellationToken)
     {
-        var sourceLastTimerDuration = sourceDatabaseReader.GetLastTimerDuration(cancellationToken);
+        var sourceLastTimerDuration = sourceDatabaseReader.GetLastTimerDurations(cancellationToken);
         if (sourceLastTimerDuration == null)
         {
             return null;
         }
 
-        return new LastTimerDurations(sourceLastTimerDuration.DurationList
+        return new LastTimerDurations(sourceLastTimerDuration.LastTimerDurationList
                 .Select(x => new LastDurationKeyValuePair(x.Key, x.Value))
                 .ToList());
     }
@@ -49,8 +49,8 @@ internal class ActiveTagMapper
             return null;
         }
 
-        var workTag = new TagNoteCombination(sourceLastPomodoroTag.WorkTags, sourceLastPomodoroTag.WorkNotes);
-        var breakTag = new TagNoteCombination(sourceLastPomodoroTag.BreakTags, sourceLastPomodoroTag.BreakNotes);
+        var workTag = new TagNoteCombination(sourceLastPomodoroTag.LastWorkTags, sourceLastPomodoroTag.LastWorkNotes);
+        var breakTag = new TagNoteCombination(sourceLastPomodoroTag.LastBreakTags, sourceLastPomodoroTag.LastBreakNotes);
 
         return new LastPomodoroTag(workTag, breakTag);
     }

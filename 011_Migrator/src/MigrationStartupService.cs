@@ -32,6 +32,8 @@ using Shared.Storage.Timelines.ChangeLogs;
 using Shared.Storage.Timelines.ChangeLogs.Indexes.EntityKey;
 using Shared.Storage.Timelines.ChangeLogs.Schema;
 using Shared.Storage.Timesheets;
+using Oblatix.CyveTor.Plugins.Timelines.ComputerUsage;
+using Oblatix.CyveTor.Plugins.Timelines.Documents;
 
 internal partial class MigrationStartupService : IStartupService
 {
@@ -91,8 +93,8 @@ internal partial class MigrationStartupService : IStartupService
 		this.tagSourceInstanceDatabase = tagSourceInstanceDatabase;
 		this.tagCombinationListDatabase = tagCombinationListDatabase;
 		this.textMapper = textMapper;
-		this.sourceCoreDatabase = databaseProvider.Get(new SqlConnectionInfo(globalAppSettings.Get<string>("Database"), migrateConfiguration.GetSourceDatabaseConnectionString(), (SqlConnectionPoolInfo)null));
-		this.sourceCoreDatabaseReader = new SourceDatabaseReader(migrateConfiguration.GetTableNameMappings(), migrateConfiguration.GetSourceDatabaseConnectionString());
+		this.sourceCoreDatabase = databaseProvider.Get(new SqlConnectionInfo(globalAppSettings.Get<string>("StorageProvider"), globalAppSettings.Get<string>("ConnectionString"), (SqlConnectionPoolInfo)null));
+		this.sourceCoreDatabaseReader = new SourceDatabaseReader(migrateConfiguration.SourceDatabasePath, migrateConfiguration.DatabasePassword);
 	}
 
 	public async Task<StartupServiceStartResult> StartAsync(CancellationToken cancellationToken)
@@ -105,14 +107,17 @@ internal partial class MigrationStartupService : IStartupService
 		await MigrateTimesheets(migrationInfo, cancellationToken).ConfigureAwait(false);
 		await MigrateRecentSearches(migrationInfo, cancellationToken).ConfigureAwait(false);
 
-		return StartupServiceStartResult.Ok;
+		MigrationResult.Completed = true;
+		progressReporter.ReportCompleted();
+
+		return StartupServiceStartResult.Success;
 	}
 
 	private async Task UpdateGlobalSettings(CancellationToken cancellationToken)
 	{
 		using (UseLifetimeDispose("Global settings"))
 		{
-			var databaseSettings = sourceCoreDatabaseReader.ReadDatabaseSettings(cancellationToken);
+			var databaseSettings = sourceCoreDatabaseReader.GetDatabaseSettings(cancellationToken);
 
 			if (databaseSettings == null)
 			{
@@ -120,23 +125,23 @@ internal partial class MigrationStartupService : IStartupService
 				return;
 			}
 
-			if (!string.IsNullOrEmpty(databaseSettings.DataFolder))
+			if (!string.IsNullOrEmpty(databaseSettings.InstanceName))
 			{
-				bool? isDefaultDataFolder = databaseSettings.IsDefaultDataFolder;
+				bool? isDefaultDataFolder = databaseSettings.IsDefaultInstanceName;
 
-				if (isDefaultDataFolder == false || (isDefaultDataFolder == null && databaseSettings.DataFolder != SystemEnvironment.Current.DataFolder))
+				if (isDefaultDataFolder == false || (isDefaultDataFolder == null && databaseSettings.InstanceName != SystemEnvironment.Current.DataFolder))
 				{
-					using (var updater = await globalAppSettings.BeginUpdate(cancellationToken).ConfigureAwait(false))
+					using (var updater = await globalAppSettings.BeginUpdateAsync(Timeout.InfiniteTimeSpan).ConfigureAwait(false))
 					{
-						updater.Set("DataFolder", databaseSettings.DataFolder);
-						await updater.Save(cancellationToken).ConfigureAwait(false);
+						updater.Set("DataFolder", databaseSettings.InstanceName);
+						await updater.SaveAsync(cancellationToken).ConfigureAwait(false);
 					}
 				}
 			}
 
 			using (var transaction = await sourceCoreDatabase.BeginTransaction(cancellationToken).ConfigureAwait(false))
 			{
-				await coreDatabase.SaveDatabaseSettings(transaction, databaseSettings.Values, cancellationToken).ConfigureAwait(false);
+				await coreDatabase.CreateEnvironmentDocumentAsync(transaction, databaseSettings.DatabaseId, cancellationToken).ConfigureAwait(false);
 				transaction.Commit();
 			}
 		}
@@ -160,9 +165,9 @@ internal partial class MigrationStartupService : IStartupService
 				return null;
 			}
 
-			Action<long> reportProgress = progressReporter.ProgressFor(activitiesCount, Percentage * activitiesCount / totalActivitiesCount);
+			Action<long> reportProgress = progressReporter.GetReporter(activitiesCount, Percentage * activitiesCount / totalActivitiesCount);
 
-			var changeLog = await coreDatabase.CreateChangeLog(transaction, timeline.Id, cancellationToken).ConfigureAwait(false);
+			var changeLog = await coreDatabase.GetChangeLogAsync(transaction, timeline.Id, cancellationToken).ConfigureAwait(false);
 
 			var foldersMap = new Dictionary<int, int>();
 			var groupsMap = new Dictionary<int, int>();
@@ -185,7 +190,7 @@ internal partial class MigrationStartupService : IStartupService
 				}
 			};
 
-			var changes = MigrateChanges(sourceTimeline.SchemaKey, timeline.Schema, foldersMap, groupsMap, groupsByKeyMap, entityIdsByExternalKeyMap, cancellationToken);
+			var changes = MigrateChanges(sourceTimeline.TypeName, timeline.Schema, foldersMap, groupsMap, groupsByKeyMap, entityIdsByExternalKeyMap, cancellationToken);
 
 			var firstSortKey = changes.FirstOrDefault()?.SortKey;
 			var lastSortKey = changes.LastOrDefault()?.SortKey;
@@ -193,7 +198,7 @@ internal partial class MigrationStartupService : IStartupService
 
 			EnumerableHelper.Each(changes, collectChange);
 
-			var cacheChanges = MigrateCacheChanges(sourceTimeline.SchemaKey, sourceTimeline.Id, foldersMap, lastSortKey, lastId, cancellationToken);
+			var cacheChanges = MigrateCacheChanges(sourceTimeline.TypeName, sourceTimeline.TimelineId, foldersMap, lastSortKey, lastId, cancellationToken);
 
 			firstSortKey = firstSortKey ?? cacheChanges.FirstOrDefault()?.SortKey;
 			lastSortKey = cacheChanges.LastOrDefault()?.SortKey ?? lastSortKey;
@@ -218,14 +223,14 @@ internal partial class MigrationStartupService : IStartupService
 
 			try
 			{
-				foreach (var activities in EnumerableHelper.Batch(sourceCoreDatabaseReader.ReadActivities(sourceTimeline.Id, cancellationToken), Constants.GetInt(17)))
+				foreach (var activities in EnumerableHelper.Batch(sourceCoreDatabaseReader.GetActivities(sourceTimeline.TimelineId, cancellationToken), Constants.GetInt(17)))
 				{
 					readLifetime.Dispose();
 					readLifetime = null;
 
 					using (UseLifetimeDispose("Convert activities"))
 					{
-						var activityChanges = MigrateActivities(sourceTimeline.SchemaKey, timeline.Schema, activities, foldersMap, groupsMap, groupListsMap, groupsByKeyMap, entityIdsByExternalKeyMap, groupListIdsByKeyMap, activitiesMap, lastSortKey, lastId, cancellationToken);
+						var activityChanges = MigrateActivities(sourceTimeline.TypeName, timeline.Schema, activities, foldersMap, groupsMap, groupListsMap, groupsByKeyMap, entityIdsByExternalKeyMap, groupListIdsByKeyMap, activitiesMap, lastSortKey, lastId, cancellationToken);
 
 						firstSortKey = firstSortKey ?? activityChanges.First().SortKey;
 						lastSortKey = activityChanges.Last().SortKey;
@@ -273,12 +278,12 @@ internal partial class MigrationStartupService : IStartupService
 			{
 				var updatedChangeLog = new SqlChangeLog(changeLog.ChangeLog.WithSortKeys(firstSortKey, lastSortKey, null).WithLastId(lastId), changeLog.BatchSize);
 
-				changeLog = await coreDatabase.UpdateChangeLog(transaction, updatedChangeLog, cancellationToken).ConfigureAwait(false);
+				changeLog = await coreDatabase.UpdateChangeLogAsync(transaction, updatedChangeLog, cancellationToken).ConfigureAwait(false);
 			}
 
 			if (lastBatchId > 0)
 			{
-				await coreDatabase.SetSequence(transaction, "ChangeLog_" + changeLog.ChangeLog.Name + "_Data", lastBatchId, cancellationToken).ConfigureAwait(false);
+				await coreDatabase.SetSequenceAsync(transaction, "ChangeLog_" + changeLog.ChangeLog.Name + "_Data", lastBatchId, cancellationToken).ConfigureAwait(false);
 			}
 
 			return Tuple.Create(changeLog.ChangeLog, entityKeyItems.ToArray());
@@ -300,9 +305,9 @@ internal partial class MigrationStartupService : IStartupService
 		{
 			Log("Migrating statistics");
 
-			foreach (var statisticsGroup in sourceCoreDatabaseReader.ReadStatisticsGroups(cancellationToken))
+			foreach (var statisticsGroup in StatisticsMigrator.BuildStatisticsGroups(sourceCoreDatabaseReader, cancellationToken))
 			{
-				await statisticsDatabase.Add(statisticsGroup, cancellationToken).ConfigureAwait(false);
+				await statisticsDatabase.SaveAsync(statisticsGroup, cancellationToken).ConfigureAwait(false);
 			}
 		}
 	}
@@ -313,7 +318,7 @@ internal partial class MigrationStartupService : IStartupService
 		{
 			Log("Migrating timesheets");
 
-			foreach (var timesheet in sourceCoreDatabaseReader.ReadTimesheets(migrationInfo, cancellationToken))
+			foreach (var timesheet in TimesheetMigrator.ConvertTimesheets(sourceCoreDatabaseReader, migrationInfo, cancellationToken))
 			{
 				await timesheetsDatabase.Add(timesheet, cancellationToken).ConfigureAwait(false);
 			}
@@ -326,32 +331,32 @@ internal partial class MigrationStartupService : IStartupService
 		{
 			Log("Migrating active tags");
 
-			var lastActiveTagController = sourceCoreDatabaseReader.ReadLastActiveTagController(cancellationToken);
+			var lastActiveTagController = ActiveTagMapper.MapLastActiveTagController(sourceCoreDatabaseReader, cancellationToken);
 
 			if (lastActiveTagController != null)
 			{
-				await lastActiveTagDatabase.SaveController(lastActiveTagController, cancellationToken).ConfigureAwait(false);
+				await lastActiveTagDatabase.UpdateLastActiveTagControllerAsync(lastActiveTagController, cancellationToken).ConfigureAwait(false);
 			}
 
-			var lastStopwatchTag = sourceCoreDatabaseReader.ReadLastStopwatchTag(cancellationToken);
+			var lastStopwatchTag = ActiveTagMapper.MapLastStopwatchTag(sourceCoreDatabaseReader, cancellationToken);
 
 			if (lastStopwatchTag != null)
 			{
-				await lastActiveTagDatabase.SaveStopwatchTag(lastStopwatchTag, cancellationToken).ConfigureAwait(false);
+				await lastActiveTagDatabase.UpdateLastStopwatchTagAsync(lastStopwatchTag, cancellationToken).ConfigureAwait(false);
 			}
 
-			var lastTimerDurations = sourceCoreDatabaseReader.ReadLastTimerDurations(cancellationToken);
+			var lastTimerDurations = ActiveTagMapper.MapLastTimerDurations(sourceCoreDatabaseReader, cancellationToken);
 
 			if (lastTimerDurations != null)
 			{
-				await lastActiveTagDatabase.SaveTimerDurations(lastTimerDurations, cancellationToken).ConfigureAwait(false);
+				await lastActiveTagDatabase.UpdateLastTimerDurationsAsync(lastTimerDurations, cancellationToken).ConfigureAwait(false);
 			}
 
-			var lastPomodoroTag = sourceCoreDatabaseReader.ReadLastPomodoroTag(cancellationToken);
+			var lastPomodoroTag = ActiveTagMapper.MapLastPomodoroTag(sourceCoreDatabaseReader, cancellationToken);
 
 			if (lastPomodoroTag != null)
 			{
-				await lastActiveTagDatabase.SavePomodoroTag(lastPomodoroTag, cancellationToken).ConfigureAwait(false);
+				await lastActiveTagDatabase.UpdateLastPomodoroTagAsync(lastPomodoroTag, cancellationToken).ConfigureAwait(false);
 			}
 		}
 	}
@@ -362,11 +367,11 @@ internal partial class MigrationStartupService : IStartupService
 		{
 			Log("Migrating recent searches");
 
-			var recentSearches = sourceCoreDatabaseReader.ReadRecentSearches(migrationInfo, cancellationToken);
+			var recentSearches = RecentSearchMigrator.MigrateRecentSearches(sourceCoreDatabaseReader, migrationInfo, cancellationToken);
 
 			if (recentSearches != null)
 			{
-				await recentSearchesDatabase.Save(recentSearches, cancellationToken).ConfigureAwait(false);
+				await recentSearchesDatabase.SaveAsync(recentSearches, cancellationToken).ConfigureAwait(false);
 			}
 		}
 	}
@@ -377,7 +382,7 @@ internal partial class MigrationStartupService : IStartupService
 		{
 			Log("Migrating QuickBooks settings");
 
-			var quickBooksSettings = sourceCoreDatabaseReader.ReadQuickBooksSettings(cancellationToken);
+			var quickBooksSettings = QuickBooksSettingsMigrator.MigrateQuickBooksSettings(sourceCoreDatabaseReader, cancellationToken);
 
 			if (quickBooksSettings != null)
 			{
@@ -407,7 +412,7 @@ internal partial class MigrationStartupService : IStartupService
 	{
 		using (UseLifetimeDispose("Tag shortcuts"))
 		{
-			var shortcuts = sourceCoreDatabaseReader.ReadTagShortcuts(cancellationToken);
+			var shortcuts = TagShortcutMapper.ToTagShortcuts(sourceCoreDatabaseReader, cancellationToken);
 
 			if (shortcuts.Any())
 			{
@@ -420,7 +425,7 @@ internal partial class MigrationStartupService : IStartupService
 	{
 		using (UseLifetimeDispose("Pinned tags"))
 		{
-			var pinnedTags = sourceCoreDatabaseReader.ReadPinnedTags(cancellationToken);
+			var pinnedTags = PinnedTagMapper.MapPinnedTags(sourceCoreDatabaseReader, cancellationToken);
 
 			if (pinnedTags != null)
 			{
@@ -443,7 +448,7 @@ internal partial class MigrationStartupService : IStartupService
 	{
 		using (UseLifetimeDispose("Clientinfo"))
 		{
-			var clientInfo = sourceCoreDatabaseReader.ReadClientInfo(textMapper, migrationInfo, cancellationToken);
+			var clientInfo = ServerMigrator.MigrateServerSettings(sourceCoreDatabaseReader, textMapper, migrationInfo, cancellationToken);
 
 			int? masterServerId = clientInfo.Item1;
 
@@ -454,9 +459,9 @@ internal partial class MigrationStartupService : IStartupService
 				return;
 			}
 
-			migrationInfo.SetMasterServerInfo(masterServerId);
+			migrationInfo.SetPrimaryServer(masterServerId);
 
-			var primaryServer = servers.First(s => s.ServerUrlType == null);
+			var primaryServer = servers.First(s => s.Id == migrationInfo.SourceServerIdToTargetServerIdMap[masterServerId.Value]);
 
 			var otherServers = servers.Except(new[] { primaryServer }).ToArray();
 
@@ -472,21 +477,21 @@ internal partial class MigrationStartupService : IStartupService
 		{
 			Log("Migrating tag sources");
 
-			var tagSourceInstances = sourceCoreDatabaseReader.ReadTagSourceInstances(migrationInfo, cancellationToken);
+			var tagSourceInstances = TagSourceHelper.CreateTagSourceInstanceDocuments(sourceCoreDatabaseReader, migrationInfo, cancellationToken);
 			var tagSourceInstanceIdsMap = new Dictionary<int, int>();
 
 			foreach (var tagSourceInstance in tagSourceInstances)
 			{
 				int sourceInstanceId = tagSourceInstance.Item1;
 
-				var savedInstance = await tagSourceInstanceDatabase.Add(tagSourceInstance.Item2, cancellationToken).ConfigureAwait(false);
+				var savedInstance = await tagSourceInstanceDatabase.SaveAsync(tagSourceInstance.Item2, cancellationToken).ConfigureAwait(false);
 
-				tagSourceInstanceIdsMap.Add(sourceInstanceId, savedInstance.Id);
+				tagSourceInstanceIdsMap.Add(sourceInstanceId, savedInstance.TagSourceInstanceId);
 			}
 
-			foreach (var tagCombinationList in sourceCoreDatabaseReader.ReadTagCombinationLists(tagSourceInstanceIdsMap, cancellationToken))
+			foreach (var tagCombinationList in TagSourceHelper.CreateTagSourceInstanceCacheDocuments(sourceCoreDatabaseReader, tagSourceInstanceIdsMap, cancellationToken))
 			{
-				await tagCombinationListDatabase.Add(tagCombinationList, cancellationToken).ConfigureAwait(false);
+				await tagCombinationListDatabase.SaveTagCombinationListAsync(tagCombinationList, cancellationToken).ConfigureAwait(false);
 			}
 		}
 	}
@@ -510,7 +515,7 @@ internal partial class MigrationStartupService : IStartupService
 					DocumentFolderKeys.GetKeyHash(DocumentFolderKeys.Files)
 				};
 
-				var allFolders = sourceCoreDatabaseReader.ReadDataFolders(folderKeys, cancellationToken).ToDictionary(t => t.Id);
+				var allFolders = sourceCoreDatabaseReader.GetFolders(folderKeys, cancellationToken).ToDictionary(t => t.FolderId);
 				var missingFolders = folderKeys.Where(key => allFolders.Values.All(f => f.Key != key)).Select(DocumentFolderKeys.GetDisplayKeyFromKeyHash).ToArray();
 
 				if (missingFolders.Any())
@@ -524,7 +529,7 @@ internal partial class MigrationStartupService : IStartupService
 				int changeLogOrder = 0;
 
 				foreach (var folder in folderKeys.Select(key => allFolders.Values.First(f => f.Key == key)))
-					AddFolderChanges(schemaKey, folder.Id, foldersMap, allFolders, folderSessions, ref sortKeyPolicy, ref changeLogOrder);
+					AddFolderChanges(schemaKey, folder.FolderId, foldersMap, allFolders, folderSessions, ref sortKeyPolicy, ref changeLogOrder);
 				return folderSessions.ToArray();
 			}
 
@@ -538,7 +543,7 @@ internal partial class MigrationStartupService : IStartupService
 					ComputerUsageKeys.GetKeyHash(ComputerUsageKeys.PowerOff)
 				};
 
-				var allGroups = sourceCoreDatabaseReader.ReadGroups(groupKeys, cancellationToken).ToDictionary(t => t.Id);
+				var allGroups = sourceCoreDatabaseReader.GetGroups(groupKeys, cancellationToken).ToDictionary(t => t.GroupId);
 				var missingGroups = groupKeys.Where(key => allGroups.Values.All(g => g.Key != key)).Select(ComputerUsageKeys.GetDisplayKeyFromKeyHash).ToArray();
 
 				if (missingGroups.Any())
@@ -554,12 +559,12 @@ internal partial class MigrationStartupService : IStartupService
 
 				if (folderIds.Any())
 				{
-					folders.AddRange(sourceCoreDatabaseReader.ReadFolders(folderIds, cancellationToken).ToDictionary(t => t.Id));
+					folders.AddRange(sourceCoreDatabaseReader.GetFolders(folderIds, cancellationToken).ToDictionary(t => t.FolderId));
 				}
 
 				foreach (var group in groupKeys.Select(key => allGroups.Values.First(g => g.Key == key)))
 				{
-					AddGroupChanges(schemaKey, changeLogSchema, group.Id, foldersMap, groupsMap, groupsByKeyMap, allGroups, folders, changeSessions, entityIdsByExternalKeyMap, ref sortKeyPolicy, ref changeLogOrder);
+					AddGroupChanges(schemaKey, changeLogSchema, group.GroupId, foldersMap, groupsMap, groupsByKeyMap, allGroups, folders, changeSessions, entityIdsByExternalKeyMap, ref sortKeyPolicy, ref changeLogOrder);
 				}
 				return changeSessions.ToArray();
 			}
@@ -578,9 +583,9 @@ internal partial class MigrationStartupService : IStartupService
 	{
 		using (UseLifetimeDispose("Compute cached changelog folders"))
 		{
-			var cacheFolders = sourceCoreDatabaseReader.ReadFoldersForTimelineCache(timelineId, cancellationToken).ToArray();
+			var cacheFolders = sourceCoreDatabaseReader.GetFolders(timelineId, cancellationToken).ToArray();
 
-			var folderIds = cacheFolders.Select(t => t.Id).Distinct().Where(id => !foldersMap.ContainsKey(id)).ToArray();
+			var folderIds = cacheFolders.Select(t => t.FolderId).Distinct().Where(id => !foldersMap.ContainsKey(id)).ToArray();
 
 			if (folderIds.Any() == false)
 			{
@@ -590,7 +595,7 @@ internal partial class MigrationStartupService : IStartupService
 			var folders = new List<Change>();
 
 			foreach (var folder in cacheFolders)
-				AddFolderChanges(schemaKey, folder.Id, foldersMap, cacheFolders.Where(f => folderIds.Contains(f.Id)).ToDictionary(f => f.Id), folders, ref sortKeyPolicy, ref changeLogOrder);
+				AddFolderChanges(schemaKey, folder.FolderId, foldersMap, cacheFolders.Where(f => folderIds.Contains(f.FolderId)).ToDictionary(f => f.FolderId), folders, ref sortKeyPolicy, ref changeLogOrder);
 
 			return folders.ToArray();
 		}
@@ -630,9 +635,9 @@ internal partial class MigrationStartupService : IStartupService
 		{
 			batchId++;
 
-			await coreDatabase.AppendChanges(transaction, changeLogName, batchId, changeSet.bytes, cancellationToken).ConfigureAwait(false);
+			await coreDatabase.CreateContentRowAsync(transaction, changeLogName, batchId, changeSet.bytes, cancellationToken).ConfigureAwait(false);
 
-			await coreDatabase.UpdateLastSortKey(transaction, changeLogName, changeSet.changes.Last().SortKey.Value, batchId, cancellationToken).ConfigureAwait(false);
+			await coreDatabase.CreateChangeRowAsync(transaction, changeLogName, changeSet.changes.Last().SortKey.Sequence, batchId, cancellationToken).ConfigureAwait(false);
 
 			activityChanges += changeSet.changes.Count(change => change.EntityType == EntityTypes.Activity);
 		}
@@ -662,7 +667,7 @@ internal partial class MigrationStartupService : IStartupService
 
 		if (groupListIds.Any())
 		{
-			EnumerableHelper.Each(sourceCoreDatabaseReader.ReadGroupLists(groupListIds, cancellationToken), groupList => groupListsById.Add(groupList.Id, groupList));
+			EnumerableHelper.Each(sourceCoreDatabaseReader.GetGroupLists(groupListIds, cancellationToken), groupList => groupListsById.Add(groupList.GroupListId, groupList));
 
 			var missingGroupListIds = groupListIds.Where(id => !groupListsById.ContainsKey(id)).ToArray();
 
@@ -681,7 +686,7 @@ internal partial class MigrationStartupService : IStartupService
 
 		if (groupIds.Any())
 		{
-			EnumerableHelper.Each(sourceCoreDatabaseReader.ReadGroupsByIds(groupIds, cancellationToken), group => groupsById.Add(group.Id, group));
+			EnumerableHelper.Each(sourceCoreDatabaseReader.GetGroups(groupIds, cancellationToken), group => groupsById.Add(group.GroupId, group));
 
 			var missingGroupIds = groupIds.Where(id => !groupsById.ContainsKey(id)).ToArray();
 
@@ -698,7 +703,7 @@ internal partial class MigrationStartupService : IStartupService
 
 		if (folderIds.Any())
 		{
-			EnumerableHelper.Each(sourceCoreDatabaseReader.ReadFolders(folderIds, cancellationToken), folder => foldersById.Add(folder.Id, folder));
+			EnumerableHelper.Each(sourceCoreDatabaseReader.GetFolders(folderIds, cancellationToken), folder => foldersById.Add(folder.FolderId, folder));
 
 			var missingFolderIds = folderIds.Where(id => !foldersById.ContainsKey(id)).ToArray();
 
@@ -744,7 +749,7 @@ internal partial class MigrationStartupService : IStartupService
 
 			if (changeLogSchema.Key == ChangeLogSchemas.Application.Key)
 			{
-				activitiesMap.Add(activity.Id, activityChange.Id);
+				activitiesMap.Add(activity.ActivityId, activityChange.Id);
 			}
 		}
 
@@ -788,8 +793,8 @@ internal partial class MigrationStartupService : IStartupService
 		if (groupListIdsByKeyMap.ContainsKey(groupListExternalKey))
 		{
 			int existingGroupListId = groupListIdsByKeyMap[groupListExternalKey];
-			groupListsById.Remove(groupList.Id);
-			groupListsMap.Add(groupList.Id, existingGroupListId);
+			groupListsById.Remove(groupList.GroupListId);
+			groupListsMap.Add(groupList.GroupListId, existingGroupListId);
 			return true;
 		}
 
@@ -798,8 +803,8 @@ internal partial class MigrationStartupService : IStartupService
 
 		changes.Add(groupListChange);
 		groupListIdsByKeyMap.Add(groupListExternalKey, groupListChange.Id);
-		groupListsById.Remove(groupList.Id);
-		groupListsMap.Add(groupList.Id, groupListChange.Id);
+		groupListsById.Remove(groupList.GroupListId);
+		groupListsMap.Add(groupList.GroupListId, groupListChange.Id);
 
 		return true;
 	}
@@ -822,8 +827,8 @@ internal partial class MigrationStartupService : IStartupService
 		var folderChange = new Change(sortKeyPolicy, EntityTypes.Folder, ++changeLogOrder, CreateFolderValues(schemaKey, folder));
 
 		folderSessions.Add(folderChange);
-		foldersById.Remove(folder.Id);
-		foldersMap.Add(folder.Id, folderChange.Id);
+		foldersById.Remove(folder.FolderId);
+		foldersMap.Add(folder.FolderId, folderChange.Id);
 
 		return true;
 	}
@@ -834,7 +839,7 @@ internal partial class MigrationStartupService : IStartupService
 
 		if (keyName != null)
 		{
-			return new EntityKeyItem(change.EntityType, Convert.ToString(change.Values[keyName]), change.SortKey.Value, change.Id);
+			return new EntityKeyItem(change.EntityType, Convert.ToString(change.Values[keyName]), change.SortKey.Sequence, change.Id);
 		}
 
 		return null;
@@ -843,8 +848,8 @@ internal partial class MigrationStartupService : IStartupService
 	private static IEnumerable<SourceTimeline> OrderTimelines(IEnumerable<SourceTimeline> timelines)
 	{
 		return timelines
-			.OrderBy(t => t.DataFolderKey == "Default" ? 0 : 1)
-			.ThenBy(t => t.SchemaKey == ChangeLogSchemas.Application.Key ? 0 : 1);
+			.OrderBy(t => t.SourceAddress == "Default" ? 0 : 1)
+			.ThenBy(t => t.TypeName == ChangeLogSchemas.Application.Key ? 0 : 1);
 	}
 
 	public Task StopAsync(CancellationToken cancellationToken)

@@ -6,7 +6,7 @@ class QuickBooksSettingsMigrator
 {
 	public static QuickBooksSettings MigrateQuickBooksSettings(SourceDatabaseReader sourceDatabase, CancellationToken cancellationToken)
 	{
-		var sourceQuickBooksExportSettings = sourceDatabase.ReadQuickBooksExportSettings(cancellationToken);
+		var sourceQuickBooksExportSettings = sourceDatabase.GetQuickBooksExportSettings(cancellationToken);
 		if (sourceQuickBooksExportSettings is null)
 			return null;
 

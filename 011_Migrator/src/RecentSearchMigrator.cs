@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Oblatix.CyveTor.Shared.Helpers;
@@ -9,15 +10,15 @@ class RecentSearchMigrator
 {
 	public static RecentSearches MigrateRecentSearches(SourceDatabaseReader sourceDatabase, MigrationInfo migrationInfo, CancellationToken cancellationToken)
 	{
-		var sourceRecentSearches = sourceDatabase.ReadRecentSearches(cancellationToken);
+		var sourceRecentSearches = sourceDatabase.GetRecentSearches(cancellationToken);
 		if (sourceRecentSearches is null)
 			return null;
 
 		var targetRecentSearches = sourceRecentSearches.Searches.Select(sourceRecentSearch =>
 		                                                                {
-			                                                                var viewTimeline = migrationInfo.ViewTimelineMap.GetValueOrDefault(sourceRecentSearch.TimelineKeyId);
+			                                                                var viewTimeline = migrationInfo.SourceTimelineIdToTargetTimelineMap.GetValueOrDefault(sourceRecentSearch.TimelineKeyId);
 			                                                                if (viewTimeline != null)
-				                                                                return new RecentSearch(sourceRecentSearch.SearchText, viewTimeline.Key);
+				                                                                return new RecentSearch(sourceRecentSearch.SearchText, viewTimeline.TimelineKey);
 
 			                                                                return null;
 		                                                                }).Where(x => x != null);

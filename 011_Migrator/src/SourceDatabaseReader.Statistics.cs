@@ -5,6 +5,7 @@ using System.Threading;
 using Oblatix.CyveTor.Shared;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Statistics;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Statistics;
 using Shared.Storage.Timelines.ChangeLogs.Schema;
 
@@ -28,44 +29,44 @@ internal static class StatisticsMigrator
 
     public static StatisticsGroupDto[] BuildStatisticsGroups(SourceDatabaseReader reader, CancellationToken cancellationToken)
     {
-        var statisticsGroups = reader.ReadStatisticsGroups(cancellationToken).ToArray();
-        var statistics = reader.ReadStatistics(cancellationToken).ToArray();
-        var topStatistics = reader.ReadTopStatistics(cancellationToken).ToArray();
-        var groupStatistics = reader.ReadGroupStatistics(cancellationToken).ToArray();
-        var groupStatisticsGroups = reader.ReadGroupStatisticsGroups(cancellationToken).ToArray();
-        var timelines = reader.ReadTimelines(cancellationToken).ToArray();
+        var statisticsGroups = reader.GetStatisticsGroups(cancellationToken).ToArray();
+        var statistics = reader.GetStatistics(cancellationToken).ToArray();
+        var topStatistics = reader.GetTopStatistics(cancellationToken).ToArray();
+        var groupStatistics = reader.GetGroupStatistics(cancellationToken).ToArray();
+        var groupStatisticsGroups = reader.GetGroupStatisticsGroup(cancellationToken).ToArray();
+        var timelines = reader.GetTimelines(cancellationToken).ToArray();
 
         var result = new List<StatisticsGroupDto>();
 
         foreach (var group in statisticsGroups)
         {
-            var statisticsForGroup = statistics.Where(t => group.StatisticsGroupId == t.StatisticsGroupId);
+            var statisticsForGroup = statistics.Where(t => group.StatisticsId == t.StatisticsGroupId);
             var statisticsData = new List<StatisticsDto>();
 
             foreach (var statistic in statisticsForGroup)
             {
                 // has group
-                var statisticGroup = groupStatistics.FirstOrDefault(t => t.StatisticsId == statistic.StatisticsId);
+                var statisticGroup = groupStatistics.FirstOrDefault(t => t.GroupStatisticsId == statistic.Id);
 
                 // has top
-                var top = topStatistics.FirstOrDefault(t => t.StatisticsId == statistic.StatisticsId);
+                var top = topStatistics.FirstOrDefault(t => t.ItemId == statistic.Id);
 
                 // find timeline
-                var timeline = timelines.FirstOrDefault(t => t.Id == statistic.TimelineId);
+                var timeline = timelines.FirstOrDefault(t => t.TimelineId == statistic.TimelineId);
                 var timelineData = timeline != null ? ReadTimelineData(timeline) : null;
 
                 // is group
                 if (statisticGroup != null)
                 {
-                    var groupGroup = groupStatisticsGroups.Where(t => t.StatisticsId == statistic.StatisticsId).ToArray();
-                    var includedGroups = groupGroup.Where(t => t.IncludedGroups.HasValue).Select(t => t.IncludedGroups.Value).ToArray();
-                    var excludedFolders = groupGroup.Where(t => t.ExcludedGroups.HasValue).Select(t => t.ExcludedGroups.Value).ToArray();
+                    var groupGroup = groupStatisticsGroups.Where(t => t.GroupStatisticsId == statistic.Id).ToArray();
+                    var includedGroups = groupGroup.Where(t => t.GroupId.HasValue).Select(t => t.GroupId.Value).ToArray();
+                    var excludedFolders = groupGroup.Where(t => t.FolderId.HasValue).Select(t => t.FolderId.Value).ToArray();
 
-                    var groups = includedGroups.Any() ? SourceGroups.Read(reader, includedGroups, cancellationToken).ToArray() : new SourceGroup[0];
+                    var groups = includedGroups.Any() ? reader.GetGroups(includedGroups, cancellationToken).ToArray() : new SourceGroup[0];
                     var groupFolders = groups.Where(t => t.FolderId.HasValue).Select(t => t.FolderId.Value).ToArray();
 
                     var folderPaths = groupFolders.Any() || excludedFolders.Any()
-                        ? SourceFolders.Read(reader, groupFolders.Union(excludedFolders).Distinct().ToArray(), cancellationToken).ToDictionary(t => t.Id, t => GetFolderKey(timelineData, t))
+                        ? reader.GetFolders(groupFolders.Union(excludedFolders).Distinct().ToArray(), cancellationToken).ToDictionary(t => t.FolderId, t => GetFolderKey(timelineData, t))
                         : new Dictionary<int, string>();
 
                     var gKey = groups.Select(t => new StatisticsGroupKeyDto(
@@ -73,7 +74,7 @@ internal static class StatisticsMigrator
                         StatisticsGroupKeys.GetGroupType(timelineData, null, t.FolderId.HasValue ? folderPaths.GetValueOrDefault(t.FolderId.Value) : null))).ToArray();
                     var gExcludedKeys = excludedFolders.Select(t => folderPaths.GetValueOrDefault(t)).ToArray();
 
-                    statisticsData.Add(new StatisticsDto(
+                    statisticsData.Add(StatisticsDto.CreateGroupStatisticsDto(
                         Guid.NewGuid().ToString(),
                         statistic.Name,
                         statistic.Position,
@@ -81,22 +82,22 @@ internal static class StatisticsMigrator
                         statistic.Interval,
                         gKey,
                         gExcludedKeys,
-                        statisticGroup.Properties,
+                        statisticGroup.Operator,
                         statistic.Compact));
                     continue;
                 }
 
                 if (top != null)
                 {
-                    var groupId = !top.GroupId.HasValue ? null : GetFolderKey(timelineData, SourceFolders.Read(reader, new[] { top.GroupId.Value }, cancellationToken).Single());
+                    var groupId = !top.GroupId.HasValue ? null : GetFolderKey(timelineData, reader.GetFolders(new[] { top.GroupId.Value }, cancellationToken).Single());
 
-                    statisticsData.Add(new StatisticsDto(
+                    statisticsData.Add(StatisticsDto.CreateTopStatisticsDto(
                         statistic.Name,
                         statistic.Position,
                         timelineData,
                         statistic.Interval,
-                        top.TopLimit,
-                        GetStatisticsKind(top.ValueType),
+                        top.ItemCount,
+                        GetStatisticsKind(top.ItemType),
                         groupId));
 
                     continue;
@@ -124,7 +125,7 @@ internal static class StatisticsMigrator
                 group.ImportedStatisticsCount,
                 group.Compact,
                 null,
-                new Dictionary<string, string>(),
+                default(DateTime),
                 statisticsData);
             result.Add(groupDto);
         }
@@ -134,13 +135,13 @@ internal static class StatisticsMigrator
 
     private static string GetGroupKey(string timelineType, SourceGroup group)
     {
-        StatisticsGroupKeys.FromGroup(timelineType, group, out var key, out _, out _, out _);
+        EntityValueFactory.CreateGroupValues(timelineType, group, out var key, out _, out _, out _);
         return key;
     }
 
     private static string GetFolderKey(string timelineType, SourceFolder folder)
     {
-        StatisticsGroupKeys.FromFolder(timelineType, folder, out var key, out _, out _);
+        EntityValueFactory.CreateFolderValues(timelineType, folder, out var key, out _, out _);
         return key;
     }
 
@@ -151,7 +152,7 @@ internal static class StatisticsMigrator
 
     private static string ReadTimelineData(SourceTimeline timeline)
     {
-        var schema = ChangeLogSchemas.All.FirstOrDefault(_ => _.Id.ToString() == timeline.TimelineId);
+        var schema = ChangeLogSchemas.All.FirstOrDefault(_ => _.Id == timeline.TimelineId);
         if (schema == null)
             throw new InvalidOperationException($"Unknown change log {timeline.TimelineId}");
 

@@ -15,7 +15,7 @@ internal static class TimesheetMigrator
         MigrationInfo         migrationInfo,
         CancellationToken     cancellationToken)
     {
-        return reader.GetTimeSheetsAsync(
+        return reader.GetTimesheets(
                 cancellationToken)
             .Select(
                 x =>
@@ -32,8 +32,8 @@ internal static class TimesheetMigrator
         var target = new Timesheet();
 
         target.StartLocalDate = (int?)source.DateRangeViewSave?.DateRangeType ?? -1;
-        target.StartLocalTime = source.DateRangeViewSave?.StartLocalTime.ToString();
-        target.EndLocalTime   = source.DateRangeViewSave?.EndLocalTime.ToString();
+        target.StartLocalTime = source.DateRangeViewSave?.From.ToString();
+        target.EndLocalTime   = source.DateRangeViewSave?.To.ToString();
 
         target.Threshold         = (int)source.ThresholdMilliseconds;
         target.FilterTagSequence = source.Filter.TagSequence;
@@ -43,7 +43,7 @@ internal static class TimesheetMigrator
         target.TagSources = string.Join(
             Oblatix.CyveTor.Shared.Text.TagDomain,
             GetTagSources(
-                source.TagSource.TagSourceIds,
+                source.TimelineSelectViewSave.SelectedTimelines,
                 migrationInfo));
 
         target.AggregateTags             = source.Aggregation.AggregateTags;
@@ -150,11 +150,11 @@ internal static class TimesheetMigrator
 
         var timeline = migrationInfo.SourceTimelineIdToTargetTimelineMap[sourceTimelineId];
 
-        if (timeline.TimelineTypeName == StringResources.GetString(13685))
+        if (timeline.SchemaName == StringResources.GetString(13685))
         {
-            targetTagSource = StringResources.GetString(13669) + timeline.SourceKey;
+            targetTagSource = StringResources.GetString(13669) + timeline.SourceAddress;
         }
-        else if (timeline.TimelineTypeName == StringResources.GetString(13673))
+        else if (timeline.SchemaName == StringResources.GetString(13673))
         {
             targetTagSource = StringResources.GetString(13663) + timeline.TimelineKey;
         }

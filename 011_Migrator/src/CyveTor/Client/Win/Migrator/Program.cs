@@ -7,7 +7,9 @@ using CyveTor.Client.Win.Migrator.CommandLineParsing;
 using CyveTor.Client.Win.Migrator.Commands.Migrate;
 using CyveTor.Client.Win.Migrator.Infrastructure.ConsoleWriting;
 using Oblatix.CyveTor.Shared;
+using CyveTor.Shared.Helpers;
 using Oblatix.CyveTor.Shared.AppSettings;
+using Oblatix.CyveTor.Shared.DeviceInformation;
 using Oblatix.CyveTor.Shared.Ioc;
 using Oblatix.CyveTor.Shared.StartupServices;
 using Shared.Storage.Sqlite;
@@ -29,9 +31,12 @@ namespace CyveTor.Client.Win.Migrator
                 return 2;
             }
 
+            MigrationResult.Completed = false;
+            ApplicationOperationMonitor.Instance.IsEnabled = parsed.Parameters.ContainsKey(CommandLineParameters.Profiler.Name);
+
             var container = CreateContainer(CreateSettings(parsed.Parameters));
             var runner = container.GetInstance<StartupServiceRunner>();
-            runner.Add<MigrateConfigurationStartupService>();
+            runner.AddMigrateCommandStartupServices();
 
             try
             {
@@ -72,6 +77,16 @@ namespace CyveTor.Client.Win.Migrator
                 builder.RegisterType<ProgressReport>().AsSelf().SingleInstance();
                 builder.RegisterType<TempFileHandler>().AsSelf().SingleInstance();
                 builder.RegisterType<SqliteConnectionStringFactory>().As<ISqliteConnectionStringFactory>().SingleInstance();
+                builder.RegisterType<DeviceInfoReader>().As<IDeviceInfoReader>().SingleInstance();
+
+                if (OperatingSystem.IsWindows())
+                {
+                    builder.RegisterType<DpapiProtector>().As<ITextMapper>().SingleInstance();
+                }
+                else
+                {
+                    builder.RegisterType<PlainTextMapper>().As<ITextMapper>().SingleInstance();
+                }
             });
         }
     }

@@ -129,8 +129,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate
                 ConsoleWriter.Write(new ConsoleEntry.Info("Replacing database..."));
                 File.Move(_databaseTempPath, _databasePath);
 
-                var deleteSourceDatabase = bool.Parse(
-                    (string)currentSettings.GetOrDefault<object>(key: "DeleteSourceDatabase"));
+                var deleteSourceDatabase = Convert.ToBoolean(
+                    currentSettings.GetOrDefault<object>(key: "DeleteSourceDatabase"));
 
                 if (deleteSourceDatabase)
                 {

@@ -895,6 +895,21 @@ WHERE [name] = @name";
             return connection.ExecuteScalar<int?>(sql, new KeyValuePair<string, object>("@name", sequenceName));
         }
 
+        public int? ReadIntSetting(
+            string settingsId,
+            CancellationToken cancellationToken)
+        {
+            using var rootOperation = ApplicationOperationMonitor.Instance.CreateRootOperation($"SourceDatabaseReader.ReadIntSetting(\"{settingsId}\")");
+            using var connection = CreateOpenedConnection(cancellationToken);
+            cancellationToken.ThrowIfCancellationRequested();
+
+            const string sql = "SELECT Value FROM Settings WHERE SettingsID = @settingsId";
+
+            var value = connection.ExecuteScalar<string>(sql, new KeyValuePair<string, object>("@settingsId", settingsId));
+
+            return int.TryParse(value, out var result) ? result : (int?) null;
+        }
+
         SqlCeConnection CreateOpenedConnection(CancellationToken ct)
         {
             using var operation = ApplicationOperationMonitor.Instance.CreateRootOperation("SourceDatabaseReader.CreateOpenedConnection");

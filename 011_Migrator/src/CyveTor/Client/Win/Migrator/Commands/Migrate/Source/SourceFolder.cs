@@ -34,5 +34,17 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 			_Color = color;
 			_Key = key;
 		}
+
+		public int? ParentFolderId { get; }
+
+		/// <summary>The folder's path, as its Name column holds it.</summary>
+		public string Name { get; }
+
+		public SourceFolder(int folderId, string path, int? parentFolderId, FolderStructure_v4 folderStructure)
+			: this(folderId, folderStructure.Name, 0, path)
+		{
+			ParentFolderId = parentFolderId;
+			Name = folderStructure.Path;
+		}
 	}
 }

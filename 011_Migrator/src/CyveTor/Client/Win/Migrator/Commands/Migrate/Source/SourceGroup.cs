@@ -1,3 +1,5 @@
+using Oblatix.CyveTor.Shared.Helpers;
+
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 {
 	public class SourceGroup
@@ -75,6 +77,32 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 			_Key = key;
 			_DeleteWhenNotUsed = deleteWhenNotUsed;
 			_SkipColor = skipColor;
+		}
+
+		public const string TableName = "Groups";
+		public const string GroupId_ColumnName = nameof(GroupId);
+		public const string Key_ColumnName = nameof(Key);
+
+		/// <summary>The group's name, as its Name column holds it.</summary>
+		public string Name => DisplayName;
+		public bool DoesAutomaticallyTransferInSync { get; }
+		public bool DoesAutomaticallyTransferInSyncToEditor { get; }
+		public int AutomaticSyncType { get; }
+		public string TagPrefix { get; }
+		public int CutOffLimit { get; }
+		public int CutOffShow { get; }
+		public string SourceDisplayName { get; }
+		public string DisplaySource { get; }
+
+		public SourceGroup(int groupId, string key, string name, bool doesAutomaticallyTransferInSync, bool doesAutomaticallyTransferInSyncToEditor, int automaticSyncType, string color, string tagPrefix, int cutOffLimit, int cutOffShow)
+			: this(groupId, name, string.IsNullOrEmpty(color) ? 0 : ColorHelper.ToRgb(color), null, null, null, null, key, false, false)
+		{
+			DoesAutomaticallyTransferInSync = doesAutomaticallyTransferInSync;
+			DoesAutomaticallyTransferInSyncToEditor = doesAutomaticallyTransferInSyncToEditor;
+			AutomaticSyncType = automaticSyncType;
+			TagPrefix = tagPrefix;
+			CutOffLimit = cutOffLimit;
+			CutOffShow = cutOffShow;
 		}
 
 		public SourceGroup WithoutFolder()

@@ -1,3 +1,5 @@
+using Oblatix.CyveTor.Shared.Helpers;
+
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 {
 	public class SourceGroupList
@@ -33,6 +35,21 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 			_DeleteWhenNotUsed = deleteWhenNotUsed;
 			_Color = color;
 			_GroupIds = groupIds;
+		}
+
+		public string Key { get; }
+		public string Name { get; }
+		public int OrderInList { get; }
+		public bool IsSystem { get; }
+		public int? ParentGroupListId { get; }
+
+		public SourceGroupList(int groupListId, string key, string name, int orderInList, string color, bool isSystem, int[] groupIds)
+			: this(groupListId, false, string.IsNullOrEmpty(color) ? (int?)null : ColorHelper.ToRgb(color), groupIds)
+		{
+			Key = key;
+			Name = name;
+			OrderInList = orderInList;
+			IsSystem = isSystem;
 		}
 	}
 }

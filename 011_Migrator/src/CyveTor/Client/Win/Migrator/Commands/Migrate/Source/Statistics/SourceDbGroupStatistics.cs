@@ -2,6 +2,11 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Statistics
 {
     public class SourceDbGroupStatistics
     {
+        public const string TableName = "GroupStatistics";
+
+        public int GroupId { get; set; }
+        public string ImportDateTime { get; set; }
+
         private int _GroupStatisticsId;
         private string _Operator;
 

@@ -2,6 +2,12 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Statistics
 {
 	public class SourceDbGroupStatisticsGroup
 	{
+		public const string TableName = "GroupStatisticsGroup";
+
+		public int ParentGroupId { get; set; }
+		public int GroupIndex { get; set; }
+		public int ParentIndex { get; set; }
+
 		private int _GroupStatisticsGroupId;
 		private int _GroupStatisticsId;
 		private int? _GroupId;

@@ -32,6 +32,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource
 			set { _TagSourceInstanceId = value; }
 		}
 
+
+		public string Guid { get; set; }
 		#endregion
 	}
 }

@@ -56,6 +56,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource
 			set { _DocumentId = value; }
 		}
 
+
+		public string Guid { get; set; }
 		#endregion
 	}
 }

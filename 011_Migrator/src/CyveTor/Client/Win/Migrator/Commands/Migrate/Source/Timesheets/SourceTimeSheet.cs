@@ -16,7 +16,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Timesheets
 
 		private SourceRoundViewSave _RoundViewSave;
 
-		private string _Filter;
+		private SourceTimeSheetFilter _Filter;
 
 		private bool _UseTimeFormat;
 
@@ -58,7 +58,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Timesheets
 			set { _RoundViewSave = value; }
 		}
 
-		public string Filter
+		public SourceTimeSheetFilter Filter
 		{
 			get { return _Filter; }
 			set { _Filter = value; }
@@ -82,6 +82,13 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Timesheets
 			set { _NameTranslationKey = value; }
 		}
 
+
+		public long ThresholdMilliseconds { get; set; }
+		public SourceTimeSheetAggregation Aggregation { get; set; }
+		public double? WorkHoursLimit { get; set; }
+		public bool HideEmptyDays { get; set; }
+		public double? TotalHoursDailyLimit { get; set; }
+		public bool RoundTotals { get; set; }
 		#endregion
 	}
 }

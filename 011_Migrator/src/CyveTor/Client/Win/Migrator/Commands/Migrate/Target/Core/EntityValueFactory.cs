@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Oblatix.CyveTor.Plugins.Timelines.ComputerUsage;
 using Oblatix.CyveTor.Shared.Helpers;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
 using Shared.Storage.Timelines.ChangeLogs;
@@ -37,7 +38,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
                 .AppendItem(
                     KeyValuePair.Create(SchemaColumns.Group.Key, (object)key))
                 .AppendItem(
-                    KeyValuePair.Create(SchemaColumns.Group.HashCode, (object)group.HashCode))
+                    KeyValuePair.Create(SchemaColumns.Group.HashCode, (object)group.Key))
                 .AppendItem(
                     KeyValuePair.Create(SchemaColumns.Group.UserDisplayName, (object)group.DisplayName))
                 .AppendItem(
@@ -56,7 +57,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
 
                 .AppendItem(
                     KeyValuePair.Create(SchemaColumns.Group.IsAutoDeletable,
-                        (object)(group.IsAutoDeletable ? (bool?)null : false)))
+                        (object)(group.DeleteWhenNotUsed ? (bool?)null : false)))
                 .ToArray();
 
             return EntityValues.FromKeyValuePairs(values);
@@ -70,7 +71,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
             {
                 KeyValuePair.Create(SchemaColumns.GroupList.ParentGroupListId, (object)groupList.ParentGroupListId.Null(p => groupIdMap[p])),
                 KeyValuePair.Create(SchemaColumns.GroupList.GroupIds, (object)groupList.GroupIds.Select(gid => groupIdMap[gid]).ToArray()),
-                KeyValuePair.Create(SchemaColumns.GroupList.IsDeleted, (object)(groupList.IsDeleted ? (bool?)null : false))
+                KeyValuePair.Create(SchemaColumns.GroupList.IsDeleted, (object)(groupList.DeleteWhenNotUsed ? (bool?)null : false))
             };
 
             return EntityValues.FromKeyValuePairs(values);
@@ -98,7 +99,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
                                 ? activity.Title
                                 : null;
 
-            var values = activity.Values.ToKeyValuePairs(relatedActivityIdMap)
+            var values = SourceEntityTextDataHelper.GetMappedValuesFromTextData(activity.TextData, relatedActivityIdMap)
                 .AppendItem(KeyValuePair.Create(SchemaColumns.Activity.Title, (object)activityTitle))
                 .AppendItem(KeyValuePair.Create<string, object>(SchemaColumns.Activity.GroupId, activity.GroupId.HasValue ? groupIdMap[activity.GroupId.Value] : (int?)null))
                 .AppendItem(KeyValuePair.Create<string, object>(SchemaColumns.Activity.GroupListId, activity.GroupListId.HasValue ? groupListIdMap[activity.GroupListId.Value] : (int?)null))
@@ -119,18 +120,18 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
 
             if (timelineType == ChangeLogSchemas.Document)
             {
-                key = folder.Key ?? folder.TypeId;
+                key = folder.Key ?? folder.Name;
 
-                name = folder.Key.NullOrEmpty() ?? folder.TypeId;
+                name = folder.Key.NullOrEmpty() ?? folder.Name;
 
                 displayName = folder.Key.NullOrEmpty() == null
-                                || folder.TypeId == string.Empty ?
+                                || folder.Name == string.Empty ?
                               null :
-                              folder.TypeId;
+                              folder.Name;
             }
             else
             {
-                key = name = folder.TypeId;
+                key = name = folder.Name;
 
                 displayName = null;
             }
@@ -144,16 +145,16 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
             out string displayName,
             out KeyValuePair<string, object>[] values)
         {
-            values = group.Values.ToKeyValuePairs(new Dictionary<int, int>()).ToArray();
+            values = SourceEntityTextDataHelper.GetMappedValuesFromTextData(group.TextData, new Dictionary<int, int>()).ToArray();
 
             if (timelineType == ChangeLogSchemas.ComputerUsage)
             {
-                key = group.HashCode.NullOrEmpty() ?? group.TypeId;
-                name = group.HashCode.ToDisplayName() ??
-                        group.TypeId;
+                key = group.Key.NullOrEmpty() ?? group.Name;
+                name = group.Key.ToDisplayName() ??
+                        group.Name;
 
-                displayName = !group.TypeId.IsNullOrEmpty() && name != group.TypeId ?
-                    group.TypeId :
+                displayName = !group.Name.IsNullOrEmpty() && name != group.Name ?
+                    group.Name :
                     null;
             }
             else if (timelineType == ChangeLogSchemas.Application)
@@ -163,9 +164,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
                     var regKey = (string)values.SingleOrDefault(x => x.Key == "mic-reg-key").Value;
 
                 key = uid + "-" + (exeName.IsNullOrEmpty() ? regKey : exeName);
-                name = regKey ?? group.TypeId;
-                displayName  = !group.TypeId.IsNullOrEmpty() && name != group.TypeId ?
-                             group.TypeId :
+                name = regKey ?? group.Name;
+                displayName  = !group.Name.IsNullOrEmpty() && name != group.Name ?
+                             group.Name :
                              null;
                 if (exeName != null)
                 {
@@ -178,16 +179,16 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
 
                 key = uid ?? String.Empty;
 
-                name = (string)values.SingleOrDefault(x => x.Key == SchemaColumns.Group.DisplayName).Value ?? group.TypeId;
+                name = (string)values.SingleOrDefault(x => x.Key == SchemaColumns.Group.DisplayName).Value ?? group.Name;
 
-                displayName = !group.TypeId.IsNullOrEmpty()
-                              && name != group.TypeId ?
-                              group.TypeId :
+                displayName = !group.Name.IsNullOrEmpty()
+                              && name != group.Name ?
+                              group.Name :
                               null;
             }
             else
             {
-                key = name = group.TypeId;
+                key = name = group.Name;
 
                 displayName = null;
             }

@@ -1,5 +1,6 @@
 using Oblatix.CyveTor.Common;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins;
 using Shared.Storage.Databases;
 using Shared.Storage.Databases.Sql;
 using Shared.Storage.Databases.Sql.Timelines;
@@ -97,17 +98,33 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
             var dto = new ViewTimeline
                       {
                           TimelineId = sourceTimeline.TimelineId,
-                          ViewKey = viewKey,
+                          SchemaName = viewKey,
                           TimelineKey = keyContext,
-                          Location = sourceTimeline.Location,
-                          UtcOffset = string.IsNullOrEmpty(sourceTimeline.UtcOffset) ? null : sourceTimeline.UtcOffset,
-                          Name = sourceTimeline.Name,
-                          SpecificDefaultColor = sourceTimeline.SpecificDefaultColor,
-                          Path = path,
-                          Source = sourceTimeline.Source,
+                          BaseSchemaName = sourceTimeline.GenericTypeName,
+                          DisplayOrder = sourceTimeline.DisplayOrder,
+                          DisplayName = sourceTimeline.DisplayName,
+                          UpdateInterval = sourceTimeline.UpdateInterval,
+                          SourceAddress = path,
+                          SourceType = sourceTimeline.SourceTypeName,
                           Properties = properties,
                       };
             return _documentDatabase.CreateAsync(transaction, dto, cancellationToken);
+        }
+
+        /// <summary>Makes a timeline's change log: its document and its tables.</summary>
+        public async Task<SqlChangeLog> CreateChangeLogAsync(IDatabaseTransaction transaction, string changeLogKey, string schemaKey, CancellationToken cancellationToken)
+        {
+            await _timelineDatabaseProvider.CreateTablesAsync(transaction, changeLogKey, cancellationToken).ConfigureAwait(false);
+
+            var dto = new ChangeLogDto { ChangeLogKey = changeLogKey, SchemaKey = schemaKey, BatchSize = SqlChangeLog.DefaultBatchSize };
+            return await _documentDatabase.CreateAsync(transaction, dto, cancellationToken).ConfigureAwait(false);
+        }
+
+        /// <summary>Whether a source timeline migrates, and as what: its key, schema, source address and properties.</summary>
+        private static bool SourceTimelineHasData(SourceTimeline sourceTimeline, string timelineKey, MigrationInfo migrationInfo,
+            out string keyContext, out string viewKey, out string path, out Dictionary<string, object> properties)
+        {
+            return TimelinePluginsHelper.MigrateTargetValues(sourceTimeline, timelineKey, migrationInfo, out keyContext, out path, out viewKey, out properties);
         }
 
         public Task CreateContentRowAsync(IDatabaseTransaction transaction, string changeLogKey, int contentId, byte[] content, CancellationToken cancellationToken)

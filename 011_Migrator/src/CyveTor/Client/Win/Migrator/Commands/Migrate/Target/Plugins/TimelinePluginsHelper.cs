@@ -15,11 +15,11 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins
 		public static bool MigrateTargetValues(SourceTimeline sourceTimeline, string timelineKey, MigrationInfo migrationInfo, out string viewTimelineKey, out string sourceAddress, out string schemaName, out Dictionary<string, object> properties)
 		{
 			viewTimelineKey = timelineKey;
-			schemaName = sourceTimeline.PluginAssemblyName;
+			schemaName = sourceTimeline.TypeName;
 			properties = null;
-			sourceAddress = sourceTimeline.Home;
+			sourceAddress = sourceTimeline.SourceAddress;
 
-			switch (sourceTimeline.PluginTypeName)
+			switch (sourceTimeline.TypeName)
 			{
 				case Plugins.Directory.DirectoryPluginFactory.FullName:
 				return ServerTimelineHelper.MigrateTargetValues(sourceTimeline, out viewTimelineKey, out sourceAddress, migrationInfo);
@@ -28,22 +28,22 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins
 				return SkypeCallsHelper.MigrateTargetValues(out schemaName);
 
 				case Plugins.RescueTime.RescueTimePluginFactory.FullName:
-				return RescueTimePluginHelper.MigrateTargetValues(sourceTimeline.Settings, out properties);
+				return RescueTimePluginHelper.MigrateTargetValues(sourceTimeline.TextData, out properties);
 
 				case Plugins.RescueTime.RescueTimePluginFactory.FullNameCaseError:
-				return RescueTimePluginHelper.MigrateTargetValues(sourceTimeline.Settings, out properties);
+				return RescueTimePluginHelper.MigrateTargetValues(sourceTimeline.TextData, out properties);
 
 				case Plugins.CyveTorServer.CyveTorServerPluginFactory.FullName:
-				return CyveTorServerPluginHelper.MigrateTargetValues(sourceTimeline.Settings, out properties);
+				return CyveTorServerPluginHelper.MigrateTargetValues(sourceTimeline.TextData, out properties);
 
 				case Plugins.UpworkTime.UpworkTimePluginFactory.FullName:
-				return UpworkTimePluginHelper.MigrateTargetValues(sourceTimeline.Settings, ref viewTimelineKey, ref properties);
+				return UpworkTimePluginHelper.MigrateTargetValues(sourceTimeline.TextData, ref viewTimelineKey, ref properties);
 
 				case Plugins.AutomaticZoom.AutomaticZoomPluginFactory.FullName:
-				return AutomaticZoomPluginHelper.MigrateTargetValues(sourceTimeline.Settings, out properties);
+				return AutomaticZoomPluginHelper.MigrateTargetValues(sourceTimeline.TextData, out properties);
 
 				case Plugins.Spotify.SpotifyPluginFactory.FullName:
-				return SpotifyPluginHelper.MigrateTargetValues(sourceTimeline.Settings, out properties);
+				return SpotifyPluginHelper.MigrateTargetValues(sourceTimeline.TextData, out properties);
 
 				default:
 				return true;

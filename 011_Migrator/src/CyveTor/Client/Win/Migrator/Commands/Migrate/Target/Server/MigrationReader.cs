@@ -12,10 +12,10 @@ static partial class ServerMigrator
 {
 	public static Tuple<int?, SettingsServerDto[]> MigrateServerSettings(SourceDatabaseReader sourceDatabase, ITextMapper textMapper, MigrationInfo migrationInfo, CancellationToken cancellationToken)
 	{
-		var sourceServers = sourceDatabase.ReadServers(cancellationToken).ToArray();
-		var sourceServerDocuments = sourceDatabase.ReadServerDocuments(cancellationToken).ToArray();
-		var sourceTimelineShares = sourceDatabase.ReadTimelineShares(cancellationToken).ToArray();
-		var sourceTimelines = sourceDatabase.ReadTimelines(cancellationToken);
+		var sourceServers = sourceDatabase.GetServers(cancellationToken).ToArray();
+		var sourceServerDocuments = sourceDatabase.GetServerDocuments(cancellationToken).ToArray();
+		var sourceTimelineShares = sourceDatabase.GetTimelineShares(cancellationToken).ToArray();
+		var sourceTimelines = sourceDatabase.GetTimelines(cancellationToken);
 
 		if (sourceServers.Any() == false)
 			return new Tuple<int?, SettingsServerDto[]>(null, new SettingsServerDto[0]);
@@ -29,24 +29,24 @@ static partial class ServerMigrator
 			        {
 				        var settingsServerDto = CreateSettingsServerDto(
 					        sourceServer,
-					        sourceServerDocuments.FirstOrDefault(x => x.Id == sourceServer.Id),
+					        sourceServerDocuments.FirstOrDefault(x => x.ServerId == sourceServer.ServerId),
 					        sourceTimelineShares
-						        .Where(x => x.ServerId == sourceServer.Id)
+						        .Where(x => x.ServerId == sourceServer.ServerId)
 						        .Select(GetSourceTimeline).ToArray(),
 					        sourceServer == primaryServer,
 					        textMapper);
 
-				        migrationInfo.ServerMap[sourceServer.Id] = settingsServerDto.Id;
+				        migrationInfo.SourceServerIdToTargetServerIdMap[sourceServer.ServerId] = settingsServerDto.Id;
 
 				        return settingsServerDto;
 			        })
 			.ToArray();
 
-		return new Tuple<int?, SettingsServerDto[]>(primaryServer.Id, settingsServerDtos);
+		return new Tuple<int?, SettingsServerDto[]>(primaryServer.ServerId, settingsServerDtos);
 
 
 		SourceTimeline GetSourceTimeline(SourceTimelineShare x)
-			=> sourceTimelines.Single(y => y.Key == x.TimelineKey);
+			=> sourceTimelines.Single(y => y.TypeName == x.TimelineKey);
 	}
 }
 
@@ -56,9 +56,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Server
 	{
 		public readonly static BiDictionary<string, ApproveServerTagsType> ApproveServerTagsTypeMap = new BiDictionary<string, ApproveServerTagsType>
 		                                                                                               {
-			                                                                                               {"doNotRequest", ApproveServerTagsType.DoNotRequest},
-			                                                                                               {"onUpload", ApproveServerTagsType.ApproveOnUpload},
-			                                                                                               {"delayed", ApproveServerTagsType.ApproveDelayed}
+			                                                                                               {"doNotRequest", ApproveServerTagsType.None},
+			                                                                                               {"onUpload", ApproveServerTagsType.Warn},
+			                                                                                               {"delayed", ApproveServerTagsType.Strict}
 		                                                                                               };
 
 		public string Id { get; set; }

@@ -10,11 +10,11 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Statistics
     {
         private readonly DocumentDatabase _db;
 
-        public StatisticsDatabase(Shared.Storage.DocumentDb.DocumentDatabase documentDatabase)
+        public StatisticsDatabase(global::Shared.Storage.DocumentDb.DocumentDatabase documentDatabase)
         {
             _db = documentDatabase;
 
-            _db.Configure(Shared.Storage.DocumentDb.DocumentConfiguration.Create<StatisticsGroupDto>()
+            _db.Configure(global::Shared.Storage.DocumentDb.DocumentConfiguration.Create<StatisticsGroupDto>()
                 .Key(o => o.StatisticsGroupId.ToString())
                 .Index("idx", o => o.UpdatedUtcTime)
                 .RevisionAsString(o => o.Timestamp)

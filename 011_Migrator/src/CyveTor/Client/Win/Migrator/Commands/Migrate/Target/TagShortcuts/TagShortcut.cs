@@ -18,10 +18,10 @@ internal class TagShortcutMapper
 {
     public static TagShortcut[] ToTagShortcuts(SourceDatabaseReader sourceDatabaseReader, CancellationToken cancellationToken)
     {
-        return sourceDatabaseReader.GetSourceTagShortcutsAsEnumerable(cancellationToken)
+        return sourceDatabaseReader.GetTagShortcuts(cancellationToken)
             .Select(ip => new TagShortcut
             {
-                Tags = ip.Tags,
+                Tags = ip.TagGroups,
                 Notes = ip.Notes,
                 Key = ip.Key
             })

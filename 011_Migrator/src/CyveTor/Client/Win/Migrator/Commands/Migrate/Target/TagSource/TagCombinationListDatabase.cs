@@ -46,8 +46,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource
                     .WithUniqueIndex(x => x.Timestamp)
                     .WithMetadata((x, m) =>
                     {
-                        x.TagCombinationListId = Convert.ToInt32(m.Id);
-                        x.CacheTimestamp = m.Timestamp;
+                        x.TagCombinationListId = Convert.ToInt32(m.Key);
+                        x.CacheTimestamp = m.Revision;
                         return x;
                     })
             );

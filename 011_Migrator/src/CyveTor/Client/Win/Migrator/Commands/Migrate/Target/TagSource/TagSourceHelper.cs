@@ -15,16 +15,16 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource
         public static Tuple<int, TagSourceInstanceDocument>[] CreateTagSourceInstanceDocuments(SourceDatabaseReader sourceDatabaseReader, MigrationInfo migrationInfo, CancellationToken cancellationToken)
         {
             return sourceDatabaseReader
-                .GetSourceTagSourceInstances(cancellationToken)
+                .GetTagSourceInstanceDocuments(cancellationToken)
                 .MigrateSettings(sourceDatabaseReader, migrationInfo, cancellationToken)
-                .Select(x => Tuple.Create(x.TagSourceInstanceId, Map(x)))
+                .Select(x => Tuple.Create(x.DocumentId, Map(x)))
                 .ToArray();
         }
 
         public static TagCombinationListDto[] CreateTagSourceInstanceCacheDocuments(SourceDatabaseReader sourceDatabaseReader, Dictionary<int, int> migratedTagSourceInstanceIdMap, CancellationToken cancellationToken)
         {
             var sourceTagSourceInstanceCacheDocuments = sourceDatabaseReader
-                .GetSourceTagSourceInstanceCaches(cancellationToken)
+                .GetTagSourceInstanceCacheDocuments(cancellationToken)
                 .ToArray();
 
             return migratedTagSourceInstanceIdMap
@@ -50,7 +50,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource
                         break;
                     case WellKnownTagSourceProvider.MyProjectsData:
                         {
-                            var migratedDocument = Client.Win.Migrator.Commands.Migrate.Source.TagSource.MyProjects.MyProjectsHelper.MigrateDocument(document, sourceDatabaseReader, cancellationToken);
+                            var migratedDocument = FreshBooks.FreshBooksHelper.MigrateDocument(document, sourceDatabaseReader, cancellationToken);
                             if (migratedDocument != null)
                             {
                                 yield return migratedDocument;
@@ -72,9 +72,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource
             var result = new TagSourceInstanceDocument();
             result.ServiceProviderId = sourceDocument.ServiceProviderId;
             result.Name = sourceDocument.Name;
-            result.StartingTags = sourceDocument.StartingTagNames;
+            result.StartingTags = sourceDocument.StartingTags;
             result.IsApprovedTagSource = sourceDocument.IsApprovedTagSource;
-            result.Settings = JsonConvert.DeserializeObject<System.Dynamic.ExpandoObject>(sourceDocument.Settings ?? string.Empty, AppJsonConvenrtSettings.snake_case_naming_strategy);
+            result.Settings = JsonConvert.DeserializeObject<System.Dynamic.ExpandoObject>(sourceDocument.SerializedSettings ?? string.Empty, AppJsonConvenrtSettings.snake_case_naming_strategy);
 
             return result;
         }
@@ -87,9 +87,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource
             }
 
             var result = new TagCombinationListDto();
-            result.TagSourceInstanceId = migratedTagSourceInstanceId;
-            result.Combinations = sourceDocument.Tags.Select(x => new TagCombinationDto(x.DestinationToken, x.CurrentFilteredTagId)).ToArray();
-            result.StartTime = sourceDocument.StartTime;
+            result.TagCombinationListId = migratedTagSourceInstanceId;
+            result.TagCombinations = sourceDocument.Tags.Select(x => new TagCombinationDto(x.Tags, x.Notes)).ToArray();
+            result.Timestamp = sourceDocument.Timestamp;
 
             return result;
         }

@@ -1,4 +1,3 @@
-using CyveTor.Shared.Storage.SqlRepository;
 using Shared.Storage.DocumentDb;
 using System.Linq.Expressions;
 using System.Threading;

@@ -9,7 +9,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins.ServerTime
 		public static bool MigrateTargetValues(SourceTimeline sourceTimeline, out string timelineKey, out string sourceAddress, MigrationInfo migrationInfo)
 		{
 			timelineKey = null;
-			sourceAddress = sourceTimeline.Home;
+			sourceAddress = sourceTimeline.SourceAddress;
 
 			var split = sourceAddress.Split('/', StringSplitOptions.None);
 			if (split.Length != 3)
@@ -18,12 +18,12 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins.ServerTime
 			if (!int.TryParse(split[0], out var serverIndex))
 				return false;
 
-			if (!migrationInfo.ServerMap.TryGetValue(serverIndex, out var serverId))
+			if (!migrationInfo.SourceServerIdToTargetServerIdMap.TryGetValue(serverIndex, out var serverId))
 				return false;
 
 			var serverTimelineKey = split[2];
 			timelineKey = serverTimelineKey;
-			if (migrationInfo.ViewTimelineMap.Values.Any(x => x.Key == serverTimelineKey))
+			if (migrationInfo.SourceTimelineIdToTargetTimelineMap.Values.Any(x => x.TimelineKey == serverTimelineKey))
 				return false;
 
 			sourceAddress = $"{serverId}/TimelineCloud/{timelineKey}";

@@ -11,8 +11,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshBoo
     {
         public static SourceTagSourceInstanceDocument MigrateDocument(SourceTagSourceInstanceDocument document, SourceDatabaseReader sourceDatabaseReader, CancellationToken cancellationToken)
         {
-            var json = (SourceFreshBooksTagSourceSettings)JsonConvert.DeserializeObject(document.SettingsJson, typeof(SourceFreshBooksTagSourceSettings));
-            var documents = sourceDatabaseReader.GetSourceFreshBooksDailyTimeEntryPerProjectDocumentsAsEnumerable(cancellationToken);
+            var json = (SourceFreshBooksTagSourceSettings)JsonConvert.DeserializeObject(document.SerializedSettings, typeof(SourceFreshBooksTagSourceSettings));
+            var documents = sourceDatabaseReader.GetFreshBooksDailyTimeEntryPerProjectDocuments(cancellationToken);
             var echSettings = new FreshBooksTagSourceSettings
             {
                 FreshBooksOAuthCredentials = json.FreshBooksOAuthCredentials,
@@ -26,11 +26,11 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshBoo
                 GroupByOption = json.GroupByOption,
                 Documents = documents.Select(im => new FreshBooksDailyTimeEntryPerProjectDocument
                 {
-                    ProjectId = im.ProjectId, 
-                    DailyTimeEntryDocuments = im.DailyTimeEntryDocuments + "..." + im.Timestamp
+                    Index = im.TimelineObjectKey,
+                    PluginOwnedTimeEntryIds = im.PluginOwnedTimeEntryIds
                 }).ToArray()
             };
-            document.SettingsJson = JsonConvert.SerializeObject(echSettings, new JsonSerializerSettings());
+            document.SerializedSettings = JsonConvert.SerializeObject(echSettings, new JsonSerializerSettings());
             return document;
         }
     }

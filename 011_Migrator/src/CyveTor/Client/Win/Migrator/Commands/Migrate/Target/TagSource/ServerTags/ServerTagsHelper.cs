@@ -8,9 +8,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.ServerTa
     {
         public static SourceTagSourceInstanceDocument MigrateDocument(SourceTagSourceInstanceDocument document, MigrationInfo migrationInfo)
         {
-            var settings = (SourceServerTagSourceSettings)JsonConvert.DeserializeObject(document.Settings, typeof(SourceServerTagSourceSettings));
+            var settings = (SourceServerTagSourceSettings)JsonConvert.DeserializeObject(document.SerializedSettings, typeof(SourceServerTagSourceSettings));
             ServerTagSourceSettings productSettings;
-            if (migrationInfo.ServerId == settings.ServerId)
+            if (migrationInfo.PrimarySourceServerId == settings.ServerId)
             {
                 productSettings = new ServerTagSourceSettings(string.Empty);
             }
@@ -19,7 +19,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.ServerTa
                 return null;
             }
 
-            document.Settings = productSettings.ConvertToJson(AppJsonConvenrtSettings.snake_case_naming_strategy);
+            document.SerializedSettings = productSettings.ConvertToJson(AppJsonConvenrtSettings.snake_case_naming_strategy);
 
             return document;
         }

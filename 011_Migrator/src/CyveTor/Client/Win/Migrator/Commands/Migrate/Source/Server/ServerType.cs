@@ -1,0 +1,8 @@
+namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Server
+{
+	public enum ServerType
+	{
+		Unknown,
+		Oblatix
+	}
+}

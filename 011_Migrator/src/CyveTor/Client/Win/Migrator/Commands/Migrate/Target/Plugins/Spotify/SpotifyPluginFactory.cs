@@ -1,0 +1,8 @@
+namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins.Spotify
+{
+	/// <summary>The plug-in's factory, by the name the source database gives a timeline's plug-in type.</summary>
+	public static class SpotifyPluginFactory
+	{
+		public const string FullName = "Plugins.Spotify.SpotifyPluginFactory";
+	}
+}

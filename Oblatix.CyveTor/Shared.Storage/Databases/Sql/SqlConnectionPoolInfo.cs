@@ -1,0 +1,6 @@
+namespace Shared.Storage.Databases.Sql
+{
+    public class SqlConnectionPoolInfo
+    {
+    }
+}

@@ -1,0 +1,30 @@
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Shared.Storage.Databases.Sql.Timelines
+{
+    /// <summary>
+    /// A change log's tables: <c>ChangeLog_{name}_Data</c> (Id, Content: a batch of changes as UTF-8 JSON) and
+    /// <c>Change{name}</c> (Sequence: the sort key sequence of a batch's last change, Identifier: the batch's id).
+    /// </summary>
+    public class TimelineDbProvider : ISqlTimelineDatabaseProvider
+    {
+        public static string GetSafeName(string changeLogKey)
+        {
+            return new string(changeLogKey.Select(c => char.IsLetterOrDigit(c) ? c : '_').ToArray());
+        }
+
+        public SqlTable CreateContentTable(string changeLogKey)
+        {
+            return new SqlTable($"ChangeLog_{GetSafeName(changeLogKey)}_Data", "Id", "Content");
+        }
+
+        public async Task CreateTablesAsync(IDatabaseTransaction transaction, string changeLogKey, CancellationToken cancellationToken)
+        {
+            var name = GetSafeName(changeLogKey);
+            await transaction.ExecuteAsync($"CREATE TABLE [ChangeLog_{name}_Data] (Id INTEGER PRIMARY KEY, Content BLOB NOT NULL)", null, cancellationToken).ConfigureAwait(false);
+            await transaction.ExecuteAsync($"CREATE TABLE [Change{name}] (Sequence INTEGER NOT NULL, Identifier INTEGER NOT NULL)", null, cancellationToken).ConfigureAwait(false);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Oblatix.CyveTor.Shared.DeviceInformation
+{
+    public class DeviceInfoReader : IDeviceInfoReader
+    {
+    }
+}

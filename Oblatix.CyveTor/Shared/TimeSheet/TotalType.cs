@@ -1,0 +1,7 @@
+namespace Oblatix.CyveTor.Shared.TimeSheet
+{
+    /// <summary>What a time sheet totals by; kept as its number.</summary>
+    public enum TotalType
+    {
+    }
+}

@@ -1,0 +1,30 @@
+// Stand-in for the migrator's DpapiProtector (ITextMapper), which protects texts with Windows DPAPI for the current
+// user; DPAPI is Windows only. This mapper protects nothing: a text is kept as its UTF-8 bytes in Base64. It is
+// compiled into the migrator, which chooses it where the system is not Windows.
+using System;
+using System.Text;
+
+internal class PlainTextMapper : ITextMapper
+{
+    public string Normalize(string text)
+    {
+        return Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
+    }
+
+    public string Localize(string text)
+    {
+        return Encoding.UTF8.GetString(Convert.FromBase64String(text));
+    }
+
+    public string Qualify(string text)
+    {
+        try
+        {
+            return Localize(text);
+        }
+        catch (FormatException)
+        {
+            return null;
+        }
+    }
+}
