@@ -10,7 +10,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 		{
 			if (string.IsNullOrEmpty(textData) == false)
 			{
-				if (textData.StartsWith("\ufeff"))
+				if (textData.StartsWith("\ufeff", StringComparison.Ordinal))
 				{
 					textData = textData.Substring(1);
 				}

@@ -1,15 +1,12 @@
 using System.Collections.Generic;
-using System.Linq;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins.UpworkTime
 {
 	public static class UpworkTimePluginHelper
 	{
-		/// <summary>The timeline's properties: the values of its settings text.</summary>
 		public static bool MigrateTargetValues(string textData, ref string viewTimelineKey, ref Dictionary<string, object> properties)
 		{
-			properties = SourceEntityTextDataHelper.GetMappedValuesFromTextData(textData, new Dictionary<int, int>()).ToDictionary(p => p.Key, p => p.Value);
+			properties = TimelineSettingsHelper.ToProperties(textData);
 			return true;
 		}
 	}

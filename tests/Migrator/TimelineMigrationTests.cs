@@ -1,0 +1,74 @@
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace CyveTor.Tests.Migrator
+{
+    [Collection("Migrator")]
+    public class TimelineMigrationTests
+    {
+        private static readonly string[] TwoTimelines =
+        {
+            "INSERT INTO Timelines VALUES (1, 'CyveTor/Generic/Group', 'Projects', 0, 'CyveTor/Generic/Group', 'CyveTor/Local', '', 0, '')",
+            "INSERT INTO Timelines VALUES (2, 'CyveTor/Tags', 'Tags', 1, 'CyveTor/Generic/GroupList', 'CyveTor/Local', '', 0, '')",
+            "INSERT INTO Folders VALUES (11, 'clients', 0, 'Clients', 1)",
+            "INSERT INTO Groups VALUES (21, 'acme', 'ACME', 0, 0, 0, '#FF8800', '', 0, 0)",
+            "INSERT INTO GroupLists VALUES (31, 'acme-meeting', 'ACME meeting', 0, '', 0)",
+            "INSERT INTO GroupListGroups VALUES (31, 21, 0)",
+            "INSERT INTO Settings VALUES ('RecentSearches', '{\"Searches\":[{\"SearchText\":\"report\",\"TimelineKeyId\":2}]}')"
+        };
+
+        [Fact]
+        public async Task TimelinesWithoutActivitiesGetViewTimelinesAndChangeLogsAndTheDatabaseIsReplaced()
+        {
+            var dataDirectory = MigratorRun.CreateDirectory();
+            var sourcePath = SourceDatabase.Create(dataDirectory, TwoTimelines);
+
+            var (exitCode, output) = await MigratorRun.RunAsync("migrate", "data-dir", dataDirectory, "temp-dir", Path.Combine(dataDirectory, "temp"));
+
+            Assert.Equal(0, exitCode);
+            Assert.Contains("100", output.Split('\n').Select(l => l.Trim()));
+            Assert.True(File.Exists(sourcePath));
+            var target = Path.Combine(dataDirectory, "CyveTorCore.db");
+            var timelines = SourceDatabase.Documents(target, "ViewTimeline").Select(JObject.Parse).ToArray();
+            Assert.Equal(new[] { "Projects", "Tags" }, timelines.Select(t => (string)t["DisplayName"]));
+            Assert.Equal("CyveTor/Generic/GroupList", (string)timelines[1]["BaseSchemaName"]);
+            var changeLogs = SourceDatabase.Documents(target, "ChangeLogDto").Select(JObject.Parse).ToArray();
+            Assert.Equal(timelines.Select(t => (string)t["TimelineKey"]), changeLogs.Select(c => (string)c["ChangeLogKey"]));
+            Assert.Equal(new[] { "CyveTor/Generic/Group", "CyveTor/Tags" }, changeLogs.Select(c => (string)c["SchemaKey"]));
+            Assert.Equal("0", SourceDatabase.Query(target, $"SELECT COUNT(*) FROM [ChangeLog_{changeLogs[0]["ChangeLogKey"]}_Data]").Single());
+            Assert.Equal((string)timelines[1]["TimelineKey"], (string)SourceDatabase.Documents(target, "RecentSearches").Select(JObject.Parse).Single()["Searches"][0]["TimelineKey"]);
+        }
+
+        [Fact]
+        public async Task TimelineWithActivitiesReachesTheHiddenBatchSizeAndLeavesTheSource()
+        {
+            var dataDirectory = MigratorRun.CreateDirectory();
+            var sourcePath = SourceDatabase.Create(dataDirectory, TwoTimelines.Append("INSERT INTO Activities VALUES (41, 'a1', 0, 1, 'app', 'k', '', 1, 'g')").ToArray());
+            File.WriteAllText(Path.Combine(dataDirectory, "settings.json"), "{ \"DeleteSourceDatabase\": true }");
+
+            var (exitCode, output) = await MigratorRun.RunAsync("migrate", "data-dir", dataDirectory, "temp-dir", Path.Combine(dataDirectory, "temp"));
+
+            Assert.Equal(1, exitCode);
+            Assert.Contains("ERROR: Constant 17 is hidden", output);
+            Assert.True(File.Exists(sourcePath));
+            Assert.False(File.Exists(Path.Combine(dataDirectory, "CyveTorCore.db")));
+        }
+
+        [Fact]
+        public async Task SourceIsDeletedWhenTheSettingsSaySo()
+        {
+            var dataDirectory = MigratorRun.CreateDirectory();
+            var sourcePath = SourceDatabase.Create(dataDirectory);
+            File.WriteAllText(Path.Combine(dataDirectory, "settings.json"), "{ \"DeleteSourceDatabase\": \"true\" }");
+
+            var (exitCode, output) = await MigratorRun.RunAsync("migrate", "data-dir", dataDirectory, "temp-dir", Path.Combine(dataDirectory, "temp"));
+
+            Assert.Equal(0, exitCode);
+            Assert.Contains("INFO: Deleting source database...", output);
+            Assert.False(File.Exists(sourcePath));
+        }
+    }
+}
