@@ -5,28 +5,30 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using ExchangeCalendarServer;
 
-public static class Program
+namespace ExchangeCalendarServer
 {
-    public static async Task<int> Main(string[] args)
+    public static class Program
     {
-        string Option(string name) => args.SkipWhile(a => a != name).Skip(1).FirstOrDefault();
-
-        var itemsPath = Option("--items");
-        if (itemsPath == null)
+        public static async Task<int> Main(string[] args)
         {
-            Console.Error.WriteLine("usage: ExchangeCalendarServer --items <items.json> [--port N] [--user NAME --password PASSWORD] [--token TOKEN]");
-            return 2;
-        }
+            string Option(string name) => args.SkipWhile(a => a != name).Skip(1).FirstOrDefault();
 
-        await using (var server = await CalendarStandInServer.StartAsync(Path.GetFullPath(itemsPath), Option("--user"), Option("--password"), Option("--token"), int.Parse(Option("--port") ?? "0")))
-        {
-            Console.WriteLine($"settings: {{ \"ExchangeCalendar.GraphAddress\": \"{server.GraphAddress}\", \"ExchangeCalendar.ExchangeWebServiceAddress\": \"{server.ExchangeWebServiceAddress}\" }}");
-            Console.WriteLine($"sign-in: {server.SignInProperties.ToJsonString()}");
-            await server.WaitForShutdownAsync();
-        }
+            var itemsPath = Option("--items");
+            if (itemsPath == null)
+            {
+                Console.Error.WriteLine("usage: ExchangeCalendarServer --items <items.json> [--port N] [--user NAME --password PASSWORD] [--token TOKEN]");
+                return 2;
+            }
 
-        return 0;
+            await using (var server = await CalendarStandInServer.StartAsync(Path.GetFullPath(itemsPath), Option("--user"), Option("--password"), Option("--token"), int.Parse(Option("--port") ?? "0")))
+            {
+                Console.WriteLine($"settings: {{ \"ExchangeCalendar.GraphAddress\": \"{server.GraphAddress}\", \"ExchangeCalendar.ExchangeWebServiceAddress\": \"{server.ExchangeWebServiceAddress}\" }}");
+                Console.WriteLine($"sign-in: {server.SignInProperties.ToJsonString()}");
+                await server.WaitForShutdownAsync();
+            }
+
+            return 0;
+        }
     }
 }

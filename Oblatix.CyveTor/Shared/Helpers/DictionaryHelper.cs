@@ -16,5 +16,11 @@ namespace Oblatix.CyveTor.Shared.Helpers
         {
             return dictionary.TryGetValue(key, out var value) ? value : default;
         }
+
+        /// <summary>As above, for a dictionary, which is both an <see cref="IDictionary{TKey,TValue}"/> and a read-only one.</summary>
+        public static TValue GetValueOrDefault<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, TKey key)
+        {
+            return dictionary.TryGetValue(key, out var value) ? value : default;
+        }
     }
 }

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins.AutomaticZoom
+{
+	public static class AutomaticZoomPluginHelper
+	{
+		public static bool MigrateTargetValues(string textData, out Dictionary<string, object> properties)
+		{
+			properties = TimelineSettingsHelper.ToProperties(textData);
+			return true;
+		}
+	}
+}
