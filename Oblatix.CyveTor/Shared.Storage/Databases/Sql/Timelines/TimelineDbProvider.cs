@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Shared.Storage.Serialization.Dtos;
 
 namespace Shared.Storage.Databases.Sql.Timelines
 {
@@ -25,6 +26,14 @@ namespace Shared.Storage.Databases.Sql.Timelines
             var name = GetSafeName(changeLogKey);
             await transaction.ExecuteAsync($"CREATE TABLE [ChangeLog_{name}_Data] (Id INTEGER PRIMARY KEY, Content BLOB NOT NULL)", null, cancellationToken).ConfigureAwait(false);
             await transaction.ExecuteAsync($"CREATE TABLE [Change{name}] (Sequence INTEGER NOT NULL, Identifier INTEGER NOT NULL)", null, cancellationToken).ConfigureAwait(false);
+        }
+
+        /// <summary>The changes of a change log in the order they were written: its batches by id, each batch in its own order.</summary>
+        public async Task<ChangeDto[]> GetChangesAsync(IDatabaseTransaction transaction, string changeLogKey, CancellationToken cancellationToken)
+        {
+            var table = CreateContentTable(changeLogKey);
+            var rows = await transaction.QueryAsync($"SELECT [{table.Columns[1]}] FROM [{table.Name}] ORDER BY [{table.Columns[0]}]", null, cancellationToken).ConfigureAwait(false);
+            return rows.SelectMany(row => Serializer.DeserializeUtf8<ChangeDto[]>((byte[])row[0])).ToArray();
         }
     }
 }
