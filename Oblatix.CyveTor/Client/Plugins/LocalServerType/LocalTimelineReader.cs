@@ -22,9 +22,9 @@ using Shared.Storage.Timelines.ChangeLogs.Schema;
 namespace Oblatix.CyveTor.Client.Plugins.LocalServerType
 {
     /// <summary>
-    /// Reads a local timeline from the local database (the setting <c>ConnectionString</c>, else <c>CyveTorCore.db</c>
-    /// in the data directory): its change log, whose key is the timeline's key, replayed into the entities that the
-    /// timeline type's factories make. Each change makes one entity, whose id is the change's id.
+    /// Reads a local timeline from the local database (<c>CyveTorCore.db</c> in the data directory, where the migrator
+    /// puts it; else the setting <c>ConnectionString</c>): its change log, whose key is the timeline's key, replayed
+    /// into the entities that the timeline type's factories make. Each change makes one entity, whose id is the change's id.
     /// </summary>
     public class LocalTimelineReader
     {
@@ -48,7 +48,8 @@ namespace Oblatix.CyveTor.Client.Plugins.LocalServerType
         public async Task<LocalTimelineContent> ReadAsync(Timeline timeline)
         {
             var settings = _globalAppSettings.GetSnapshot();
-            var connectionString = settings.GetOrDefault<string>("ConnectionString") ?? _connectionStringFactory.Create(Path.Combine(settings.DataDirectory, DatabaseFileName), null, false);
+            var databasePath = Path.Combine(settings.DataDirectory, DatabaseFileName);
+            var connectionString = File.Exists(databasePath) ? _connectionStringFactory.Create(databasePath, null, false) : settings.GetOrDefault<string>("ConnectionString");
             ChangeDto[] changes;
 
             using (var transaction = await _databaseProvider.Get(new SqlConnectionInfo("Sqlite", connectionString, null)).BeginTransaction(CancellationToken.None).ConfigureAwait(false))
