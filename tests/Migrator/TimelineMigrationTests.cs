@@ -52,7 +52,7 @@ namespace CyveTor.Tests.Migrator
             var (exitCode, output) = await MigratorRun.RunAsync("migrate", "data-dir", dataDirectory, "temp-dir", Path.Combine(dataDirectory, "temp"));
 
             Assert.Equal(1, exitCode);
-            Assert.Contains("ERROR: Constant 17 is hidden", output);
+            Assert.Contains("ERROR: The type initializer for 'Tables' threw an exception.", output);
             Assert.True(File.Exists(sourcePath));
             Assert.False(File.Exists(Path.Combine(dataDirectory, "CyveTorCore.db")));
         }
