@@ -29,7 +29,7 @@ using Oblatix.CyveTor.Shared.Plugins;
 //        | protect <password>
 public static class Program
 {
-    private static readonly string[] PluginAssemblies =
+    public static readonly string[] PluginAssemblies =
     {
         "CommonPlugins.Core",
         "ClientPlugins.Core",
@@ -154,7 +154,7 @@ public static class Program
             }
             catch (Exception exception)
             {
-                Console.Error.WriteLine($"{retreiver.GetType().Name}: {exception.Message} {exception.GetBaseException().Message}");
+                Console.Error.WriteLine($"{retreiver.GetType().Name}: {exception.Message}{(exception.InnerException == null ? "" : " " + exception.GetBaseException().Message)}");
                 continue;
             }
 

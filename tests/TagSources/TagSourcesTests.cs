@@ -1,3 +1,5 @@
+extern alias PluginHost;
+
 using System;
 using System.IO;
 using System.Linq;
@@ -25,6 +27,7 @@ namespace CyveTor.Tests.TagSources
     {
         private static readonly Assembly LocalAssembly = typeof(LocalTagTimelinePlugin).Assembly;
         private static readonly Assembly ServerAssembly = typeof(ServerTagsPlugin).Assembly;
+        private static readonly Assembly[] HostAssemblies = PluginHost::Program.PluginAssemblies.Select(name => Assembly.Load(new AssemblyName(name))).ToArray();
 
         private readonly string _directory = Directory.CreateTempSubdirectory("tagsources").FullName;
         private readonly string _tagsFile;
@@ -96,16 +99,16 @@ namespace CyveTor.Tests.TagSources
             var service = container.GetInstance<TagSourceService>();
 
             await SetAsync(container, "Unrelated", 1);
-            Assert.Same(instance, service.GetTagSourceInstances().Single());
+            Assert.Same(instance, service.GetTagSourceInstances().Single(i => i.TagSource.TagSource.GetType().Assembly == ServerAssembly));
             Assert.Equal(0, changes);
 
             await SetAsync(container, SettingsServerExtensions.ServerKey, new SettingsServer { Id = "srv", Url = url, TagRefreshInterval = 60 });
-            var renamed = service.GetTagSourceInstances().Single();
+            var renamed = service.GetTagSourceInstances().Single(i => i.TagSource.TagSource.GetType().Assembly == ServerAssembly);
             Assert.Equal((instance.Id, url, "srv", 60), (renamed.Id, renamed.Name, ((ServerTagSourceSettings)renamed.Settings).ServerId, ((ServerTagSourceSettings)renamed.Settings).TagRefreshInterval));
             Assert.Equal(1, changes);
 
             await SetAsync(container, SettingsServerExtensions.ServerKey, null);
-            Assert.Empty(service.GetTagSourceInstances());
+            Assert.Equal("Local Tag Timeline", service.GetTagSourceInstances().Single().Name);
             Assert.Null(container.GetInstance<TagSourceCache>().Get(instance.Id));
             Assert.DoesNotContain("srv", File.ReadAllText(Path.Combine(_directory, TagSourceService.FileName)));
         }
@@ -113,10 +116,10 @@ namespace CyveTor.Tests.TagSources
         [Fact]
         public void NoServerInstanceIsMadeWhenNoServerIsSet()
         {
-            var container = PluginHostFixture.Load(_directory, ServerAssembly);
-            container.GetInstance<TagSourceService>().Start(new[] { ServerAssembly });
-            Assert.Equal("CyveTor.TagSource.ServerTags", container.GetInstance<TagSourceService>().GetTagSources().Single().ServiceInfo.Id);
-            Assert.Empty(container.GetInstance<TagSourceService>().GetTagSourceInstances());
+            var container = PluginHostFixture.Load(_directory, HostAssemblies);
+            container.GetInstance<TagSourceService>().Start(HostAssemblies);
+            Assert.Equal(new[] { "CyveTor.TagSource.LocalTagTimeline", "CyveTor.TagSource.ServerTags" }, container.GetInstance<TagSourceService>().GetTagSources().Select(t => t.ServiceInfo.Id).OrderBy(id => id));
+            Assert.Equal("Local Tag Timeline", container.GetInstance<TagSourceService>().GetTagSourceInstances().Single().Name);
         }
 
         private void Serve(LoopbackServer standIn, string tags)
@@ -129,10 +132,10 @@ namespace CyveTor.Tests.TagSources
         private async Task<(ServiceContainer, TagSourceInstance)> StartAsync(string settings, Assembly assembly)
         {
             File.WriteAllText(Path.Combine(_directory, GlobalAppSettings.SettingsFileName), settings);
-            var container = PluginHostFixture.Load(_directory, assembly);
+            var container = PluginHostFixture.Load(_directory, HostAssemblies);
             var service = container.GetInstance<TagSourceService>();
-            service.Start(new[] { assembly });
-            var instance = service.GetTagSourceInstances().Single();
+            service.Start(HostAssemblies);
+            var instance = service.GetTagSourceInstances().Single(i => i.TagSource.TagSource.GetType().Assembly == assembly);
             await instance.TagSource.TagSource.RefreshAsync(instance.Id);
             return (container, instance);
         }

@@ -5,6 +5,7 @@ using System.Reflection;
 using Autofac;
 using Newtonsoft.Json;
 using Oblatix.CyveTor.Shared.AppSettings;
+using Oblatix.CyveTor.Shared.Plugins;
 
 namespace Oblatix.CyveTor.Common.TagSources
 {
@@ -41,7 +42,7 @@ namespace Oblatix.CyveTor.Common.TagSources
         public void Start(IEnumerable<Assembly> pluginAssemblies)
         {
             var tagSources = pluginAssemblies
-                .SelectMany(a => a.GetTypes()
+                .SelectMany(a => a.GetLoadableTypes()
                     .Where(t => t.IsClass && !t.IsAbstract && typeof(ITagSource).IsAssignableFrom(t))
                     .Select(t => new TagSourceProvider(new ServiceInfo(ServiceIdPrefix + a.GetName().Name.Split('.').Last()), (ITagSource)_container.Resolve(t))))
                 .ToArray();
