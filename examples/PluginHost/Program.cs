@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Autofac;
 using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Oblatix.CyveTor.Client;
 using Oblatix.CyveTor.Client.ActivityTimelines;
@@ -266,9 +267,9 @@ public static class Program
         }
     }
 
-    private static Timeline ReadTimeline(ServiceContainer container, string path)
+    public static Timeline ReadTimeline(ServiceContainer container, string path)
     {
-        var description = JObject.Parse(File.ReadAllText(path));
+        var description = JsonConvert.DeserializeObject<JObject>(File.ReadAllText(path), new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
         var timeline = container.GetInstance<Oblatix.CyveTor.Common.Core.ITimelineFactory>().Create(Timeline.CurrentSchemaVersion, (string)description["TypeName"]);
         timeline.TimelineId = (int?)description["TimelineId"] ?? 0;
         timeline.TimelineKey = (string)description["TimelineKey"] ?? Guid.NewGuid().ToString();

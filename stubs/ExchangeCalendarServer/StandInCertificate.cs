@@ -1,6 +1,6 @@
 // Loopback stand-in for the Microsoft Graph calendar and the Exchange web service: the certificate it serves HTTPS
-// with, made once for 127.0.0.1 and trusted for this user (as a developer certificate is), since the services'
-// clients insist on HTTPS.
+// with, made once for 127.0.0.1, kept in this user's own data folder (readable by this user alone) and trusted for
+// this user (as a developer certificate is), since the services' clients insist on HTTPS.
 using System;
 using System.IO;
 using System.Net;
@@ -11,7 +11,7 @@ namespace ExchangeCalendarServer
 {
     public static class StandInCertificate
     {
-        private static readonly string FilePath = Path.Combine(Path.GetTempPath(), "exchange-calendar-stand-in.pfx");
+        private static readonly string FilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "ExchangeCalendarServer", "stand-in.pfx");
         private static readonly object SyncRoot = new object();
 
         public static X509Certificate2 LoadOrCreate()
@@ -28,7 +28,11 @@ namespace ExchangeCalendarServer
                         alternativeNames.AddIpAddress(IPAddress.Loopback);
                         request.CertificateExtensions.Add(alternativeNames.Build());
                         var made = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
-                        File.WriteAllBytes(FilePath, made.Export(X509ContentType.Pfx));
+                        Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+                        using (var file = new FileStream(FilePath, new FileStreamOptions { Mode = FileMode.Create, Access = FileAccess.Write, UnixCreateMode = OperatingSystem.IsWindows() ? null : UnixFileMode.UserRead | UnixFileMode.UserWrite }))
+                        {
+                            file.Write(made.Export(X509ContentType.Pfx));
+                        }
                     }
 
                     certificate = X509CertificateLoader.LoadPkcs12FromFile(FilePath, null);

@@ -1,10 +1,14 @@
+extern alias PluginHost;
+
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using ClientPlugins.Timelines.ExchangeCalendar;
 using ExchangeCalendarServer;
+using Newtonsoft.Json;
 using Oblatix.CyveTor.Client.ActivityTimelines;
 using Oblatix.CyveTor.Client.Views.DayView;
 using Oblatix.CyveTor.Common.Core;
@@ -71,15 +75,27 @@ namespace CyveTor.Tests.Exchange
             AssertTheDay(await LoadDay(timeline));
         }
 
+        // The timeline file is read as the host reads it, in a culture that writes the day first.
         [Fact]
-        public async Task DayIsReadFromTheGraphCalendarWithTheSignedInToken()
+        public async Task DayIsReadFromTheGraphCalendarWithTheSignedInTokenOfATimelineFile()
         {
-            var timeline = CreateTimeline(new Dictionary<string, object>());
-            timeline.AccessToken = _fixture.Server.AccessToken;
-            timeline.ValidUntilUtc = _fixture.Server.ValidUntilUtc.ToString("o");
-            timeline.SerializedTokenCache = new int[0];
-
-            AssertTheDay(await LoadDay(timeline));
+            var path = Path.Combine(Directory.CreateTempSubdirectory("exchange-timeline").FullName, "exchange.json");
+            File.WriteAllText(path, JsonConvert.SerializeObject(new
+            {
+                TypeName = ExchangeCalendarLoaderPluginConstants.TimelineTypeName,
+                SourceTypeName = ExchangeCalendarLoaderPluginConstants.SourceTypeName,
+                Properties = new { _fixture.Server.AccessToken, ValidUntilUtc = _fixture.Server.ValidUntilUtc.ToString("o"), SerializedTokenCache = new int[0] },
+            }));
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                AssertTheDay(await LoadDay(PluginHost::Program.ReadTimeline(_fixture.Container, path)));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
