@@ -10,6 +10,7 @@ using Oblatix.CyveTor.Shared.CyveTorGrammar.QueryEvaluation;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CyveTorDatabaseInfo = ClientPlugins.Timelines.CyveTorDatabase.CyveTorDatabaseInfo;
 
 namespace ClientPlugins.Timelines.CyveTorSqLiteDatabase
 {

@@ -1,5 +1,5 @@
 // The database of a timeline's source address is the same as that of the older database file's timelines.
-global using CyveTorDatabaseInfo = ClientPlugins.Timelines.CyveTorDatabase.CyveTorDatabaseInfo;
+using CyveTorDatabaseInfo = ClientPlugins.Timelines.CyveTorDatabase.CyveTorDatabaseInfo;
 
 using Oblatix.CyveTor.Common.Servers.Repositories;
 

@@ -22,7 +22,7 @@ namespace Plugins.AutoCAD
             return application.ProcessName.Equals("Robot", StringComparison.InvariantCultureIgnoreCase);
         }
 
-        protected override DocumentInfo? GetDocumentInfo(ApplicationInfo application) => GetDocumentNameFromAcadDocument();
+        protected override DocumentInfo GetDocumentInfo(ApplicationInfo application) => GetDocumentNameFromAcadDocument()!;
 
         private DocumentInfo? GetDocumentNameFromAcadDocument()
         {

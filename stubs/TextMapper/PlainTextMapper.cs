@@ -1,6 +1,6 @@
-// Stand-in for the migrator's DpapiProtector (ITextMapper), which protects texts with Windows DPAPI for the current
-// user; DPAPI is Windows only. This mapper protects nothing: a text is kept as its UTF-8 bytes in Base64. It is
-// compiled into the migrator, which chooses it where the system is not Windows.
+// Stand-in for Windows DPAPI (outside code, Windows only), with which the migrator's own DpapiProtector (ITextMapper)
+// protects texts for the current user. This mapper protects nothing: a text is kept as its UTF-8 bytes in Base64. It
+// is compiled into the migrator, which chooses it in place of DpapiProtector where the system is not Windows.
 using System;
 using System.Text;
 
