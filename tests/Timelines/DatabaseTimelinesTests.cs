@@ -4,18 +4,18 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using ClientPlugins.Timelines.CyveTorDatabase;
+using ClientPlugins.Timelines.CyveTorDatabase.Wizard;
 using ClientPlugins.Timelines.CyveTorSqLiteDatabase;
 using CommonPlugins.Core;
 using CyveTor.Tests.Plugins;
 using Microsoft.Data.Sqlite;
 using Oblatix.CyveTor.Client.ActivityTimelines;
+using Oblatix.CyveTor.Client.Views;
 using Oblatix.CyveTor.Client.Views.DayView;
 using Oblatix.CyveTor.Common.Core;
-using Oblatix.CyveTor.Common.Servers.Repositories;
 using Oblatix.CyveTor.Plugins.Timelines;
 using Oblatix.CyveTor.Shared.Ioc;
 using Xunit;
-using CyveTorDatabaseTimelineInfo = ClientPlugins.Timelines.CyveTorDatabase.CyveTorDatabaseTimelineInfo;
 
 namespace CyveTor.Tests.Timelines
 {
@@ -85,17 +85,22 @@ namespace CyveTor.Tests.Timelines
         }
 
         [Fact]
-        public void SourceAddressKeepsThePasswordProtectedAndReadsBackTheSameDatabase()
+        public async Task WizardListsTheTimelinesOfTheFileAndAddsTheChosenOneWhoseDayLoads()
         {
-            var ipe = _container.GetInstance<IPE>();
-            var info = new CyveTorDatabaseTimelineInfo { Database = new CyveTorDatabaseInfo("/data/Old.sdf", "secret"), TimelineId = 2 };
+            var wizard = (AddCyveTorDatabaseSourceTimelineViewModel)_sourceTypes.AddTimelineViewModelFactories[CyveTorDatabaseLoaderPlugin.SourceTypeName]();
+            wizard.State = new TimelineEditorWizardState();
+            wizard.DatabasePath = CreateDatabase("Old.sdf", "CyveTorDatabase.sql");
+            wizard.LoadTimelinesCommand.Execute(null);
+            Assert.Equal(new[] { "Projects", "Tags" }, wizard.Timelines.Select(t => t.DisplayName));
 
-            var address = info.Format(ipe);
-            var parsed = CyveTorDatabaseTimelineInfo.Parse(address, ipe);
+            Assert.False(await wizard.CanMoveToNextPage());
+            wizard.SelectedTimeline = wizard.Timelines[1];
+            Assert.True(await wizard.CanMoveToNextPage());
 
-            Assert.DoesNotContain("secret", address);
-            Assert.Equal((info.Database, 2), (parsed.Database, parsed.TimelineId));
-            Assert.Null(CyveTorDatabaseTimelineInfo.Parse("/data/Old.sdf;;2", ipe).Database.Password);
+            var timeline = wizard.State.AddedTimelines.Single();
+            var (results, error) = await Load(timeline);
+            Assert.Null(error);
+            Assert.Equal(("Tags", "Weekly meeting"), (timeline.DisplayName, results[timeline].Activities.Single().DisplayName));
         }
 
         [Fact]
