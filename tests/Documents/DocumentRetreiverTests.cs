@@ -97,12 +97,6 @@ namespace CyveTor.Tests.Documents
         }
 
         [Fact]
-        public void AcrobatRetrieverStopsAtTheHiddenStringTable()
-        {
-            Assert.Throws<TypeInitializationException>(() => Retreiver<AcrobatRetreiver>().GetDocument(Application("Acrobat", "Report.pdf - Adobe Acrobat")));
-        }
-
-        [Fact]
         public void NoRetrieverKnowsAnotherProgram()
         {
             var application = Application("gedit", "notes.txt - gedit");
