@@ -8,19 +8,17 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text;
-using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using TagServices;
 
 namespace GoogleCalendarApi
 {
-    public class CalendarApiServer : IDisposable
+    public class CalendarApiServer : LoopbackServer
     {
         private const string BasePath = "/calendar/v3/";
 
         private readonly JObject _data;
-        private readonly HttpListener _listener = new HttpListener();
 
         public CalendarApiServer(string dataFile, int port)
         {
@@ -30,42 +28,18 @@ namespace GoogleCalendarApi
             }
 
             BaseUri = $"http://127.0.0.1:{port}{BasePath}";
-            _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            _listener.Start();
-            Task.Run(ServeAsync);
+            Start(port);
         }
 
         /// <summary>The address to give the client library.</summary>
         public string BaseUri { get; }
 
-        public void Dispose()
+        protected override string Answer(HttpListenerContext context)
         {
-            _listener.Close();
-        }
-
-        private async Task ServeAsync()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = await _listener.GetContextAsync();
-                }
-                catch (Exception) when (!_listener.IsListening)
-                {
-                    return;
-                }
-
-                var response = context.Response;
-                var answer = Answer(context.Request);
-                response.StatusCode = answer == null ? 404 : 200;
-                var body = Encoding.UTF8.GetBytes((answer ?? new JObject { ["error"] = new JObject { ["code"] = 404, ["message"] = "Not Found" } }).ToString(Formatting.None));
-                response.ContentType = "application/json; charset=UTF-8";
-                response.ContentLength64 = body.Length;
-                await response.OutputStream.WriteAsync(body, 0, body.Length);
-                response.Close();
-            }
+            var answer = Answer(context.Request);
+            context.Response.StatusCode = answer == null ? 404 : 200;
+            context.Response.ContentType = "application/json; charset=UTF-8";
+            return (answer ?? new JObject { ["error"] = new JObject { ["code"] = 404, ["message"] = "Not Found" } }).ToString(Formatting.None);
         }
 
         private JObject Answer(HttpListenerRequest request)

@@ -1,5 +1,6 @@
-// Stand-in support for the services outside the program that the tag sources ask (the tagging service, the
-// project's server): a small HTTP server on 127.0.0.1 answering a GET of "<request name>?<query>" with JSON.
+// Stand-in support for the servers outside the program that the stand-ins play (the tagging service, the project's
+// server, the web server behind a web timeline, Google's Calendar API): a small HTTP server on 127.0.0.1. By default
+// it answers a GET of "<request name>?<query>" with JSON.
 using System;
 using System.Collections.Specialized;
 using System.Net;
@@ -25,7 +26,19 @@ namespace TagServices
         }
 
         /// <summary>The JSON answer to a request; null when the request is not known.</summary>
-        protected abstract string Answer(string requestName, NameValueCollection query);
+        protected virtual string Answer(string requestName, NameValueCollection query)
+        {
+            return null;
+        }
+
+        /// <summary>The body of the answer to a request, whose status and headers it sets.</summary>
+        protected virtual string Answer(HttpListenerContext context)
+        {
+            var json = Answer(context.Request.Url.AbsolutePath.Trim('/'), context.Request.QueryString);
+            context.Response.StatusCode = json == null ? 404 : 200;
+            context.Response.ContentType = "application/json";
+            return json ?? "";
+        }
 
         private async Task ServeAsync()
         {
@@ -43,19 +56,21 @@ namespace TagServices
 
                 using (var response = context.Response)
                 {
+                    string answer;
                     try
                     {
-                        var json = Answer(context.Request.Url.AbsolutePath.Trim('/'), context.Request.QueryString);
-                        response.StatusCode = json == null ? 404 : 200;
-                        response.ContentType = "application/json";
-                        var body = Encoding.UTF8.GetBytes(json ?? "");
-                        await response.OutputStream.WriteAsync(body);
+                        answer = Answer(context);
                     }
                     catch (Exception exception)
                     {
                         Console.Error.WriteLine(exception.Message);
                         response.StatusCode = 500;
+                        answer = exception.Message;
                     }
+
+                    var body = Encoding.UTF8.GetBytes(answer);
+                    response.ContentLength64 = body.Length;
+                    await response.OutputStream.WriteAsync(body);
                 }
             }
         }

@@ -6,57 +6,34 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text;
 using System.Text.Json.Nodes;
-using System.Threading.Tasks;
 using System.Xml;
+using TagServices;
 
 namespace WebTimelineServer
 {
-    public class TimelineServer : IDisposable
+    public class TimelineServer : LoopbackServer
     {
-        private readonly HttpListener _listener = new HttpListener();
         private readonly string _timelineFile;
 
         public TimelineServer(string timelineFile, int port)
         {
             _timelineFile = timelineFile;
-            _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            _listener.Start();
-            Task.Run(ServeAsync);
+            Start(port);
         }
 
-        private async Task ServeAsync()
+        protected override string Answer(HttpListenerContext context)
         {
-            while (_listener.IsListening)
+            try
             {
-                HttpListenerContext context;
-                try
-                {
-                    context = await _listener.GetContextAsync();
-                }
-                catch (Exception) when (!_listener.IsListening)
-                {
-                    return;
-                }
-
-                using (var response = context.Response)
-                {
-                    string body;
-                    try
-                    {
-                        body = GetTimeline(ParseTime(context.Request, "FromTime"), ParseTime(context.Request, "ToTime"));
-                        response.ContentType = "application/json";
-                    }
-                    catch (FormatException exception)
-                    {
-                        response.StatusCode = (int)HttpStatusCode.BadRequest;
-                        body = exception.Message;
-                    }
-
-                    var bytes = Encoding.UTF8.GetBytes(body);
-                    await response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
-                }
+                var body = GetTimeline(ParseTime(context.Request, "FromTime"), ParseTime(context.Request, "ToTime"));
+                context.Response.ContentType = "application/json";
+                return body;
+            }
+            catch (FormatException exception)
+            {
+                context.Response.StatusCode = (int)HttpStatusCode.BadRequest;
+                return exception.Message;
             }
         }
 
@@ -78,11 +55,6 @@ namespace WebTimelineServer
             }
 
             return timeline.ToJsonString();
-        }
-
-        public void Dispose()
-        {
-            _listener.Close();
         }
     }
 }

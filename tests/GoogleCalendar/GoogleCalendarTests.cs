@@ -1,3 +1,5 @@
+extern alias GoogleStandIn;
+
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -6,7 +8,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using ClientPlugins.Timelines.GoogleCalendar;
-using GoogleCalendarApi;
+using GoogleStandIn::GoogleCalendarApi;
 using Newtonsoft.Json.Linq;
 using Oblatix.CyveTor.Client.ActivityTimelines;
 using Oblatix.CyveTor.Client.Views.DayView;

@@ -1,3 +1,5 @@
+extern alias WebStandIn;
+
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,7 +19,7 @@ using Oblatix.CyveTor.Common.Core;
 using Oblatix.CyveTor.Plugins.Timelines;
 using Oblatix.CyveTor.Shared.DayStartShift;
 using Oblatix.CyveTor.Shared.Ioc;
-using WebTimelineServer;
+using WebStandIn::WebTimelineServer;
 using Xunit;
 
 namespace CyveTor.Tests.WebSource
