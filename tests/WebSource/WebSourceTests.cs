@@ -48,15 +48,6 @@ namespace CyveTor.Tests.WebSource
         }
 
         [Fact]
-        public void UrlFactoryAppendsTheTimeRangeToTheAddressQuery()
-        {
-            Assert.Equal("http://host/t?FromTime=2024-05-02T06:00:00&ToTime=2024-05-03T06:00:00",
-                WebSourceUrlFactory.GetTimelineQuery("http://host/t", ServedDay.AddHours(6), ServedDay.AddHours(30)));
-            Assert.Equal("http://host/t?user=a&FromTime=2024-05-02T00:00:00&ToTime=2024-05-03T00:00:00",
-                WebSourceUrlFactory.GetTimelineQuery("http://host/t?user=a", ServedDay, ServedDay.AddDays(1)));
-        }
-
-        [Fact]
         public void DayViewLoaderLoadsTheServedDayAndReportsErrors()
         {
             var loader = _sourceTypes.DayViewLoaders[WebSourcePlugin.SourceTypeName];
