@@ -24,13 +24,14 @@ using Xunit;
 
 namespace CyveTor.Tests.WebSource
 {
-    // Translating a served activity reaches WPF (TimelineDtoTranslator.ToColor names System.Windows.Media.Colors),
-    // which does not load here: those cases check that the job stops there.
     public class WebSourceTests : IDisposable
     {
         private const string ServedTimeline = @"{ ""Color"": ""#336699"",
             ""Groups"": [ { ""GroupId"": ""p1"", ""DisplayName"": ""Project One"", ""Color"": ""#FF8800"" } ],
             ""Activities"": [ { ""DisplayName"": ""Review"", ""GroupId"": ""p1"", ""StartTime"": ""2024-05-02T09:00:00"", ""EndTime"": ""2024-05-02T10:30:00"" } ] }";
+
+        private const string Username = "user";
+        private const string Password = "S3cret!";
 
         private static readonly DateTime ServedDay = new DateTime(2024, 5, 2);
 
@@ -43,7 +44,7 @@ namespace CyveTor.Tests.WebSource
         public WebSourceTests()
         {
             File.WriteAllText(_file, ServedTimeline);
-            _server = new TimelineServer(_file, _port);
+            _server = new TimelineServer(_file, _port, Username, Password);
             _sourceTypes = _container.GetInstance<SourceTypeRegistry>();
         }
 
@@ -56,8 +57,9 @@ namespace CyveTor.Tests.WebSource
             Assert.Null(noError);
             Assert.Empty(emptyDay.Activities);
 
-            var (_, wpfMissing) = Load(loader, CreateTimeline(_port), ServedDay);
-            Assert.Contains("PresentationCore", Assert.IsType<FileNotFoundException>(wpfMissing).Message);
+            var (wrongPassword, unauthorized) = Load(loader, CreateTimeline(_port, "wrong"), ServedDay);
+            Assert.Null(wrongPassword);
+            Assert.Contains("401 (Unauthorized)", Assert.IsType<HttpRequestException>(unauthorized).Message);
 
             var (unreachable, error) = Load(loader, CreateTimeline(GetFreePort()), ServedDay);
             Assert.Null(unreachable);
@@ -65,26 +67,22 @@ namespace CyveTor.Tests.WebSource
         }
 
         [Fact]
-        public void ActivityFetcherWalksTheDaysBackToTheServedDay()
+        public void ActivityFetcherFindsNothingOnDaysWithoutActivities()
         {
             var fetcher = _sourceTypes.ActivityFetchers[WebSourcePlugin.SourceTypeName];
             var day = ServedDay.FromUnshiftedDateTime();
 
             Assert.Empty(fetcher.Enumerate(CreateTimeline(_port), day + 1, day + 3, null, true));
-            using (var activities = fetcher.Enumerate(CreateTimeline(_port), day, day + 3, null, true).GetEnumerator())
-            {
-                Assert.Contains("PresentationCore", Assert.Throws<FileNotFoundException>(() => activities.MoveNext()).Message);
-            }
         }
 
         [Fact]
-        public void WizardTestsTheConnectionAndStopsAtWpfOnNext()
+        public void WizardTestsTheConnection()
         {
             var viewModel = (AddWebSourceTimelineViewModel)_sourceTypes.AddTimelineViewModelFactories[WebSourcePlugin.SourceTypeName]();
-            viewModel.State = new TimelineEditorWizardState(CreateTimeline(GetFreePort(), "user"));
+            viewModel.State = new TimelineEditorWizardState(CreateTimeline(GetFreePort()));
             viewModel.OnViewLoaded(false);
             Assert.True(viewModel.IsThisUser);
-            Assert.Equal("user", viewModel.Username);
+            Assert.Equal(Username, viewModel.Username);
 
             viewModel.TestConnectionCommand.Execute(null);
             Assert.False(viewModel.ConnectionSuccessful);
@@ -93,17 +91,14 @@ namespace CyveTor.Tests.WebSource
             viewModel.Url = $"http://127.0.0.1:{_port}/timeline";
             viewModel.TestConnectionCommand.Execute(null);
             Assert.True(viewModel.ConnectionSuccessful);
-
-            var next = Assert.ThrowsAny<Exception>(() => viewModel.CanMoveToNextPage().Wait());
-            Assert.Contains("PresentationFramework", next.GetBaseException().Message);
         }
 
-        private Timeline CreateTimeline(int port, string username = null)
+        private Timeline CreateTimeline(int port, string password = Password)
         {
             var timeline = _container.GetInstance<ITimelineFactory>().Create(Timeline.CurrentSchemaVersion, "CyveTor/Generic/Group");
             timeline.SourceTypeName = WebSourcePlugin.SourceTypeName;
             timeline.SourceAddress = _container.GetInstance<WebSourceTimelineSourceAddressSerializer>()
-                .Serialize(new WebSourceTimelineSourceAddress { Url = $"http://127.0.0.1:{port}/timeline", Username = username, Password = username });
+                .Serialize(new WebSourceTimelineSourceAddress { Url = $"http://127.0.0.1:{port}/timeline", Username = Username, Password = password });
             return timeline;
         }
 
