@@ -1,62 +1,50 @@
 // Stand-in for the web server behind a custom web timeline (outside this program). It serves over loopback the
 // timeline of a JSON file it is given ({ "Color": "#RRGGBB", "Activities": [...], "Groups": [...] }, the shape the
 // client reads): GET <any path>?FromTime=...&ToTime=... answers the file's colour and groups, and those of its
-// activities that overlap that time range. It asks for no sign-in.
+// activities that overlap that time range. Given a user name and password, it answers 401 (Basic) a request that
+// does not carry them.
 using System;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.Json.Nodes;
-using System.Threading.Tasks;
 using System.Xml;
+using TagServices;
 
 namespace WebTimelineServer
 {
-    public class TimelineServer : IDisposable
+    public class TimelineServer : LoopbackServer
     {
-        private readonly HttpListener _listener = new HttpListener();
         private readonly string _timelineFile;
+        private readonly string _authorization;
 
-        public TimelineServer(string timelineFile, int port)
+        public TimelineServer(string timelineFile, int port, string username = null, string password = null)
         {
             _timelineFile = timelineFile;
-            _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            _listener.Start();
-            Task.Run(ServeAsync);
+            _authorization = username == null ? null : "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes($"{username}:{password}"));
+            Start(port);
         }
 
-        private async Task ServeAsync()
+        protected override string Answer(HttpListenerContext context)
         {
-            while (_listener.IsListening)
+            if (_authorization != null && context.Request.Headers["Authorization"] != _authorization)
             {
-                HttpListenerContext context;
-                try
-                {
-                    context = await _listener.GetContextAsync();
-                }
-                catch (Exception) when (!_listener.IsListening)
-                {
-                    return;
-                }
+                context.Response.StatusCode = (int)HttpStatusCode.Unauthorized;
+                context.Response.AddHeader("WWW-Authenticate", "Basic");
+                return "";
+            }
 
-                using (var response = context.Response)
-                {
-                    string body;
-                    try
-                    {
-                        body = GetTimeline(ParseTime(context.Request, "FromTime"), ParseTime(context.Request, "ToTime"));
-                        response.ContentType = "application/json";
-                    }
-                    catch (FormatException exception)
-                    {
-                        response.StatusCode = (int)HttpStatusCode.BadRequest;
-                        body = exception.Message;
-                    }
-
-                    var bytes = Encoding.UTF8.GetBytes(body);
-                    await response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
-                }
+            try
+            {
+                var body = GetTimeline(ParseTime(context.Request, "FromTime"), ParseTime(context.Request, "ToTime"));
+                context.Response.ContentType = "application/json";
+                return body;
+            }
+            catch (FormatException exception)
+            {
+                context.Response.StatusCode = (int)HttpStatusCode.BadRequest;
+                return exception.Message;
             }
         }
 
@@ -78,11 +66,6 @@ namespace WebTimelineServer
             }
 
             return timeline.ToJsonString();
-        }
-
-        public void Dispose()
-        {
-            _listener.Close();
         }
     }
 }
