@@ -10,6 +10,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource
 
 		private int _TagSourceInstanceId;
 
+		private string _Guid;
+
 		#endregion
 
 		#region Properties
@@ -32,8 +34,12 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource
 			set { _TagSourceInstanceId = value; }
 		}
 
+		public string Guid
+		{
+			get { return _Guid; }
+			set { _Guid = value; }
+		}
 
-		public string Guid { get; set; }
 		#endregion
 	}
 }

@@ -16,6 +16,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource
 
 		private int _DocumentId;
 
+		private string _Guid;
+
 		#endregion
 
 		#region Properties
@@ -56,8 +58,12 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource
 			set { _DocumentId = value; }
 		}
 
+		public string Guid
+		{
+			get { return _Guid; }
+			set { _Guid = value; }
+		}
 
-		public string Guid { get; set; }
 		#endregion
 	}
 }

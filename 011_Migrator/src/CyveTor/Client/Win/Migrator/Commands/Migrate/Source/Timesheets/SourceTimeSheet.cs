@@ -24,6 +24,18 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Timesheets
 
 		private string _NameTranslationKey;
 
+		private long _ThresholdMilliseconds;
+
+		private SourceTimeSheetAggregation _Aggregation;
+
+		private double? _WorkHoursLimit;
+
+		private bool _HideEmptyDays;
+
+		private double? _TotalHoursDailyLimit;
+
+		private bool _RoundTotals;
+
 		#endregion
 
 		#region Properties
@@ -82,13 +94,42 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Timesheets
 			set { _NameTranslationKey = value; }
 		}
 
+		public long ThresholdMilliseconds
+		{
+			get { return _ThresholdMilliseconds; }
+			set { _ThresholdMilliseconds = value; }
+		}
 
-		public long ThresholdMilliseconds { get; set; }
-		public SourceTimeSheetAggregation Aggregation { get; set; }
-		public double? WorkHoursLimit { get; set; }
-		public bool HideEmptyDays { get; set; }
-		public double? TotalHoursDailyLimit { get; set; }
-		public bool RoundTotals { get; set; }
+		public SourceTimeSheetAggregation Aggregation
+		{
+			get { return _Aggregation; }
+			set { _Aggregation = value; }
+		}
+
+		public double? WorkHoursLimit
+		{
+			get { return _WorkHoursLimit; }
+			set { _WorkHoursLimit = value; }
+		}
+
+		public bool HideEmptyDays
+		{
+			get { return _HideEmptyDays; }
+			set { _HideEmptyDays = value; }
+		}
+
+		public double? TotalHoursDailyLimit
+		{
+			get { return _TotalHoursDailyLimit; }
+			set { _TotalHoursDailyLimit = value; }
+		}
+
+		public bool RoundTotals
+		{
+			get { return _RoundTotals; }
+			set { _RoundTotals = value; }
+		}
+
 		#endregion
 	}
 }
