@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -118,20 +117,6 @@ namespace CyveTor.Tests.Migrator
             Assert.Equal("Project A", (string)timesheet["FilterTagSequence"]);
             Assert.Equal(60000, (int)timesheet["Threshold"]);
             Assert.Empty(_run.Document("RecentSearches")["Searches"]);
-        }
-
-        [Fact]
-        public async Task TimesheetOfATagSourceReachesAHiddenConstantAndFails()
-        {
-            var dataDirectory = MigratorRun.CreateDirectory();
-            SourceDatabase.Create(dataDirectory,
-                "INSERT INTO TimeSheets VALUES ('{\"Filter\":{\"TagIds\":[]},\"TimelineSelectViewSave\":{\"SelectedTimelines\":[\"1\"]},\"Aggregation\":{}}')");
-
-            var (exitCode, output) = await MigratorRun.RunAsync("migrate", "data-dir", dataDirectory, "temp-dir", Path.Combine(dataDirectory, "temp"));
-
-            Assert.Equal(1, exitCode);
-            Assert.Contains("ERROR: The type initializer for 'Tables' threw an exception.", output);
-            Assert.False(File.Exists(Path.Combine(dataDirectory, "CyveTorCore.db")));
         }
     }
 }

@@ -52,10 +52,10 @@ CREATE TABLE Activities (ActivityId INT, Key NVARCHAR(100), Type INT, ComponentC
         /// <summary>The JSON texts of the target database's documents of a collection, in the order they were written.</summary>
         public static string[] Documents(string databasePath, string collection)
         {
-            return Query(databasePath, $"SELECT Document FROM Documents WHERE Collection = '{collection}' ORDER BY rowid");
+            return Query(databasePath, "SELECT Document FROM Documents WHERE Collection = @collection ORDER BY rowid", new SqliteParameter("@collection", collection));
         }
 
-        public static string[] Query(string databasePath, string sql)
+        public static string[] Query(string databasePath, string sql, params SqliteParameter[] parameters)
         {
             using (var connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = databasePath, Mode = SqliteOpenMode.ReadOnly, Pooling = false }.ConnectionString))
             {
@@ -63,6 +63,7 @@ CREATE TABLE Activities (ActivityId INT, Key NVARCHAR(100), Type INT, ComponentC
                 using (var command = connection.CreateCommand())
                 {
                     command.CommandText = sql;
+                    command.Parameters.AddRange(parameters);
                     using (var reader = command.ExecuteReader())
                     {
                         var rows = new System.Collections.Generic.List<string>();
