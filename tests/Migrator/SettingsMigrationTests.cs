@@ -22,16 +22,22 @@ namespace CyveTor.Tests.Migrator
                 "INSERT INTO Settings VALUES ('QuickBooksExportSettings', '{\"ApplicationId\":\"app\",\"RealmId\":\"realm\",\"SkipLastNSeconds\":30,\"UnitPrice\":12.5}')",
                 "INSERT INTO Settings VALUES ('DisplayedTags', '3')",
                 "INSERT INTO TagShortcuts VALUES ('{\"TagGroups\":[\"Project A\",\"Meeting\"],\"Notes\":\"standup\",\"Key\":\"m\"}')",
-                "INSERT INTO Servers VALUES (2, 'jira', 'https://127.0.0.1:9443', '1.0', '', 0)",
+                "INSERT INTO Servers VALUES (2, 'jira', 'https://127.0.0.1:9443', '1.0', NULL, 0)",
                 "INSERT INTO Servers VALUES (1, '', 'https://127.0.0.1:8443', '5.1', 'token-1', 1)",
                 "INSERT INTO ServerObjects VALUES (1, 'Server', '{\"Username\":\"anna\",\"Password\":\"secret\",\"SyncInterval\":15}')",
                 "INSERT INTO TagSourceInstances VALUES ('g-7', '{\"ServiceProviderId\":\"CyveTor.TagSource.ServerTags\",\"Name\":\"Server tags\",\"SerializedSettings\":\"{\\\"ServerId\\\":1}\",\"DocumentId\":7}')",
                 "INSERT INTO TagSourceInstances VALUES ('g-9', '{\"ServiceProviderId\":\"CyveTor.TagSource.ServerTags\",\"Name\":\"Other server tags\",\"SerializedSettings\":\"{\\\"ServerId\\\":2}\",\"DocumentId\":9}')",
                 "INSERT INTO TagSourceInstances VALUES ('g-8', '{\"ServiceProviderId\":\"CyveTor.TagSource.Local\",\"Name\":\"My tags\",\"StartingTags\":[\"Project A\"],\"SerializedSettings\":\"{\\\"Color\\\":5}\",\"DocumentId\":8}')",
                 "INSERT INTO TagSourceInstanceCaches VALUES ('g-8', '{\"Tags\":[{\"Tags\":[\"Project A\",\"Meeting\"],\"Notes\":\"standup\"}],\"Timestamp\":\"t-1\",\"TagSourceInstanceId\":8}')",
-                "INSERT INTO StatisticsGroup VALUES (0, 0, '', 0, '', 0, 0, 0)",
-                "INSERT INTO Statistics VALUES (5, 'pc', '', 0, '', '', 0, '', '2024-01-01 08:00:00', '2024-01-01 09:00:00', 3600)",
+                "INSERT INTO StatisticsGroup VALUES (2, 0, '', 0, '', 0, 0, 0)",
+                "INSERT INTO StatisticsGroup VALUES (5, 0, '', 0, '', 0, 0, 0)",
+                "INSERT INTO Statistics VALUES (5, 'pc', '', 0, '', '', 0, '', '2024-01-01 08:00:00', '2024-01-01 09:00:00', 3600, 5, 0, 'Input', 0, 'Day', 1)",
+                "INSERT INTO Statistics VALUES (0, 'pc', '', 0, '', '', 0, '', '2024-01-01 08:00:00', '2024-01-01 09:00:00', 3600, 2, 0, 'Clients', 0, 'Week', 0)",
                 "INSERT INTO TopStatistics VALUES (5, 'UserInput', '', 10)",
+                "INSERT INTO GroupStatistics VALUES (21, '')",
+                "INSERT INTO GroupStatisticsGroup VALUES (0, 21, 0, 0)",
+                "INSERT INTO Groups VALUES (21, 'acme', 'ACME', 0, 0, 0, '', '', 0, 0, 11)",
+                "INSERT INTO Folders VALUES (11, 'clients', NULL, 'Clients', 1)",
                 "INSERT INTO TimeSheets VALUES ('{\"DateRangeViewSave\":{\"DateRangeType\":1,\"From\":738000,\"To\":738006},\"Filter\":{\"TagSequence\":\"Project A\",\"ExactMatch\":true,\"TagIds\":[]},\"TimelineSelectViewSave\":{\"SelectedTimelines\":[]},\"Aggregation\":{\"AggregateTags\":true},\"ThresholdMilliseconds\":60000}')");
 
             (ExitCode, Output) = MigratorRun.RunAsync("migrate", "data-dir", DataDirectory, "temp-dir", Path.Combine(DataDirectory, "temp")).GetAwaiter().GetResult();
@@ -81,11 +87,13 @@ namespace CyveTor.Tests.Migrator
         }
 
         [Fact]
-        public void StatisticsAreMigrated()
+        public void StatisticsGoUnderTheirOwnGroupWithTheirNamesAndFolderKeys()
         {
-            var statistic = _run.Document("StatisticsGroupDto")["Statistics"].Single();
-            Assert.Equal(10, (int)statistic["TopCount"]);
-            Assert.Equal(1, (int)statistic["TopType"]);
+            var groups = SourceDatabase.Documents(_run.TargetPath, "StatisticsGroupDto").Select(JObject.Parse).ToArray();
+            var clients = groups[0]["Statistics"].Single();
+            var input = groups[1]["Statistics"].Single();
+            Assert.Equal(("Clients", "ACME", 1), ((string)clients["Name"], (string)clients["GroupKeys"].Single()["Key"], (int)clients["GroupKeys"][0]["ReportGroupType"]));
+            Assert.Equal(("Input", 10, 1), ((string)input["Name"], (int)input["TopCount"], (int)input["TopType"]));
         }
 
         [Fact]

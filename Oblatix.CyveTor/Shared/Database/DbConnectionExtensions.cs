@@ -10,8 +10,19 @@ namespace Oblatix.CyveTor.Shared.Database
     /// </summary>
     public static class DbConnectionExtensions
     {
+        /// <summary>The values of each row of a query by column position, null for a NULL column.</summary>
+        public static IEnumerable<object[]> ExecuteReader(this IDbConnection connection, string sql, params KeyValuePair<string, object>[] parameters)
+        {
+            foreach (var record in connection.Enumerate(sql, parameters))
+            {
+                var values = new object[record.FieldCount];
+                record.GetValues(values);
+                yield return Array.ConvertAll(values, value => value is DBNull ? null : value);
+            }
+        }
+
         /// <summary>The rows of a query, each while the reader stands on it.</summary>
-        public static IEnumerable<IDataRecord> ExecuteReader(this IDbConnection connection, string sql, params KeyValuePair<string, object>[] parameters)
+        public static IEnumerable<IDataRecord> Enumerate(this IDbConnection connection, string sql, params KeyValuePair<string, object>[] parameters)
         {
             using (var command = CreateCommand(connection, sql, parameters))
             using (var reader = command.ExecuteReader())
@@ -21,11 +32,6 @@ namespace Oblatix.CyveTor.Shared.Database
                     yield return reader;
                 }
             }
-        }
-
-        public static IEnumerable<IDataRecord> Enumerate(this IDbConnection connection, string sql, params KeyValuePair<string, object>[] parameters)
-        {
-            return connection.ExecuteReader(sql, parameters);
         }
 
         /// <summary>The first column of the first row, or the default when there is none.</summary>

@@ -194,6 +194,11 @@ SELECT
 FROM {SourceGroup.TableName}
 WHERE {SourceGroup.GroupId_ColumnName} IN ({String.Join(", ", groupIds)})";
 
+            var sqlFolderId = $@"
+SELECT {nameof(SourceGroup.FolderId)}
+FROM {SourceGroup.TableName}
+WHERE {SourceGroup.GroupId_ColumnName} = @groupId";
+
             foreach (var result in connection.ExecuteReader(sql))
             {
                 cancellationToken.ThrowIfCancellationRequested();
@@ -208,7 +213,8 @@ WHERE {SourceGroup.GroupId_ColumnName} IN ({String.Join(", ", groupIds)})";
                     color: (string) result[6],
                     tagPrefix: (string) result[7],
                     cutOffLimit: (int) (long) result[8],
-                    cutOffShow: (int) (long) result[9]);
+                    cutOffShow: (int) (long) result[9],
+                    folderId: connection.ExecuteScalar<int?>(sqlFolderId, new KeyValuePair<string, object>("@groupId", result[0])));
             }
         }
 
@@ -235,6 +241,11 @@ SELECT
 FROM {SourceGroup.TableName}
 WHERE {SourceGroup.Key_ColumnName} IN ({String.Join(", ", groupKeys.Select(i => $"\'{i?.Replace("'", "''")}\'"))})";
 
+            var sqlFolderId = $@"
+SELECT {nameof(SourceGroup.FolderId)}
+FROM {SourceGroup.TableName}
+WHERE {SourceGroup.GroupId_ColumnName} = @groupId";
+
             foreach (var result in connection.ExecuteReader(sql))
             {
                 cancellationToken.ThrowIfCancellationRequested();
@@ -249,7 +260,8 @@ WHERE {SourceGroup.Key_ColumnName} IN ({String.Join(", ", groupKeys.Select(i => 
                     color: (string) result[6],
                     tagPrefix: (string) result[7],
                     cutOffLimit: (int) (long) result[8],
-                    cutOffShow: (int) (long) result[9]);
+                    cutOffShow: (int) (long) result[9],
+                    folderId: connection.ExecuteScalar<int?>(sqlFolderId, new KeyValuePair<string, object>("@groupId", result[0])));
             }
         }
 
@@ -352,6 +364,17 @@ SELECT
                 $@"FROM Activities
 WHERE TimelineID = {timelineId}");
 
+            var sqlValues = $@"
+SELECT
+      {nameof(SourceActivity.GroupId)}
+    , {nameof(SourceActivity.GroupListId)}
+    , {nameof(SourceActivity.StartLocalTime)}
+    , {nameof(SourceActivity.EndLocalTime)}
+    , {nameof(SourceActivity.Title)}
+    , {nameof(SourceActivity.TextData)}
+FROM Activities
+WHERE {nameof(SourceActivity.ActivityId)} = @activityId";
+
             IDisposable operation = ApplicationOperationMonitor.Instance.CreateRootOperation("SourceDatabaseReader.GetActivities");
             try
             {
@@ -361,6 +384,8 @@ WHERE TimelineID = {timelineId}");
                     operation = null;
 
                     cancellationToken.ThrowIfCancellationRequested();
+
+                    var values = connection.ExecuteReader(sqlValues, new KeyValuePair<string, object>("@activityId", result[0])).Single();
 
                     yield return new SourceActivity(
                         activityId: (int) result[0],
@@ -372,7 +397,15 @@ WHERE TimelineID = {timelineId}");
                             key: (string) result[5],
                             info: (string) result[6]),
                         timelineId: (int) result[7],
-                        guid: (string) result[8]);
+                        guid: (string) result[8])
+                    {
+                        GroupId = (int?) values[0],
+                        GroupListId = (int?) values[1],
+                        StartLocalTime = (DateTime?) values[2],
+                        EndLocalTime = (DateTime?) values[3],
+                        Title = (string) values[4],
+                        TextData = (string) values[5]
+                    };
                 }
             }
             finally
@@ -492,9 +525,22 @@ SELECT
     , {nameof(SourceDbStatistics.Duration)}
 FROM {SourceDbStatistics.TableName}";
 
+            var sqlValues = $@"
+SELECT
+    {nameof(SourceDbStatistics.StatisticsGroupId)}
+    , {nameof(SourceDbStatistics.TimelineId)}
+    , {nameof(SourceDbStatistics.Name)}
+    , {nameof(SourceDbStatistics.Position)}
+    , {nameof(SourceDbStatistics.Interval)}
+    , {nameof(SourceDbStatistics.Compact)}
+FROM {SourceDbStatistics.TableName}
+WHERE {nameof(SourceDbStatistics.Id)} = @id";
+
             foreach (var result in connection.ExecuteReader(sql))
             {
                 cancellationToken.ThrowIfCancellationRequested();
+
+                var values = connection.ExecuteReader(sqlValues, new KeyValuePair<string, object>("@id", result[0])).Single();
 
                 yield return new SourceDbStatistics
                 {
@@ -508,7 +554,13 @@ FROM {SourceDbStatistics.TableName}";
                     GroupImportDateTime = (string) result[7],
                     StartTime = (DateTime) result[8],
                     EndTime = (DateTime) result[9],
-                    Duration = (long) result[10]
+                    Duration = (long) result[10],
+                    StatisticsGroupId = (int) values[0],
+                    TimelineId = (int) values[1],
+                    Name = (string) values[2],
+                    Position = (int) values[3],
+                    Interval = (string) values[4],
+                    Compact = (bool) values[5]
                 };
             }
         }

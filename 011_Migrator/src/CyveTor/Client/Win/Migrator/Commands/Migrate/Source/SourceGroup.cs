@@ -94,8 +94,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 		public string SourceDisplayName { get; }
 		public string DisplaySource { get; }
 
-		public SourceGroup(int groupId, string key, string name, bool doesAutomaticallyTransferInSync, bool doesAutomaticallyTransferInSyncToEditor, int automaticSyncType, string color, string tagPrefix, int cutOffLimit, int cutOffShow)
-			: this(groupId, name, string.IsNullOrEmpty(color) ? 0 : ColorHelper.ToRgb(color), null, null, null, null, key, false, false)
+		public SourceGroup(int groupId, string key, string name, bool doesAutomaticallyTransferInSync, bool doesAutomaticallyTransferInSyncToEditor, int automaticSyncType, string color, string tagPrefix, int cutOffLimit, int cutOffShow, int? folderId)
+			: this(groupId, name, string.IsNullOrEmpty(color) ? 0 : ColorHelper.ToRgb(color), null, null, folderId, null, key, false, false)
 		{
 			DoesAutomaticallyTransferInSync = doesAutomaticallyTransferInSync;
 			DoesAutomaticallyTransferInSyncToEditor = doesAutomaticallyTransferInSyncToEditor;
