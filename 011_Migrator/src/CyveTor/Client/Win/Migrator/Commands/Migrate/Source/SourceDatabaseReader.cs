@@ -23,6 +23,11 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
     {
         readonly string _connectionString;
 
+        const string SqlGroupFolderId = $@"
+SELECT {nameof(SourceGroup.FolderId)}
+FROM {SourceGroup.TableName}
+WHERE {SourceGroup.GroupId_ColumnName} = @groupId";
+
         public SourceDatabaseReader(
             string databasePath,
             string databasePassword)
@@ -194,11 +199,6 @@ SELECT
 FROM {SourceGroup.TableName}
 WHERE {SourceGroup.GroupId_ColumnName} IN ({String.Join(", ", groupIds)})";
 
-            var sqlFolderId = $@"
-SELECT {nameof(SourceGroup.FolderId)}
-FROM {SourceGroup.TableName}
-WHERE {SourceGroup.GroupId_ColumnName} = @groupId";
-
             foreach (var result in connection.ExecuteReader(sql))
             {
                 cancellationToken.ThrowIfCancellationRequested();
@@ -214,7 +214,7 @@ WHERE {SourceGroup.GroupId_ColumnName} = @groupId";
                     tagPrefix: (string) result[7],
                     cutOffLimit: (int) (long) result[8],
                     cutOffShow: (int) (long) result[9],
-                    folderId: connection.ExecuteScalar<int?>(sqlFolderId, new KeyValuePair<string, object>("@groupId", result[0])));
+                    folderId: connection.ExecuteScalar<int?>(SqlGroupFolderId, new KeyValuePair<string, object>("@groupId", result[0])));
             }
         }
 
@@ -241,11 +241,6 @@ SELECT
 FROM {SourceGroup.TableName}
 WHERE {SourceGroup.Key_ColumnName} IN ({String.Join(", ", groupKeys.Select(i => $"\'{i?.Replace("'", "''")}\'"))})";
 
-            var sqlFolderId = $@"
-SELECT {nameof(SourceGroup.FolderId)}
-FROM {SourceGroup.TableName}
-WHERE {SourceGroup.GroupId_ColumnName} = @groupId";
-
             foreach (var result in connection.ExecuteReader(sql))
             {
                 cancellationToken.ThrowIfCancellationRequested();
@@ -261,7 +256,7 @@ WHERE {SourceGroup.GroupId_ColumnName} = @groupId";
                     tagPrefix: (string) result[7],
                     cutOffLimit: (int) (long) result[8],
                     cutOffShow: (int) (long) result[9],
-                    folderId: connection.ExecuteScalar<int?>(sqlFolderId, new KeyValuePair<string, object>("@groupId", result[0])));
+                    folderId: connection.ExecuteScalar<int?>(SqlGroupFolderId, new KeyValuePair<string, object>("@groupId", result[0])));
             }
         }
 
