@@ -29,14 +29,17 @@ namespace CyveTor.Tests.Migrator
                 "INSERT INTO TagSourceInstances VALUES ('g-9', '{\"ServiceProviderId\":\"CyveTor.TagSource.ServerTags\",\"Name\":\"Other server tags\",\"SerializedSettings\":\"{\\\"ServerId\\\":2}\",\"DocumentId\":9}')",
                 "INSERT INTO TagSourceInstances VALUES ('g-8', '{\"ServiceProviderId\":\"CyveTor.TagSource.Local\",\"Name\":\"My tags\",\"StartingTags\":[\"Project A\"],\"SerializedSettings\":\"{\\\"Color\\\":5}\",\"DocumentId\":8}')",
                 "INSERT INTO TagSourceInstanceCaches VALUES ('g-8', '{\"Tags\":[{\"Tags\":[\"Project A\",\"Meeting\"],\"Notes\":\"standup\"}],\"Timestamp\":\"t-1\",\"TagSourceInstanceId\":8}')",
-                "INSERT INTO StatisticsGroup VALUES (2, 0, '', 0, '', 0, 0, 0)",
-                "INSERT INTO StatisticsGroup VALUES (5, 0, '', 0, '', 0, 0, 0)",
+                "INSERT INTO StatisticsGroup VALUES (2, 0, '', 0, '', 0, 0, 0, 'Clients', 3, 1, 12, 1)",
+                "INSERT INTO StatisticsGroup VALUES (5, 0, '', 0, '', 0, 0, 0, 'Input', 0, 2, NULL, NULL)",
                 "INSERT INTO Statistics VALUES (5, 'pc', '', 0, '', '', 0, '', '2024-01-01 08:00:00', '2024-01-01 09:00:00', 3600, 5, 0, 'Input', 0, 'Day', 1)",
-                "INSERT INTO Statistics VALUES (0, 'pc', '', 0, '', '', 0, '', '2024-01-01 08:00:00', '2024-01-01 09:00:00', 3600, 2, 0, 'Clients', 0, 'Week', 0)",
-                "INSERT INTO TopStatistics VALUES (5, 'UserInput', '', 10)",
-                "INSERT INTO GroupStatistics VALUES (21, '')",
-                "INSERT INTO GroupStatisticsGroup VALUES (0, 21, 0, 0)",
+                "INSERT INTO Statistics VALUES (7, 'pc', '', 0, '', '', 0, '', '2024-01-01 08:00:00', '2024-01-01 09:00:00', 3600, 2, 0, 'Clients', 0, 'Week', 0)",
+                "INSERT INTO TopStatistics VALUES (5, 'UserInput', '', 10, 11)",
+                "INSERT INTO GroupStatistics VALUES (21, '', 7, 'Or')",
+                "INSERT INTO GroupStatisticsGroup VALUES (0, 21, 0, 0, 7, NULL)",
+                "INSERT INTO GroupStatisticsGroup VALUES (0, 22, 1, 0, 7, NULL)",
+                "INSERT INTO GroupStatisticsGroup VALUES (0, NULL, 2, 0, 7, 11)",
                 "INSERT INTO Groups VALUES (21, 'acme', 'ACME', 0, 0, 0, '', '', 0, 0, 11)",
+                "INSERT INTO Groups VALUES (22, 'globex', 'Globex', 0, 0, 0, '', '', 0, 0, 11)",
                 "INSERT INTO Folders VALUES (11, 'clients', NULL, 'Clients', 1)",
                 "INSERT INTO TimeSheets VALUES ('{\"DateRangeViewSave\":{\"DateRangeType\":1,\"From\":738000,\"To\":738006},\"Filter\":{\"TagSequence\":\"Project A\",\"ExactMatch\":true,\"TagIds\":[]},\"TimelineSelectViewSave\":{\"SelectedTimelines\":[]},\"Aggregation\":{\"AggregateTags\":true},\"ThresholdMilliseconds\":60000}')");
 
@@ -92,8 +95,12 @@ namespace CyveTor.Tests.Migrator
             var groups = SourceDatabase.Documents(_run.TargetPath, "StatisticsGroupDto").Select(JObject.Parse).ToArray();
             var clients = groups[0]["Statistics"].Single();
             var input = groups[1]["Statistics"].Single();
-            Assert.Equal(("Clients", "ACME", 1), ((string)clients["Name"], (string)clients["GroupKeys"].Single()["Key"], (int)clients["GroupKeys"][0]["ReportGroupType"]));
-            Assert.Equal(("Input", 10, 1), ((string)input["Name"], (int)input["TopCount"], (int)input["TopType"]));
+            Assert.Equal(("Clients", 1, 3, 12), ((string)groups[0]["Name"], (int)groups[0]["DisplayOrder"], (int)groups[0]["StatisticsGroupType"], (int)groups[0]["ChartType"]));
+            Assert.Equal("Input", (string)groups[1]["Name"]);
+            Assert.Equal(("Clients", "Or", 1), ((string)clients["Name"], (string)clients["Operator"], (int)clients["GroupKeys"][0]["ReportGroupType"]));
+            Assert.Equal(new[] { "ACME", "Globex" }, clients["GroupKeys"].Select(k => (string)k["Key"]));
+            Assert.Equal("Clients", (string)clients["FolderKeys"].Single());
+            Assert.Equal(("Input", 10, 1, "Clients"), ((string)input["Name"], (int)input["TopCount"], (int)input["TopType"], (string)input["FolderKey"]));
         }
 
         [Fact]

@@ -17,11 +17,11 @@ CREATE TABLE TimelineShares (TimelineShareID INT, ServerID INT, TimelineKey NVAR
 CREATE TABLE TagSourceInstances (TagSourceInstanceGuid NVARCHAR(50), Document NTEXT);
 CREATE TABLE TagSourceInstanceCaches (TagSourceInstanceGuid NVARCHAR(50), Document NTEXT);
 CREATE TABLE TimelineObjects (TimelineObjectKey NVARCHAR(100), ExportApplicationId NVARCHAR(100), Type NVARCHAR(100), Document NTEXT);
-CREATE TABLE StatisticsGroup (StatisticsId INT, ParentGroupId INT, ParentGroupImportDateTime NVARCHAR(50), GroupId INT, GroupImportDateTime NVARCHAR(50), GroupIndex INT, ParentIndex INT, FolderId INT);
+CREATE TABLE StatisticsGroup (StatisticsId INT, ParentGroupId INT, ParentGroupImportDateTime NVARCHAR(50), GroupId INT, GroupImportDateTime NVARCHAR(50), GroupIndex INT, ParentIndex INT, FolderId INT, Name NVARCHAR(100), FirstImportedDate INT, LastImportedDate INT, ImportedStatisticsCount INT, Compact INT);
 CREATE TABLE Statistics (Id INT, ComputerName NVARCHAR(100), Memo NVARCHAR(100), FolderId INT, FolderKey NVARCHAR(100), FolderStructurePath NVARCHAR(100), GroupId INT, GroupImportDateTime NVARCHAR(50), StartTime DATETIME, EndTime DATETIME, Duration BIGINT, StatisticsGroupId INT, TimelineId INT, Name NVARCHAR(100), Position INT, Interval NVARCHAR(50), Compact BIT);
-CREATE TABLE TopStatistics (ItemId INT, ItemType NVARCHAR(50), ImportDateTime NVARCHAR(50), ItemCount INT);
-CREATE TABLE GroupStatistics (GroupId INT, ImportDateTime NVARCHAR(50));
-CREATE TABLE GroupStatisticsGroup (ParentGroupId INT, GroupId INT, GroupIndex INT, ParentIndex INT);
+CREATE TABLE TopStatistics (ItemId INT, ItemType NVARCHAR(50), ImportDateTime NVARCHAR(50), ItemCount INT, GroupId INT);
+CREATE TABLE GroupStatistics (GroupId INT, ImportDateTime NVARCHAR(50), GroupStatisticsId INT, Operator NVARCHAR(10));
+CREATE TABLE GroupStatisticsGroup (ParentGroupId INT, GroupId INT, GroupIndex INT, ParentIndex INT, GroupStatisticsId INT, FolderId INT);
 CREATE TABLE Timelines (TimelineID INT, Key NVARCHAR(100), Name NVARCHAR(100), LastRefreshTime INT, DuplicateDetectionMinimalDuration NVARCHAR(100), DuplicateDetectionMaximalDistanceFromStartTime NVARCHAR(100), DuplicateDetectionMaximalDistanceFromEndTime NVARCHAR(400), DuplicateDetectionMaximalGapDuration INT, BestPeriodDeterminationMinimalDuration NTEXT);
 CREATE TABLE Folders (FolderId INT, Key NVARCHAR(100), ParentFolderId BIGINT, Name NVARCHAR(400), TimelineId INT);
 CREATE TABLE Groups (GroupId INT, Key NVARCHAR(100), Name NVARCHAR(400), DoesAutomaticallyTransferInSync BIT, DoesAutomaticallyTransferInSyncToEditor BIT, AutomaticSyncType BIGINT, Color NVARCHAR(20), TagPrefix NVARCHAR(50), CutOffLimit BIGINT, CutOffShow BIGINT, FolderId INT);

@@ -428,14 +428,27 @@ SELECT
     , {nameof(SourceDbGroupStatistics.ImportDateTime)}
 FROM {SourceDbGroupStatistics.TableName}";
 
+            var sqlValues = $@"
+SELECT
+    {nameof(SourceDbGroupStatistics.GroupStatisticsId)}
+    , {nameof(SourceDbGroupStatistics.Operator)}
+FROM {SourceDbGroupStatistics.TableName}
+WHERE {nameof(SourceDbGroupStatistics.GroupId)} = @groupId AND {nameof(SourceDbGroupStatistics.ImportDateTime)} = @importDateTime";
+
             foreach (var result in connection.ExecuteReader(sql))
             {
                 cancellationToken.ThrowIfCancellationRequested();
 
+                var values = connection.ExecuteReader(sqlValues,
+                    new KeyValuePair<string, object>("@groupId", result[0]),
+                    new KeyValuePair<string, object>("@importDateTime", result[1])).First();
+
                 yield return new SourceDbGroupStatistics
                 {
                     GroupId = (int) result[0],
-                    ImportDateTime = (string) result[1]
+                    ImportDateTime = (string) result[1],
+                    GroupStatisticsId = (int) values[0],
+                    Operator = (string) values[1]
                 };
             }
         }
@@ -455,6 +468,11 @@ SELECT
     , {nameof(SourceDbTopStatistics.ItemCount)}
 FROM {SourceDbTopStatistics.TableName}";
 
+            var sqlGroupId = $@"
+SELECT {nameof(SourceDbTopStatistics.GroupId)}
+FROM {SourceDbTopStatistics.TableName}
+WHERE {nameof(SourceDbTopStatistics.ItemId)} = @itemId";
+
             foreach (var result in connection.ExecuteReader(sql))
             {
                 cancellationToken.ThrowIfCancellationRequested();
@@ -464,7 +482,8 @@ FROM {SourceDbTopStatistics.TableName}";
                     ItemId = (int) result[0],
                     ItemType = (string) result[1],
                     ImportDateTime = (string) result[2],
-                    ItemCount = (int) result[3]
+                    ItemCount = (int) result[3],
+                    GroupId = connection.ExecuteScalar<int?>(sqlGroupId, new KeyValuePair<string, object>("@itemId", result[0]))
                 };
             }
         }
@@ -484,16 +503,33 @@ SELECT
     , {nameof(SourceDbGroupStatisticsGroup.ParentIndex)}
 FROM {SourceDbGroupStatisticsGroup.TableName}";
 
+            var sqlValues = $@"
+SELECT
+    {nameof(SourceDbGroupStatisticsGroup.GroupStatisticsId)}
+    , {nameof(SourceDbGroupStatisticsGroup.FolderId)}
+FROM {SourceDbGroupStatisticsGroup.TableName}
+WHERE {nameof(SourceDbGroupStatisticsGroup.ParentGroupId)} = @parentGroupId
+    AND ({nameof(SourceDbGroupStatisticsGroup.GroupId)} = @groupId OR {nameof(SourceDbGroupStatisticsGroup.GroupId)} IS NULL AND @groupId IS NULL)
+    AND {nameof(SourceDbGroupStatisticsGroup.GroupIndex)} = @groupIndex AND {nameof(SourceDbGroupStatisticsGroup.ParentIndex)} = @parentIndex";
+
             foreach (var result in connection.ExecuteReader(sql))
             {
                 cancellationToken.ThrowIfCancellationRequested();
 
+                var values = connection.ExecuteReader(sqlValues,
+                    new KeyValuePair<string, object>("@parentGroupId", result[0]),
+                    new KeyValuePair<string, object>("@groupId", result[1]),
+                    new KeyValuePair<string, object>("@groupIndex", result[2]),
+                    new KeyValuePair<string, object>("@parentIndex", result[3])).First();
+
                 yield return new SourceDbGroupStatisticsGroup
                 {
                     ParentGroupId = (int) result[0],
-                    GroupId = (int) result[1],
+                    GroupId = (int?) result[1],
                     GroupIndex = (int) result[2],
-                    ParentIndex = (int) result[3]
+                    ParentIndex = (int) result[3],
+                    GroupStatisticsId = (int) values[0],
+                    FolderId = (int?) values[1]
                 };
             }
         }
@@ -579,9 +615,21 @@ SELECT
     , {nameof(SourceDbStatisticsGroup.FolderId)}
 FROM {SourceDbStatisticsGroup.TableName}";
 
+            var sqlValues = $@"
+SELECT
+    {nameof(SourceDbStatisticsGroup.Name)}
+    , {nameof(SourceDbStatisticsGroup.FirstImportedDate)}
+    , {nameof(SourceDbStatisticsGroup.LastImportedDate)}
+    , {nameof(SourceDbStatisticsGroup.ImportedStatisticsCount)}
+    , {nameof(SourceDbStatisticsGroup.Compact)}
+FROM {SourceDbStatisticsGroup.TableName}
+WHERE {nameof(SourceDbStatisticsGroup.StatisticsId)} = @statisticsId";
+
             foreach (var result in connection.ExecuteReader(sql))
             {
                 cancellationToken.ThrowIfCancellationRequested();
+
+                var values = connection.ExecuteReader(sqlValues, new KeyValuePair<string, object>("@statisticsId", result[0])).First();
 
                 yield return new SourceDbStatisticsGroup
                 {
@@ -592,7 +640,12 @@ FROM {SourceDbStatisticsGroup.TableName}";
                     GroupImportDateTime = (string) result[4],
                     GroupIndex = (int) result[5],
                     ParentIndex = (int) result[6],
-                    FolderId = (int) result[7]
+                    FolderId = (int) result[7],
+                    Name = (string) values[0],
+                    FirstImportedDate = (int) values[1],
+                    LastImportedDate = (int) values[2],
+                    ImportedStatisticsCount = (int?) values[3],
+                    Compact = (int?) values[4]
                 };
             }
         }
