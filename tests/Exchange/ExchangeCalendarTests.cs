@@ -53,6 +53,8 @@ namespace CyveTor.Tests.Exchange
         }
     }
 
+    // Loading the Exchange plug-in, here and in the tag-source tests, sets its static service address: not side by side.
+    [Collection("ExchangeServiceAddress")]
     public class ExchangeCalendarTests : IClassFixture<ExchangeStandInFixture>
     {
         private readonly ExchangeStandInFixture _fixture;

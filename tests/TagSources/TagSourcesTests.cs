@@ -23,6 +23,7 @@ using Xunit;
 
 namespace CyveTor.Tests.TagSources
 {
+    [Collection("ExchangeServiceAddress")]
     public class TagSourcesTests : IDisposable
     {
         private static readonly Assembly LocalAssembly = typeof(LocalTagTimelinePlugin).Assembly;
