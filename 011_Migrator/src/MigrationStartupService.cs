@@ -232,9 +232,9 @@ internal partial class MigrationStartupService : IStartupService
 					{
 						var activityChanges = MigrateActivities(sourceTimeline.TypeName, timeline.Schema, activities, foldersMap, groupsMap, groupListsMap, groupsByKeyMap, entityIdsByExternalKeyMap, groupListIdsByKeyMap, activitiesMap, lastSortKey, lastId, cancellationToken);
 
-						firstSortKey = firstSortKey ?? activityChanges.First().SortKey;
-						lastSortKey = activityChanges.Last().SortKey;
-						lastId = activityChanges.Max(c => c.Id);
+						firstSortKey = firstSortKey ?? activityChanges.FirstOrDefault()?.SortKey;
+						lastSortKey = activityChanges.LastOrDefault()?.SortKey ?? lastSortKey;
+						lastId = activityChanges.Any() ? activityChanges.Max(c => c.Id) : lastId;
 
 						EnumerableHelper.Each(activityChanges, collectChange);
 					}

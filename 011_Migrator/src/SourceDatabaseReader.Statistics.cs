@@ -106,7 +106,7 @@ internal static class StatisticsMigrator
                     null,
                     statistic.Name,
                     statistic.Position,
-                    null,
+                    timelineData,
                     statistic.Interval,
                     null,
                     null,
@@ -114,7 +114,7 @@ internal static class StatisticsMigrator
                     null,
                     null,
                     null,
-                    null));
+                    statistic.Compact));
             }
 
             var groupDto = new StatisticsGroupDto(

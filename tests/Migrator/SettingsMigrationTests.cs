@@ -5,7 +5,7 @@ using Xunit;
 
 namespace CyveTor.Tests.Migrator
 {
-    /// <summary>One migration of an old database holding settings (no timelines), as the command line runs it.</summary>
+    /// <summary>One migration of an old database holding settings and one timeline without activities, as the command line runs it.</summary>
     public class SettingsMigrationFixture
     {
         public SettingsMigrationFixture()
@@ -33,6 +33,8 @@ namespace CyveTor.Tests.Migrator
                 "INSERT INTO StatisticsGroup VALUES (5, 0, '', 0, '', 0, 0, 0, 'Input', 0, 2, NULL, NULL)",
                 "INSERT INTO Statistics VALUES (5, 'pc', '', 0, '', '', 0, '', '2024-01-01 08:00:00', '2024-01-01 09:00:00', 3600, 5, 0, 'Input', 0, 'Day', 1)",
                 "INSERT INTO Statistics VALUES (7, 'pc', '', 0, '', '', 0, '', '2024-01-01 08:00:00', '2024-01-01 09:00:00', 3600, 2, 0, 'Clients', 0, 'Week', 0)",
+                "INSERT INTO Statistics VALUES (9, 'pc', '', 0, '', '', 0, '', '2024-01-01 08:00:00', '2024-01-01 09:00:00', 3600, 5, 5, 'Hours', 4, 'Month', 1)",
+                "INSERT INTO Timelines VALUES (5, 'CyveTor/Generic/Group', 'Hours', 0, 'CyveTor/Generic/Group', 'CyveTor/Local', '', 0, '')",
                 "INSERT INTO TopStatistics VALUES (5, 'UserInput', '', 10, 11)",
                 "INSERT INTO GroupStatistics VALUES (21, '', 7, 'Or')",
                 "INSERT INTO GroupStatisticsGroup VALUES (0, 21, 0, 0, 7, NULL)",
@@ -94,13 +96,15 @@ namespace CyveTor.Tests.Migrator
         {
             var groups = SourceDatabase.Documents(_run.TargetPath, "StatisticsGroupDto").Select(JObject.Parse).ToArray();
             var clients = groups[0]["Statistics"].Single();
-            var input = groups[1]["Statistics"].Single();
+            var input = groups[1]["Statistics"][0];
             Assert.Equal(("Clients", 1, 3, 12), ((string)groups[0]["Name"], (int)groups[0]["DisplayOrder"], (int)groups[0]["StatisticsGroupType"], (int)groups[0]["ChartType"]));
             Assert.Equal("Input", (string)groups[1]["Name"]);
             Assert.Equal(("Clients", "Or", 1), ((string)clients["Name"], (string)clients["Operator"], (int)clients["GroupKeys"][0]["ReportGroupType"]));
             Assert.Equal(new[] { "ACME", "Globex" }, clients["GroupKeys"].Select(k => (string)k["Key"]));
             Assert.Equal("Clients", (string)clients["FolderKeys"].Single());
             Assert.Equal(("Input", 10, 1, "Clients"), ((string)input["Name"], (int)input["TopCount"], (int)input["TopType"], (string)input["FolderKey"]));
+            var hours = groups[1]["Statistics"][1];
+            Assert.Equal(("Hours", "5", true), ((string)hours["Name"], (string)hours["SchemaName"], (bool)hours["IsVisible"]));
         }
 
         [Fact]

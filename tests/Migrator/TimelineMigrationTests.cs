@@ -20,6 +20,7 @@ namespace CyveTor.Tests.Migrator
             "INSERT INTO Groups VALUES (21, 'acme', 'ACME', 0, 0, 0, '#FF8800', '', 0, 0, 11)",
             "INSERT INTO GroupLists VALUES (31, 'acme-meeting', 'ACME meeting', 0, '', 0)",
             "INSERT INTO GroupListGroups VALUES (31, 21, 0)",
+            "INSERT INTO GroupLists VALUES (32, 'empty', 'Empty', 1, '', 0)",
             "INSERT INTO Settings VALUES ('RecentSearches', '{\"Searches\":[{\"SearchText\":\"report\",\"TimelineKeyId\":2}]}')"
         };
 
@@ -80,6 +81,7 @@ namespace CyveTor.Tests.Migrator
                     (null, 31, new DateTime(2024, 3, 4, 11, 0, 0), new DateTime(2024, 3, 4, 11, 15, 0), "Meeting", "<d/>")
                 },
                 activities.Select(a => (a.GroupId, a.GroupListId, a.StartLocalTime, a.EndLocalTime, a.Title, a.TextData)));
+            Assert.Equal(new[] { new[] { 21 }, new int[0] }, new SourceDatabaseReader(sourcePath, null).GetGroupLists(new[] { 31, 32 }, CancellationToken.None).Select(l => l.GroupIds));
         }
 
         [Fact]
@@ -87,7 +89,7 @@ namespace CyveTor.Tests.Migrator
         {
             var dataDirectory = MigratorRun.CreateDirectory();
             var sourcePath = SourceDatabase.Create(dataDirectory);
-            File.WriteAllText(Path.Combine(dataDirectory, "settings.json"), "{ \"DeleteSourceDatabase\": \"true\" }");
+            File.WriteAllText(Path.Combine(dataDirectory, "settings.json"), new JObject { ["DeleteSourceDatabase"] = "true", ["DataDir"] = dataDirectory }.ToString());
 
             var (exitCode, output) = await MigratorRun.RunAsync("migrate", "data-dir", dataDirectory, "temp-dir", Path.Combine(dataDirectory, "temp"));
 

@@ -56,12 +56,12 @@ namespace CyveTor.Client.Win.Migrator
 
             if (parameters.TryGetValue(CommandLineParameters.SourceDatabaseFile.Name, out var sourceDatabaseFile))
             {
-                startValues["DataDir"] = sourceDatabaseFile;
+                startValues["SourceDatabaseFile"] = sourceDatabaseFile;
             }
 
             if (parameters.TryGetValue(CommandLineParameters.Password.Name, out var password))
             {
-                startValues["DataPath"] = password;
+                startValues["DatabasePassword"] = password;
             }
 
             return new GlobalAppSettings(

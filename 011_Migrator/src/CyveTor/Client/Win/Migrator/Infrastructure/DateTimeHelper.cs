@@ -38,7 +38,7 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure
             if (!time.HasValue)
                 throw new ArgumentNullException(nameof(time));
 
-            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}", time);
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:yyyy-MM-dd HH:mm:ss.fff}", time);
         }
 
         public static string ToSqlString(this DateTimeOffset time)
@@ -105,7 +105,7 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure
 
         public static DateTimeOffset GetMonthFirstDate(this DateTimeOffset date)
         {
-            return new DateTime(date.Year, date.Month, 1);
+            return new DateTimeOffset(date.Year, date.Month, 1, 0, 0, 0, date.Offset);
         }
 
         public static DateTime GetYearFirstDate(this DateTime date)

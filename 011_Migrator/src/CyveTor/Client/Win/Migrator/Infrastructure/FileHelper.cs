@@ -18,7 +18,7 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure
 			CancellationToken cancellationToken)
 		{
 			cancellationToken.ThrowIfCancellationRequested();
-			using (var input = new FileStream(sourceFileName, FileMode.Open))
+			using (var input = new FileStream(sourceFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
 			{
 				cancellationToken.ThrowIfCancellationRequested();
 				using (var output = new FileStream(destinationFileName, overwrite ? FileMode.Create : FileMode.CreateNew))

@@ -50,14 +50,14 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate
             var currentSettings = _appSettings.GetSnapshot();
 
             var sourceDatabaseFilename = currentSettings
-                .GetOrDefault<object>(key: "DataDir")?.ToString() ?? OldDatabaseFilename;
+                .GetOrDefault<object>(key: "SourceDatabaseFile")?.ToString() ?? OldDatabaseFilename;
 
             _sourceDatabasePath = Path.Combine(currentSettings.DataDirectory, sourceDatabaseFilename);
             _sourceDatabaseTempPath = Path.Combine(currentSettings.TempDirectory, GetModifiedDatabasePath(sourceDatabaseFilename));
 
             _databasePath = Path.Combine(currentSettings.DataDirectory, NewDatabaseFilename);
             _databaseTempPath = Path.Combine(currentSettings.TempDirectory, GetModifiedDatabasePath(NewDatabaseFilename));
-            _databasePassword = currentSettings.GetOrDefault<object>(key: "DataPath")?.ToString();
+            _databasePassword = currentSettings.GetOrDefault<object>(key: "DatabasePassword")?.ToString();
 
             if (!File.Exists(_sourceDatabasePath))
             {

@@ -18,7 +18,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate
 
             return report =>
             {
-                detail.Percent = Math.Max(Math.Min(report, totalValue), 0) * totalPct / totalValue;
+                detail.Percent = totalValue == 0 ? totalPct : Math.Max(Math.Min(report, totalValue), 0) * totalPct / totalValue;
                 Report(
                     Convert.ToInt32(details.Sum(
                               x => x.Percent)));

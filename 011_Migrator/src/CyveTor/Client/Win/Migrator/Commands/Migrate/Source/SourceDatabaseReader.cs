@@ -317,7 +317,7 @@ WHERE GroupListID IN ({String.Join(", ", groupListIds)})";
                     orderInList: (int) (long) result[3],
                     color: (string) result[4],
                     isSystem: (bool) result[5],
-                    groupIds: groupListGroupsData[groupListId]);
+                    groupIds: groupListGroupsData.TryGetValue(groupListId, out var groupIds) ? groupIds : new int[0]);
             }
         }
 

@@ -46,7 +46,6 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
                     .HasDocumentTimestamp(x => x.UpdatedUtcTime, key => TimestampHelper.ToTimestamp(key))
                     .SetDocumentMetadataAction((k, metadata) =>
                     {
-                        k.TimelineId = (int)TimestampHelper.ToUnsignedUtc(metadata.DocumentTimestamp);
                         k.TimelineKey = metadata.DocumentId;
                         k.UpdatedUtcTime = metadata.DocumentTimestamp;
                         return k;
