@@ -57,6 +57,7 @@ namespace Oblatix.CyveTor.Common.Servers.ServerTags
         {
             var serverTagSource = _tagSourceService.GetTagSources().Single(ts => ts.ServiceInfo.Id == "CyveTor.TagSource.ServerTags");
             var serverTagSourceInstance = serverTagSourceInstances.SingleOrDefault(i => ((ServerTagSourceSettings)i.Settings).ServerId == server.Id);
+            DeleteTagSourceInstances(serverTagSourceInstances.Where(i => i != serverTagSourceInstance), server);
 
             var tagSourceName = server.Url;
             bool isApprovedTagSource = true;

@@ -127,7 +127,7 @@ namespace ClientPlugins.Timelines.CyveTorDatabase
                     }
                     catch (Exception exception)
                     {
-                        onGetUpdatesComplete(timelinesWithTimestamps.ToDictionary(t => t.Key, t => default(DayViewUpdateResult)), exception);
+                        onGetUpdatesComplete(databaseTimelines.Select(t => t.Item2).ToDictionary(t => t, t => default(DayViewUpdateResult)), exception);
                     }
                 });
             }

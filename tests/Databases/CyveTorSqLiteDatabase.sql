@@ -12,3 +12,5 @@ insert into Ar_GroupListItem values (7, 1, 1, 1);
 insert into Ar_Activity values (1, 7, 738948, 738948, '2024-03-04 09:00:00', '2024-03-04 08:00:00', '2024-03-04 10:30:00', '2024-03-04 09:30:00', 'Design review', null, 1, null, 1);
 insert into Ar_Activity values (2, 7, 738949, 738949, '2024-03-05 14:00:00', '2024-03-05 13:00:00', '2024-03-05 15:00:00', '2024-03-05 14:00:00', 'Acme kick-off', 'review of the offer', null, 1, 1);
 insert into Ar_Activity values (3, 7, 738950, 738950, '2024-03-06 09:00:00', '2024-03-06 08:00:00', '2024-03-06 09:30:00', '2024-03-06 08:30:00', 'Mail', null, 1, null, 1);
+insert into Ar_GroupList values (2, 7, 2, 'h4', 'empty', null, null, null, null, 'gl-2', 1, 20, null, 1);
+insert into Ar_Activity values (4, 7, 738951, 738951, '2024-03-07 09:00:00', '2024-03-07 08:00:00', '2024-03-07 09:30:00', '2024-03-07 08:30:00', 'Untagged call', null, null, 2, 1);

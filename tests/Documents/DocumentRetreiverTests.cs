@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Threading.Tasks;
 using Autofac;
 using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
 using CyveTor.Tests.Plugins;
@@ -168,6 +169,20 @@ namespace CyveTor.Tests.Documents
             Assert.Equal(("Local: todo.md", "in todo.md"), (retreiver.GetDocument(Application("mousepad", "todo.md - Mousepad")).Title, retreiver.GetDocument(Application("mousepad", "todo.md - Mousepad")).Path));
             Assert.Equal("plain", retreiver.GetDocument(Application("mousepad", "plain")).Title);
             Assert.Null(retreiver.GetDocument(Application("# gedit", "notes.txt")));
+        }
+
+        [Fact]
+        public async Task CustomTitleRulesWatcherStopsWhileItTellsOfAChange()
+        {
+            var rules = Path.Combine(Directory.CreateDirectory(Path.Combine(_folder, "Plugins", "Plugins.CustomTitle")).FullName, RulesFileName);
+            var watcher = new CustomTitleFileWatcher(rules);
+            var stopped = new TaskCompletionSource<bool>();
+            watcher.Changed += (sender, e) => stopped.TrySetResult(Task.Run(watcher.Stop).Wait(TimeSpan.FromSeconds(5)));
+            watcher.Start();
+
+            File.WriteAllText(rules, "gedit,^(.+)$");
+
+            Assert.True(await stopped.Task.WaitAsync(TimeSpan.FromSeconds(30)));
         }
 
         [Fact]

@@ -108,6 +108,9 @@ namespace CyveTor.Tests.TagSources
             Assert.Equal((instance.Id, url, "srv", 60), (renamed.Id, renamed.Name, ((ServerTagSourceSettings)renamed.Settings).ServerId, ((ServerTagSourceSettings)renamed.Settings).TagRefreshInterval));
             Assert.Equal(1, changes);
 
+            await SetAsync(container, SettingsServerExtensions.ServerKey, new SettingsServer { Id = "srv-2", Url = url });
+            Assert.Equal("srv-2", ((ServerTagSourceSettings)service.GetTagSourceInstances().Single(i => i.TagSource.TagSource.GetType().Assembly == ServerAssembly).Settings).ServerId);
+
             await SetAsync(container, SettingsServerExtensions.ServerKey, null);
             Assert.Equal("Local Tag Timeline", service.GetTagSourceInstances().Single().Name);
             Assert.Null(container.GetInstance<TagSourceCache>().Get(instance.Id));

@@ -130,6 +130,7 @@ namespace CyveTor.Tests.Timelines
             Assert.Equal((0xFF0000, "g-acme"), (activities[1].Group.Color, activities[1].Group.SourceId));
             Assert.Equal(new DateTimeOffset(2024, 3, 4, 9, 0, 0, TimeSpan.FromHours(1)).LocalDateTime, activities[1].StartTime);
             Assert.Equal("Acme kick-off", fetcher.Enumerate(report, March4, March4 + 2, "offer", true).Single().DisplayName);
+            Assert.Empty(fetcher.Enumerate(report, March4 + 3, March4 + 3, null, false).Single().Groups);
         }
 
         private Timeline CreateTimeline(string typeName, int timelineId, string sourceTypeName, string sourceAddress)

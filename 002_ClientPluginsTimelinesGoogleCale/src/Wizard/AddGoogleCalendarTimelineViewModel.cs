@@ -116,7 +116,14 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
                 Title = string.IsNullOrEmpty(State.EditedTimeline.DisplayName)
                     ? Translation.Current["GOOGLE CALENDAR"]
                     : State.EditedTimeline.DisplayName;
-                await RefreshCalendarList();
+                try
+                {
+                    await RefreshCalendarList();
+                }
+                catch (Exception ex)
+                {
+                    Error = ex;
+                }
             }
 
             AuthorizeCommand.CanExecute = enabled;
@@ -126,6 +133,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
         {
             IsRefreshing = true;
             ShowCancelButton = true;
+            error = null;
 
             cts3 = new CancellationTokenSource();
             try
@@ -149,7 +157,8 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
 
             try
             {
-                await RefreshCalendarList();
+                if (userCredential != null)
+                    await RefreshCalendarList();
             }
             catch (Exception ex)
             {
@@ -223,7 +232,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
                     ? Title
                     : Translation.Current["Google Calendar"];
                 googleCalendarTimeline.UpdateInterval = TimeSpan.FromMinutes(10);
-                var calendarsToShow = CalendarList.Where(s => s.IsChecked).ToArray();
+                var calendarsToShow = (CalendarList ?? new GoogleCalendarListItem[0]).Where(s => s.IsChecked).ToArray();
                 if (!calendarsToShow.Any())
                 {
                     Error = new ArgumentException("No Google Calendars were selected.");

@@ -92,7 +92,7 @@ namespace ClientPlugins.Timelines.CyveTorSqLiteDatabase.DBQueries
                       IsBillable = x.Get<bool?>("IsBillable"),
                       CommonId = x.Get<int?>("CommonId"),
                       SourceId = x.Get<string>("SourceId"),
-                      GroupIds = groupListsByIds[x.Get<int>("GroupListId")],
+                      GroupIds = groupListsByIds.TryGetValue(x.Get<int>("GroupListId"), out var groupIds) ? groupIds : new int[0],
                       CurrentChangeId = new RandomSequence(x.Get<int>("CurrentChangeSequence"), x.Get<int>("CurrentChangeRandomValue")),
                       Other = x.Get<string?>("Other") == null ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<System.Dynamic.ExpandoObject>(x.Get<string?>("Other"))
                   });

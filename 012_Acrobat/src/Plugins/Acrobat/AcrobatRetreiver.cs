@@ -11,6 +11,8 @@ namespace Plugins.Acrobat
         
         private string lastProcessExe;
         
+        private string lastTitle;
+        
         private DocumentInfo lastDocumentInfo;
         
         protected override bool CheckForProcess(ApplicationInfo application)
@@ -21,10 +23,11 @@ namespace Plugins.Acrobat
         protected override DocumentInfo GetDocumentInfo(ApplicationInfo application)
         {
             if (retrievalFailed) return null;
-            if (!StringEquality.Invoke(lastProcessExe, ProcessExeProvider.Invoke(application)))
+            if (!StringEquality.Invoke(lastProcessExe, ProcessExeProvider.Invoke(application)) || !StringEquality.Invoke(lastTitle, application.Title))
             {
                 lastDocumentInfo = DocumentInfoReader.Invoke(this);
                 lastProcessExe = ProcessExeProvider.Invoke(application);
+                lastTitle = application.Title;
             }
             return lastDocumentInfo;
         }

@@ -78,11 +78,14 @@ namespace Plugins.CustomTitle
 
         private void appFileOnWatcherEvent(object sender, FileSystemEventArgs e)
         {
+            bool changed;
             lock (this.thisLock)
             {
-                if (this.appFileWatcher != null && string.Compare(e.FullPath, this.appFilePath, StringComparison.OrdinalIgnoreCase) == 0)
-                    this.raiseChanged();
+                changed = this.appFileWatcher != null && string.Compare(e.FullPath, this.appFilePath, StringComparison.OrdinalIgnoreCase) == 0;
             }
+
+            if (changed)
+                this.raiseChanged();
         }
 
         private void jsonFileOnRenamed(object sender, RenamedEventArgs e)

@@ -228,7 +228,7 @@ namespace Plugins.CustomTitle
                     text = File.ReadAllText(filePath);
 
                 var rules = text
-                    .Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries)
+                    .Split(new[] { "\r\n", "\n", "\r" }, StringSplitOptions.RemoveEmptyEntries)
                     .Where(x => !x.StartsWith("#") && x.IndexOfAny(new[] { ',' }) > 0) // 有指定 csv 分隔符, 才會算是有寫入 _Array.
                     .Select(x =>
                     {
