@@ -103,6 +103,7 @@ namespace CyveTor.Tests.Migrator
             Assert.Equal(new[] { "ACME", "Globex" }, clients["GroupKeys"].Select(k => (string)k["Key"]));
             Assert.Equal("Clients", (string)clients["FolderKeys"].Single());
             Assert.Equal(("Input", 10, 1, "Clients"), ((string)input["Name"], (int)input["TopCount"], (int)input["TopType"], (string)input["FolderKey"]));
+            Assert.Equal(2, groups[1]["Statistics"].Count());
             var hours = groups[1]["Statistics"][1];
             Assert.Equal(("Hours", "5", true), ((string)hours["Name"], (string)hours["SchemaName"], (bool)hours["IsVisible"]));
         }
