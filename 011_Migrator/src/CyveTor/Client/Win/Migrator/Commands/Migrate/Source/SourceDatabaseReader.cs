@@ -1015,7 +1015,15 @@ WHERE [name] = @name";
             using var operation = ApplicationOperationMonitor.Instance.CreateRootOperation("SourceDatabaseReader.CreateOpenedConnection");
             ct.ThrowIfCancellationRequested();
             var connection = new SqlCeConnection(_connectionString);
-            connection.Open();
+            try
+            {
+                connection.Open();
+            }
+            catch
+            {
+                connection.Dispose();
+                throw;
+            }
             return connection;
         }
     }
