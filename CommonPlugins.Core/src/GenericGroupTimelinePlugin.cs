@@ -15,7 +15,7 @@ namespace CommonPlugins.Core
 
         public GenericGroupTimelinePlugin(ITimelineTypeRegistry timelineTypeRegistry, ITranslator translator, PluginContext pluginContext)
         {
-            timelineTypeRegistry.RegisterTimeline(new TimelineType(pluginContext.Spec, "CyveTor/Generic/Group", () => translator.GetTranslation(TranslationKeyActivities)).WithIsDragDropSource(false).WithIsDragDropSource(true));
+            timelineTypeRegistry.RegisterTimeline(new TimelineType(pluginContext.Spec, "CyveTor/Generic/Group", () => translator.GetTranslation(TranslationKeyActivities)).WithIsDragDropSource(true));
             timelineTypeRegistry.RegisterTimelineEntityFactory("CyveTor/Generic/Group", () => new Folder());
             timelineTypeRegistry.RegisterTimelineEntityFactory("CyveTor/Generic/Group", () => new Group(g => g.Timeline.DisplayName));
             timelineTypeRegistry.RegisterTimelineEntityFactory("CyveTor/Generic/Group", () => new SingleGroupActivity());

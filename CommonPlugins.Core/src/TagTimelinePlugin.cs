@@ -34,7 +34,7 @@ namespace CommonPlugins.Core
 
         private static string GetDefaultDisplayName(Activity activity)
         {
-            return string.Join(", ", TagUtil.GetDisplayNameWithoutLabels(((TagActivity)activity).Groups.Select(g => g.DisplayKey)).ToArray());
+            return string.Join(", ", TagUtil.GetDisplayNameWithoutLabels(activity.Groups.Select(g => g.DisplayKey)).ToArray());
         }
     }
 }
