@@ -219,7 +219,7 @@ namespace ClientPlugins.Timelines.WebSource.Wizard
                     timeline = State.EditedTimeline;
                 }
                 timeline.DisplayName = !string.IsNullOrEmpty(Title) ? Title : Translation.Current["CyveTor.Plugin.CustomWebSource.Name"];
-                timeline.SourceAddress = _addressSerializer.Serialize(CreateSourceAddressFtromForm());
+                timeline.SourceAddress = _addressSerializer.Serialize(CreateSourceAddressFromForm());
                 timeline.UpdateInterval = TimeSpan.FromSeconds(int.Parse(UpdateInterval));
                 if (State.EditedTimeline == null)
                 {
@@ -234,7 +234,7 @@ namespace ClientPlugins.Timelines.WebSource.Wizard
             return false;
         }
 
-        private WebSourceTimelineSourceAddress CreateSourceAddressFtromForm()
+        private WebSourceTimelineSourceAddress CreateSourceAddressFromForm()
         {
             return new WebSourceTimelineSourceAddress
                        {
@@ -248,7 +248,7 @@ namespace ClientPlugins.Timelines.WebSource.Wizard
         {
             try
             {
-                HttpHelper.GetTimelineAsync(CreateSourceAddressFtromForm(), DateTime.Today, DateTime.Today.AddDays(1)).Wait();
+                HttpHelper.GetTimelineAsync(CreateSourceAddressFromForm(), DateTime.Today, DateTime.Today.AddDays(1)).Wait();
                 return true;
             }
             catch (Exception e)
