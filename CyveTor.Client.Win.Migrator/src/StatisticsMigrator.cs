@@ -53,7 +53,7 @@ internal static class StatisticsMigrator
 
                 // find timeline
                 var timeline = timelines.FirstOrDefault(t => t.TimelineId == statistic.TimelineId);
-                var timelineData = timeline != null ? ReadTimelineData(timeline) : null;
+                var schemaName = timeline != null ? GetSchemaName(timeline) : null;
 
                 // is group
                 if (statisticGroup != null)
@@ -65,23 +65,23 @@ internal static class StatisticsMigrator
                     var groups = includedGroups.Any() ? reader.GetGroups(includedGroups, cancellationToken).ToArray() : new SourceGroup[0];
                     var groupFolders = groups.Where(t => t.FolderId.HasValue).Select(t => t.FolderId.Value).ToArray();
 
-                    var folderPaths = groupFolders.Any() || excludedFolders.Any()
-                        ? reader.GetFolders(groupFolders.Union(excludedFolders).Distinct().ToArray(), cancellationToken).ToDictionary(t => t.FolderId, t => GetFolderKey(timelineData, t))
+                    var folderKeys = groupFolders.Any() || excludedFolders.Any()
+                        ? reader.GetFolders(groupFolders.Union(excludedFolders).Distinct().ToArray(), cancellationToken).ToDictionary(t => t.FolderId, t => GetFolderKey(schemaName, t))
                         : new Dictionary<int, string>();
 
-                    var gKey = groups.Select(t => new StatisticsGroupKeyDto(
-                        GetGroupKey(timelineData, t),
-                        StatisticsGroupKeys.GetGroupType(timelineData, null, t.FolderId.HasValue ? folderPaths.GetValueOrDefault(t.FolderId.Value) : null))).ToArray();
-                    var gExcludedKeys = excludedFolders.Select(t => folderPaths.GetValueOrDefault(t)).ToArray();
+                    var groupKeys = groups.Select(t => new StatisticsGroupKeyDto(
+                        GetGroupKey(schemaName, t),
+                        StatisticsGroupKeys.GetGroupType(schemaName, null, t.FolderId.HasValue ? folderKeys.GetValueOrDefault(t.FolderId.Value) : null))).ToArray();
+                    var excludedFolderKeys = excludedFolders.Select(t => folderKeys.GetValueOrDefault(t)).ToArray();
 
                     statisticsData.Add(StatisticsDto.CreateGroupStatisticsDto(
                         Guid.NewGuid().ToString(),
                         statistic.Name,
                         statistic.Position,
-                        timelineData,
+                        schemaName,
                         statistic.Interval,
-                        gKey,
-                        gExcludedKeys,
+                        groupKeys,
+                        excludedFolderKeys,
                         statisticGroup.Operator,
                         statistic.Compact));
                     continue;
@@ -89,16 +89,16 @@ internal static class StatisticsMigrator
 
                 if (top != null)
                 {
-                    var groupId = !top.GroupId.HasValue ? null : GetFolderKey(timelineData, reader.GetFolders(new[] { top.GroupId.Value }, cancellationToken).Single());
+                    var folderKey = !top.GroupId.HasValue ? null : GetFolderKey(schemaName, reader.GetFolders(new[] { top.GroupId.Value }, cancellationToken).Single());
 
                     statisticsData.Add(StatisticsDto.CreateTopStatisticsDto(
                         statistic.Name,
                         statistic.Position,
-                        timelineData,
+                        schemaName,
                         statistic.Interval,
                         top.ItemCount,
                         GetStatisticsKind(top.ItemType),
-                        groupId));
+                        folderKey));
 
                     continue;
                 }
@@ -106,7 +106,7 @@ internal static class StatisticsMigrator
                     null,
                     statistic.Name,
                     statistic.Position,
-                    timelineData,
+                    schemaName,
                     statistic.Interval,
                     null,
                     null,
@@ -150,7 +150,7 @@ internal static class StatisticsMigrator
         return (int)StatisticsKinds[value];
     }
 
-    private static string ReadTimelineData(SourceTimeline timeline)
+    private static string GetSchemaName(SourceTimeline timeline)
     {
         var schema = ChangeLogSchemas.All.FirstOrDefault(_ => _.Id == timeline.TimelineId);
         if (schema == null)
