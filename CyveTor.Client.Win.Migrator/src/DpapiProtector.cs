@@ -12,25 +12,25 @@ internal class DpapiProtector : ITextMapper
         _entropy = Encoding.ASCII.GetBytes(entropyString);
     }
 
-    public string Normalize(string clearString)
+    public string Protect(string clearString)
     {
         var clearStringBytes = Encoding.ASCII.GetBytes(clearString);
         var protectedStringBytes = ProtectedData.Protect(clearStringBytes, _entropy, DataProtectionScope.CurrentUser);
         return Convert.ToBase64String(protectedStringBytes);
     }
 
-    public string Localize(string protectedString)
+    public string Unprotect(string protectedString)
     {
         var protectedStringBytes = Convert.FromBase64String(protectedString);
         var clearStringBytes = ProtectedData.Unprotect(protectedStringBytes, _entropy, DataProtectionScope.CurrentUser);
         return Encoding.ASCII.GetString(clearStringBytes);
     }
 
-    public string Qualify(string protectedString)
+    public string TryUnprotect(string protectedString)
     {
         try
         {
-            return this.Localize(protectedString);
+            return this.Unprotect(protectedString);
         }
         catch (CryptographicException)
         {

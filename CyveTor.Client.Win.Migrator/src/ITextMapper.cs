@@ -1,8 +1,8 @@
 internal interface ITextMapper
 {
-	string Normalize(string text);
+	string Protect(string text);
 
-	string Localize(string text);
+	string Unprotect(string text);
 
-	string Qualify(string text);
+	string TryUnprotect(string text);
 }

@@ -6,21 +6,21 @@ using System.Text;
 
 internal class PlainTextMapper : ITextMapper
 {
-    public string Normalize(string text)
+    public string Protect(string text)
     {
         return Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
     }
 
-    public string Localize(string text)
+    public string Unprotect(string text)
     {
         return Encoding.UTF8.GetString(Convert.FromBase64String(text));
     }
 
-    public string Qualify(string text)
+    public string TryUnprotect(string text)
     {
         try
         {
-            return Localize(text);
+            return Unprotect(text);
         }
         catch (FormatException)
         {
