@@ -112,7 +112,7 @@ WHERE {nameof(SourceActivity.TimelineId)} = {timelineId}";
 
                 yield return new SourceFolder(
                     folderId: (int) result[0],
-                    path: (string) result[1],
+                    key: (string) result[1],
                     parentFolderId: (int?) (long?) result[2],
                     folderStructure: FolderStructure_v4.ParsePath((string) result[3]));
             }
@@ -141,7 +141,7 @@ WHERE {nameof(SourceFolder.FolderId)} IN ({String.Join(", ", folderIds)})";
 
                 yield return new SourceFolder(
                     folderId: (int) result[0],
-                    path: (string) result[1],
+                    key: (string) result[1],
                     parentFolderId: (int?) (long?) result[2],
                     folderStructure: FolderStructure_v4.ParsePath((string) result[3]));
             }
@@ -170,7 +170,7 @@ WHERE {nameof(SourceFolder.Key)} IN ({String.Join(", ", folderKeys.Select(i => $
 
                 yield return new SourceFolder(
                     folderId: (int) result[0],
-                    path: (string) result[1],
+                    key: (string) result[1],
                     parentFolderId: (int?) (long?) result[2],
                     folderStructure: FolderStructure_v4.ParsePath((string) result[3]));
             }

@@ -40,8 +40,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 		/// <summary>The folder's path, as its Name column holds it.</summary>
 		public string Name { get; }
 
-		public SourceFolder(int folderId, string path, int? parentFolderId, FolderStructure_v4 folderStructure)
-			: this(folderId, folderStructure.Name, 0, path)
+		public SourceFolder(int folderId, string key, int? parentFolderId, FolderStructure_v4 folderStructure)
+			: this(folderId, folderStructure.Name, 0, key)
 		{
 			ParentFolderId = parentFolderId;
 			Name = folderStructure.Path;
