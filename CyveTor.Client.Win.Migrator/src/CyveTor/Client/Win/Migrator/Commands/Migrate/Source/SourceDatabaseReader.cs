@@ -331,9 +331,7 @@ WHERE GroupListID IN ({String.Join(", ", groupListIds)})";
 
             var sql = $@"SELECT COUNT(*) FROM Activities WHERE TimelineID = {timelineId}";
 
-            var count = connection.ExecuteScalar<int>(sql);
-
-            return count;
+            return connection.ExecuteScalar<int>(sql);
         }
 
         public IEnumerable<SourceActivity> GetActivities(
