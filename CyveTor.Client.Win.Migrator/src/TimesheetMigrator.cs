@@ -48,7 +48,7 @@ internal static class TimesheetMigrator
 
         target.AggregateTags             = source.Aggregation.AggregateTags;
         target.AggregateRepeatingHoursTo = source.Aggregation.AggregateRepeatingHoursTo;
-        target.AggregateRepeatingTo      = (int)source.Aggregation.AggregateRepeatingTo;
+        target.AggregateRepeatingTo      = source.Aggregation.AggregateRepeatingTo;
         target.ForceTagRepeating         = source.Aggregation.ForceTagRepeating;
         target.WorkHoursLimit            = source.WorkHoursLimit;
         target.ShowEmptyDays             = !source.HideEmptyDays;
