@@ -17,15 +17,15 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
 		private readonly ITimelineEntityFactory _timelineEntityFactory;
 		private readonly Office365Credentials _credentials;
         private readonly Office365CalendarService _calendarService;
-        private readonly IPE _iIpe;
+        private readonly IPE _passwordProtector;
         private readonly GlobalAppSettings _globalAppSettings;
 
-        public ExchangeCalendarActivityFetcher(ITimelineEntityFactory timelineEntityFactory, Office365Credentials credentials, Office365CalendarService office365CalenderService, IPE iIpe, GlobalAppSettings globalAppSettings)
+        public ExchangeCalendarActivityFetcher(ITimelineEntityFactory timelineEntityFactory, Office365Credentials credentials, Office365CalendarService office365CalenderService, IPE passwordProtector, GlobalAppSettings globalAppSettings)
 		{
 			_timelineEntityFactory = timelineEntityFactory;
             _credentials = credentials;
             _calendarService = office365CalenderService;
-            _iIpe = iIpe;
+            _passwordProtector = passwordProtector;
             _globalAppSettings = globalAppSettings;
 		}
 
@@ -33,7 +33,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
 		{
 			var dayStartShift = _globalAppSettings.ShiftDayEnabled ? _globalAppSettings.DayStartShift : new TimeSpan(0, 0, 0);
 
-			foreach (var item in ExchangeCalendarImporter.GetEvents((ExchangeCalendarTimeline)timeline, () => _timelineEntityFactory.Create<Group>(timeline), () => _timelineEntityFactory.Create<Activity>(timeline), Helpers.TicksToDate(startDate), Helpers.TicksToDate(endDate), _calendarService, _iIpe.D, dayStartShift).OrderBy(a => a.EndTime))
+			foreach (var item in ExchangeCalendarImporter.GetEvents((ExchangeCalendarTimeline)timeline, () => _timelineEntityFactory.Create<Group>(timeline), () => _timelineEntityFactory.Create<Activity>(timeline), Helpers.TicksToDate(startDate), Helpers.TicksToDate(endDate), _calendarService, _passwordProtector.D, dayStartShift).OrderBy(a => a.EndTime))
 			{
 				yield return item;
 			}

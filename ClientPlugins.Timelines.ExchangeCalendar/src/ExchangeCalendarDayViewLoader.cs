@@ -18,15 +18,15 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
 		private readonly ITimelineEntityFactory _timelineEntityFactory;
         private readonly Office365Credentials _credentials;
         private readonly Office365CalendarService _calendarService;
-        private readonly IPE _iIpe;
+        private readonly IPE _passwordProtector;
         private readonly GlobalAppSettings _globalAppSettings;
 
-        public ExchangeCalendarDayViewLoader(ITimelineEntityFactory timelineEntityFactory, Office365Credentials credentials, Office365CalendarService office365CalenderService, IPE iIpe, GlobalAppSettings globalAppSettings)
+        public ExchangeCalendarDayViewLoader(ITimelineEntityFactory timelineEntityFactory, Office365Credentials credentials, Office365CalendarService office365CalenderService, IPE passwordProtector, GlobalAppSettings globalAppSettings)
 		{
 			_timelineEntityFactory = timelineEntityFactory;
             _credentials = credentials;
             _calendarService = office365CalenderService;
-            _iIpe = iIpe;
+            _passwordProtector = passwordProtector;
             _globalAppSettings = globalAppSettings;
 		}
 
@@ -40,7 +40,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
 
                     try
                     {
-                        var activities = ExchangeCalendarImporter.GetEvents((ExchangeCalendarTimeline)timelinesWithTimestamp.Key, () => _timelineEntityFactory.Create<Group>(timelinesWithTimestamp.Key), () => _timelineEntityFactory.Create<Activity>(timelinesWithTimestamp.Key), fromLocalTime, toLocalTime, _calendarService, _iIpe.D, _globalAppSettings.ShiftDayEnabled ? _globalAppSettings.DayStartShift : new TimeSpan(0, 0, 0));
+                        var activities = ExchangeCalendarImporter.GetEvents((ExchangeCalendarTimeline)timelinesWithTimestamp.Key, () => _timelineEntityFactory.Create<Group>(timelinesWithTimestamp.Key), () => _timelineEntityFactory.Create<Activity>(timelinesWithTimestamp.Key), fromLocalTime, toLocalTime, _calendarService, _passwordProtector.D, _globalAppSettings.ShiftDayEnabled ? _globalAppSettings.DayStartShift : new TimeSpan(0, 0, 0));
 
                         result = new DayViewLoadResult(activities, new Folder[0], null);
                     }

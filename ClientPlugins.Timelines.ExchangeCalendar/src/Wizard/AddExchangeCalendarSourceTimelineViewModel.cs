@@ -23,7 +23,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar.Wizard
         private readonly Office365Authentication _office365Authentication;
         private readonly Office365CalendarService _office365CalendarService;
         private readonly Office365Credentials _credentials;
-        private readonly IPE _webServicesProxy;
+        private readonly IPE _passwordProtector;
         private readonly GlobalAppSettings _globalAppSettings;
 
         public DelegateCommand TestConnectionCommand { get; set; }
@@ -93,14 +93,14 @@ namespace ClientPlugins.Timelines.ExchangeCalendar.Wizard
                                                           Office365Credentials credentials,
                                                           Office365Authentication authentication,
                                                           Office365CalendarService office365CalenderService,
-                                                          IPE iIpe, GlobalAppSettings globalAppSettings)
+                                                          IPE passwordProtector, GlobalAppSettings globalAppSettings)
         {
             _timelineFactory = timelineFactory;
             _timelineEntityFactory = timelineEntityFactory;
             _credentials = credentials;
             _office365Authentication = authentication;
             _office365CalendarService = office365CalenderService;
-            _webServicesProxy = iIpe;
+            _passwordProtector = passwordProtector;
             _globalAppSettings = globalAppSettings;
             Name = Translation.Current["Office365"];
             Title = Translation.Current["Office365"];
