@@ -30,8 +30,8 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
         /// </summary>
         public async Task AuthenticateAsync()
         {
-            var publicClientApp = PublicClientApplicationBuilder.Create("00000000-0000-0000-0000-000000000000")
-                .WithRedirectUri("http://localhost")
+            var publicClientApp = PublicClientApplicationBuilder.Create(AuthenticationConstants.ClientId)
+                .WithRedirectUri(AuthenticationConstants.ReplyUri)
                 .Build();
             publicClientApp.UserTokenCache.SetAfterAccess(AfterAccessNotification);
 
@@ -53,8 +53,8 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
             }
 
             // Create a new PublicClientApp instance using the configuration from MSAL.NET
-            var publicClientApp = PublicClientApplicationBuilder.Create("00000000-0000-0000-0000-000000000000")
-                .WithRedirectUri("http://localhost")
+            var publicClientApp = PublicClientApplicationBuilder.Create(AuthenticationConstants.ClientId)
+                .WithRedirectUri(AuthenticationConstants.ReplyUri)
                 .Build();
 
             // Restore the cache by adding the delegate BeforeAccess which reads the MSAL.net cache
