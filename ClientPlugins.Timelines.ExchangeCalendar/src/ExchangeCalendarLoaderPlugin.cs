@@ -22,7 +22,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
 	{
 		private readonly ITranslator _translator;
 
-        const string ServiceTokenCacheFileName = "CyveTor.Plugin.ExchangeCalendar.Name";
+        const string PluginNameKey = "CyveTor.Plugin.ExchangeCalendar.Name";
 
 		public ExchangeCalendarLoaderPlugin(IServiceLocator serviceLocator, ITranslator translator, 
 			ITimelineTypeRegistry timelineTypeRegistry, ISourceTypeRegistry sourceTypeRegistry, IObjectBuilder objectBuilder, 
