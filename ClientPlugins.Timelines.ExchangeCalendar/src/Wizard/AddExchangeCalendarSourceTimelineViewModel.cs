@@ -199,8 +199,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar.Wizard
             }
             else
             {
-                int num;
-                var isInt = int.TryParse(UpdateInterval, out num);
+                var isInt = int.TryParse(UpdateInterval, out _);
 
                 if (!isInt)
                     UpdateInterval = "10";
