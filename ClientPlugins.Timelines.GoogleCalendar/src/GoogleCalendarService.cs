@@ -27,15 +27,15 @@ namespace ClientPlugins.Timelines.GoogleCalendar
         private readonly string _clientId;
         private readonly string _baseUri;
         
-        private IDictionary<string, ColorDefinition> _COLORS;
+        private IDictionary<string, ColorDefinition> _calendarColors;
 
         /// <summary>The setting that names the Calendar API's address; the library's own when it has no value.</summary>
         public const string ApiAddressSettingKey = "GoogleCalendarApiAddress";
 
         public IDictionary<string, ColorDefinition> CalendarColors
         {
-            get => _COLORS;
-            set => _COLORS = value;
+            get => _calendarColors;
+            set => _calendarColors = value;
         }
 
         public GoogleCalendarService(string keyPath, GlobalAppSettings globalAppSettings)
