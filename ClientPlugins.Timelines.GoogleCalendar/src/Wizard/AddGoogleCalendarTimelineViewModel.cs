@@ -105,7 +105,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
 
         public bool ConnectionSuccessful => (State.EditedTimeline != null || userCredential != null) && Error == null;
 
-        private CancellationTokenSource cts3;
+        private CancellationTokenSource cancellationTokenSource;
 
         public override async void OnViewLoaded(bool isReloaded)
         {
@@ -135,10 +135,10 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
             ShowCancelButton = true;
             error = null;
 
-            cts3 = new CancellationTokenSource();
+            cancellationTokenSource = new CancellationTokenSource();
             try
             {
-                await RequestCredentials(cts3.Token);
+                await RequestCredentials(cancellationTokenSource.Token);
             }
             catch (OperationCanceledException)
             {
@@ -152,7 +152,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
             {
                 ShowCancelButton = false;
                 IsRefreshing = false;
-                cts3 = null;
+                cancellationTokenSource = null;
             }
 
             try
@@ -261,9 +261,9 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
 
         protected override void OnCancel()
         {
-            if (cts3 != null)
+            if (cancellationTokenSource != null)
             {
-                cts3.Cancel();
+                cancellationTokenSource.Cancel();
                 OnCloseRequested(MessageButtons.Cancel);
             }
         }
