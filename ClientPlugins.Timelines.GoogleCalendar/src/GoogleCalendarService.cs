@@ -73,15 +73,13 @@ namespace ClientPlugins.Timelines.GoogleCalendar
 
                 var scopes = new[] {CalendarService.Scope.CalendarReadonly};
                 
-                var credential = await GoogleWebAuthorizationBroker.AuthorizeAsync(
+                return await GoogleWebAuthorizationBroker.AuthorizeAsync(
                     clientSecrets,
                     scopes,
                     user: timelineKey,
                     cancellationToken,
                     dataStore: _dataStore
                 ).ConfigureAwait(false);
-                
-                return credential;
             }
             
             catch (ArgumentException)
@@ -128,8 +126,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar
             request.TimeMin = from;
             request.TimeMax = to;
             request.SingleEvents = true;
-            var events = await request.ExecuteAsync();
-            return events;
+            return await request.ExecuteAsync();
         }
 
         public async Task<GoogleCalendarListItem[]> GetCalendarList(string timelineKey)

@@ -12,8 +12,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar
                 value = string.Empty;
             if (value.ToString().Length <= 0)
                 isValid = false;
-            var result = new ValidationResult(isValid, isValid ? null : "This field is required");
-            return result;
+            return new ValidationResult(isValid, isValid ? null : "This field is required");
         }
     }
 }
