@@ -32,7 +32,7 @@ public class GoogleCalendarLoaderPlugin
     {
         string GetTimeLineDisplayName()
         {
-            return translator.GetTranslation("CyveTor.Plugin.GoogleCalendar.Name");
+            return translator.GetTranslation(PluginNameKey);
         }
 
         string GetTimelineDefaultDisplayName(Timeline timeline)
