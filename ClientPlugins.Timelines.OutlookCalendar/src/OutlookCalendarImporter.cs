@@ -210,15 +210,15 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                 try
                 {
                     var defaultItemType = InvokeMember(innerFolder, "DefaultItemType", System.Reflection.BindingFlags.GetProperty);
-                    var name1 = InvokeMember(innerFolder, "Name", System.Reflection.BindingFlags.GetProperty);
+                    var folderName = InvokeMember(innerFolder, "Name", System.Reflection.BindingFlags.GetProperty);
                     if ((int)defaultItemType == 1)
                     {
                         var entryID = InvokeMember(innerFolder, "EntryID", System.Reflection.BindingFlags.GetProperty);
                         outlookCalendarFolders.Add(new OutlookCalendarFolder
                         {
                                 Name =
-                                    string.IsNullOrEmpty(currentRootFolderpath) ? name1.ToString() :
-                                    (currentRootFolderpath + "\\" + (name1 != null ? name1.ToString() : null)),
+                                    string.IsNullOrEmpty(currentRootFolderpath) ? folderName.ToString() :
+                                    (currentRootFolderpath + "\\" + (folderName != null ? folderName.ToString() : null)),
                             Id = entryID.ToString(),
                         });
                     }
@@ -229,8 +229,8 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                     if ((int)defaultItemType == 1 || level <= 1)
                     {
                         string nextCurrentRootFolderpath =
-                            string.IsNullOrEmpty(currentRootFolderpath) ? name1.ToString() :
-                            (currentRootFolderpath + "\\" + (name1 != null ? name1.ToString() : null));
+                            string.IsNullOrEmpty(currentRootFolderpath) ? folderName.ToString() :
+                            (currentRootFolderpath + "\\" + (folderName != null ? folderName.ToString() : null));
 
                         AddFolderItems(outlookCalendarFolders, nextCurrentRootFolderpath, subFolders, level + 1);
                     }
