@@ -72,18 +72,18 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                 var restrinction = $"[Start] <= '{to.ToString("g")}' AND [End] >= '{from.ToString("g")}'";
                 foreach (var outlookCalendar in outlookCalendars)
                 {
-                    dynamic defaultFolder;
+                    dynamic calendarFolder;
                     if (outlookCalendar.OutlookCalendarId == null)
                     {
-                        defaultFolder = InvokeMember(mapiNamespace,
+                        calendarFolder = InvokeMember(mapiNamespace,
                             "GetDefaultFolder", System.Reflection.BindingFlags.InvokeMethod, new object[] { 9 });
                     }
                     else
                     {
-                        defaultFolder = InvokeMember(session, "GetFolderFromID", System.Reflection.BindingFlags.InvokeMethod, outlookCalendar.OutlookCalendarId);
+                        calendarFolder = InvokeMember(session, "GetFolderFromID", System.Reflection.BindingFlags.InvokeMethod, outlookCalendar.OutlookCalendarId);
                     }
 
-                    var defaultFolderItems = InvokeMember(defaultFolder, "Items", System.Reflection.BindingFlags.GetProperty);
+                    var calendarFolderItems = InvokeMember(calendarFolder, "Items", System.Reflection.BindingFlags.GetProperty);
 
                     var group = getNewGroup();
                     group.Color = outlookCalendar.Color;
@@ -92,10 +92,10 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                     group.SourceId = outlookCalendar.OutlookCalendarId;
                     outlookGroups.SetDefaultGroup(group);
 
-                    InvokeMember(defaultFolderItems, "IncludeRecurrences", System.Reflection.BindingFlags.SetProperty, true);
-                    InvokeMember(defaultFolderItems, "Sort", System.Reflection.BindingFlags.InvokeMethod, "[Start]", true);
+                    InvokeMember(calendarFolderItems, "IncludeRecurrences", System.Reflection.BindingFlags.SetProperty, true);
+                    InvokeMember(calendarFolderItems, "Sort", System.Reflection.BindingFlags.InvokeMethod, "[Start]", true);
 
-                    var restrictedItems = InvokeMember(defaultFolderItems, "Restrict", System.Reflection.BindingFlags.InvokeMethod, restrinction);
+                    var restrictedItems = InvokeMember(calendarFolderItems, "Restrict", System.Reflection.BindingFlags.InvokeMethod, restrinction);
                     var appointmentItem = InvokeMember(restrictedItems, "GetFirst", System.Reflection.BindingFlags.InvokeMethod);
 
                     var groupLookup = new Dictionary<string, Group>();
@@ -161,7 +161,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                     }
 
                     if (Marshal.IsComObject(restrictedItems)) Marshal.ReleaseComObject(restrictedItems);
-                    if (Marshal.IsComObject(defaultFolder)) Marshal.ReleaseComObject(defaultFolder);
+                    if (Marshal.IsComObject(calendarFolder)) Marshal.ReleaseComObject(calendarFolder);
                 }
 
                 if (Marshal.IsComObject(mapiNamespace)) Marshal.ReleaseComObject(mapiNamespace);
