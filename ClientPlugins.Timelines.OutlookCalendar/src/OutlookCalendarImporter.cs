@@ -251,8 +251,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar
 
         private static dynamic InvokeMember(dynamic obj, string action, System.Reflection.BindingFlags bindingFlags, params object[] parameters)
         {
-            var result = obj.GetType().InvokeMember(action, bindingFlags, null, obj, parameters);
-            return result;
+            return obj.GetType().InvokeMember(action, bindingFlags, null, obj, parameters);
         }
     }
 }

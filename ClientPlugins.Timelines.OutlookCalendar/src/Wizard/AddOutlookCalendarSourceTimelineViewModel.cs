@@ -175,9 +175,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard {
                 }
             }
 
-            var color = ColorHelper.RgbValuesToColor(SystemColors.ControlDarkDarkColor.R, SystemColors.ControlDarkDarkColor.G, SystemColors.ControlDarkDarkColor.B);
-
-            return color;
+            return ColorHelper.RgbValuesToColor(SystemColors.ControlDarkDarkColor.R, SystemColors.ControlDarkDarkColor.G, SystemColors.ControlDarkDarkColor.B);
         }
 
         private bool ConnectToServer() {
