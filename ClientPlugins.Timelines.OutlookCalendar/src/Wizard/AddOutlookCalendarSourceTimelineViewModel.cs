@@ -98,7 +98,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard {
                 {
                     return false;
                 }
-                return OutlookCalendars.Count > 1 && true;
+                return OutlookCalendars.Count > 1;
             }
         }
 
