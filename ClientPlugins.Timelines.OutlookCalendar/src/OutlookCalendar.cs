@@ -21,7 +21,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar
 
     public class OutlookCalendarTimeline : Timeline
     {
-        public const string TimelineFactoryAddressPrefix = OutlookCalendarLoaderPlugin.TimelineTypeName;
+        public const string TimelineTypeName = OutlookCalendarLoaderPlugin.TimelineTypeName;
 
         public OutlookCalendarTimeline(TimelineType timelineType, string typeName, string genericTypeName, Func<Timeline, string> getDefaultDisplayName) : base(timelineType, typeName, genericTypeName, getDefaultDisplayName)
         {

@@ -57,7 +57,7 @@ namespace CyveTor.Tests.Timelines
         public async Task DayViewLoaderReadsTheChosenCalendarsGroupedByCategory()
         {
             var container = PluginHostFixture.Load(null, typeof(OutlookCalendarLoaderPlugin).Assembly);
-            var timeline = (OutlookCalendarTimeline)container.GetInstance<ITimelineFactory>().Create(Timeline.CurrentSchemaVersion, OutlookCalendarTimeline.TimelineFactoryAddressPrefix);
+            var timeline = (OutlookCalendarTimeline)container.GetInstance<ITimelineFactory>().Create(Timeline.CurrentSchemaVersion, OutlookCalendarTimeline.TimelineTypeName);
             timeline.OutlookCalendars = _calendars;
             timeline.UseCategories = true;
             var result = await LoadDay(container, timeline);
@@ -97,7 +97,7 @@ namespace CyveTor.Tests.Timelines
         {
             Environment.SetEnvironmentVariable("CYVETOR_STANDINS", Path.Combine(_folder, "none"));
             var container = PluginHostFixture.Load(null, typeof(OutlookCalendarLoaderPlugin).Assembly);
-            var timeline = (OutlookCalendarTimeline)container.GetInstance<ITimelineFactory>().Create(Timeline.CurrentSchemaVersion, OutlookCalendarTimeline.TimelineFactoryAddressPrefix);
+            var timeline = (OutlookCalendarTimeline)container.GetInstance<ITimelineFactory>().Create(Timeline.CurrentSchemaVersion, OutlookCalendarTimeline.TimelineTypeName);
             timeline.OutlookCalendars = _calendars;
 
             var result = await LoadDay(container, timeline);

@@ -188,8 +188,8 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard {
 
                 OutlookCalendarTimeline outlookCalendarTimeline;
                 if (State.EditedTimeline == null) {
-                    outlookCalendarTimeline = (OutlookCalendarTimeline) timelineFactory.Create(OutlookCalendarTimeline.TimelineFactoryAddressPrefix, OutlookCalendarTimeline.TimelineFactoryAddressPrefix);
-                    outlookCalendarTimeline.SourceTypeName = OutlookCalendarTimeline.TimelineFactoryAddressPrefix;
+                    outlookCalendarTimeline = (OutlookCalendarTimeline) timelineFactory.Create(OutlookCalendarTimeline.TimelineTypeName, OutlookCalendarTimeline.TimelineTypeName);
+                    outlookCalendarTimeline.SourceTypeName = OutlookCalendarTimeline.TimelineTypeName;
                 }
                 else {
                     outlookCalendarTimeline = (OutlookCalendarTimeline) State.EditedTimeline;
