@@ -27,15 +27,15 @@ namespace ClientPlugins.Timelines.GoogleCalendar
         private readonly string _clientId;
         private readonly string _baseUri;
         
-        private IDictionary<string, ColorDefinition> _COLORS;
+        private IDictionary<string, ColorDefinition> _calendarColors;
 
         /// <summary>The setting that names the Calendar API's address; the library's own when it has no value.</summary>
         public const string ApiAddressSettingKey = "GoogleCalendarApiAddress";
 
         public IDictionary<string, ColorDefinition> CalendarColors
         {
-            get => _COLORS;
-            set => _COLORS = value;
+            get => _calendarColors;
+            set => _calendarColors = value;
         }
 
         public GoogleCalendarService(string keyPath, GlobalAppSettings globalAppSettings)
@@ -73,15 +73,13 @@ namespace ClientPlugins.Timelines.GoogleCalendar
 
                 var scopes = new[] {CalendarService.Scope.CalendarReadonly};
                 
-                var credential = await GoogleWebAuthorizationBroker.AuthorizeAsync(
+                return await GoogleWebAuthorizationBroker.AuthorizeAsync(
                     clientSecrets,
                     scopes,
                     user: timelineKey,
                     cancellationToken,
                     dataStore: _dataStore
                 ).ConfigureAwait(false);
-                
-                return credential;
             }
             
             catch (ArgumentException)
@@ -128,8 +126,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar
             request.TimeMin = from;
             request.TimeMax = to;
             request.SingleEvents = true;
-            var events = await request.ExecuteAsync();
-            return events;
+            return await request.ExecuteAsync();
         }
 
         public async Task<GoogleCalendarListItem[]> GetCalendarList(string timelineKey)

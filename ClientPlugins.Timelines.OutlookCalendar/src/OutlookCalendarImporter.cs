@@ -72,18 +72,18 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                 var restrinction = $"[Start] <= '{to.ToString("g")}' AND [End] >= '{from.ToString("g")}'";
                 foreach (var outlookCalendar in outlookCalendars)
                 {
-                    dynamic defaultFolder;
+                    dynamic calendarFolder;
                     if (outlookCalendar.OutlookCalendarId == null)
                     {
-                        defaultFolder = InvokeMember(mapiNamespace,
+                        calendarFolder = InvokeMember(mapiNamespace,
                             "GetDefaultFolder", System.Reflection.BindingFlags.InvokeMethod, new object[] { 9 });
                     }
                     else
                     {
-                        defaultFolder = InvokeMember(session, "GetFolderFromID", System.Reflection.BindingFlags.InvokeMethod, outlookCalendar.OutlookCalendarId);
+                        calendarFolder = InvokeMember(session, "GetFolderFromID", System.Reflection.BindingFlags.InvokeMethod, outlookCalendar.OutlookCalendarId);
                     }
 
-                    var defaultFolderItems = InvokeMember(defaultFolder, "Items", System.Reflection.BindingFlags.GetProperty);
+                    var calendarFolderItems = InvokeMember(calendarFolder, "Items", System.Reflection.BindingFlags.GetProperty);
 
                     var group = getNewGroup();
                     group.Color = outlookCalendar.Color;
@@ -92,10 +92,10 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                     group.SourceId = outlookCalendar.OutlookCalendarId;
                     outlookGroups.SetDefaultGroup(group);
 
-                    InvokeMember(defaultFolderItems, "IncludeRecurrences", System.Reflection.BindingFlags.SetProperty, true);
-                    InvokeMember(defaultFolderItems, "Sort", System.Reflection.BindingFlags.InvokeMethod, "[Start]", true);
+                    InvokeMember(calendarFolderItems, "IncludeRecurrences", System.Reflection.BindingFlags.SetProperty, true);
+                    InvokeMember(calendarFolderItems, "Sort", System.Reflection.BindingFlags.InvokeMethod, "[Start]", true);
 
-                    var restrictedItems = InvokeMember(defaultFolderItems, "Restrict", System.Reflection.BindingFlags.InvokeMethod, restrinction);
+                    var restrictedItems = InvokeMember(calendarFolderItems, "Restrict", System.Reflection.BindingFlags.InvokeMethod, restrinction);
                     var appointmentItem = InvokeMember(restrictedItems, "GetFirst", System.Reflection.BindingFlags.InvokeMethod);
 
                     var groupLookup = new Dictionary<string, Group>();
@@ -161,7 +161,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                     }
 
                     if (Marshal.IsComObject(restrictedItems)) Marshal.ReleaseComObject(restrictedItems);
-                    if (Marshal.IsComObject(defaultFolder)) Marshal.ReleaseComObject(defaultFolder);
+                    if (Marshal.IsComObject(calendarFolder)) Marshal.ReleaseComObject(calendarFolder);
                 }
 
                 if (Marshal.IsComObject(mapiNamespace)) Marshal.ReleaseComObject(mapiNamespace);
@@ -210,15 +210,15 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                 try
                 {
                     var defaultItemType = InvokeMember(innerFolder, "DefaultItemType", System.Reflection.BindingFlags.GetProperty);
-                    var name1 = InvokeMember(innerFolder, "Name", System.Reflection.BindingFlags.GetProperty);
+                    var folderName = InvokeMember(innerFolder, "Name", System.Reflection.BindingFlags.GetProperty);
                     if ((int)defaultItemType == 1)
                     {
                         var entryID = InvokeMember(innerFolder, "EntryID", System.Reflection.BindingFlags.GetProperty);
                         outlookCalendarFolders.Add(new OutlookCalendarFolder
                         {
                                 Name =
-                                    string.IsNullOrEmpty(currentRootFolderpath) ? name1.ToString() :
-                                    (currentRootFolderpath + "\\" + (name1 != null ? name1.ToString() : null)),
+                                    string.IsNullOrEmpty(currentRootFolderpath) ? folderName.ToString() :
+                                    (currentRootFolderpath + "\\" + (folderName != null ? folderName.ToString() : null)),
                             Id = entryID.ToString(),
                         });
                     }
@@ -229,8 +229,8 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                     if ((int)defaultItemType == 1 || level <= 1)
                     {
                         string nextCurrentRootFolderpath =
-                            string.IsNullOrEmpty(currentRootFolderpath) ? name1.ToString() :
-                            (currentRootFolderpath + "\\" + (name1 != null ? name1.ToString() : null));
+                            string.IsNullOrEmpty(currentRootFolderpath) ? folderName.ToString() :
+                            (currentRootFolderpath + "\\" + (folderName != null ? folderName.ToString() : null));
 
                         AddFolderItems(outlookCalendarFolders, nextCurrentRootFolderpath, subFolders, level + 1);
                     }
@@ -251,8 +251,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar
 
         private static dynamic InvokeMember(dynamic obj, string action, System.Reflection.BindingFlags bindingFlags, params object[] parameters)
         {
-            var result = obj.GetType().InvokeMember(action, bindingFlags, null, obj, parameters);
-            return result;
+            return obj.GetType().InvokeMember(action, bindingFlags, null, obj, parameters);
         }
     }
 }

@@ -98,7 +98,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard {
                 {
                     return false;
                 }
-                return OutlookCalendars.Count > 1 && true;
+                return OutlookCalendars.Count > 1;
             }
         }
 
@@ -175,9 +175,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard {
                 }
             }
 
-            var color = ColorHelper.RgbValuesToColor(SystemColors.ControlDarkDarkColor.R, SystemColors.ControlDarkDarkColor.G, SystemColors.ControlDarkDarkColor.B);
-
-            return color;
+            return ColorHelper.RgbValuesToColor(SystemColors.ControlDarkDarkColor.R, SystemColors.ControlDarkDarkColor.G, SystemColors.ControlDarkDarkColor.B);
         }
 
         private bool ConnectToServer() {
@@ -190,8 +188,8 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard {
 
                 OutlookCalendarTimeline outlookCalendarTimeline;
                 if (State.EditedTimeline == null) {
-                    outlookCalendarTimeline = (OutlookCalendarTimeline) timelineFactory.Create(OutlookCalendarTimeline.TimelineFactoryAddressPrefix, OutlookCalendarTimeline.TimelineFactoryAddressPrefix);
-                    outlookCalendarTimeline.SourceTypeName = OutlookCalendarTimeline.TimelineFactoryAddressPrefix;
+                    outlookCalendarTimeline = (OutlookCalendarTimeline) timelineFactory.Create(OutlookCalendarTimeline.TimelineTypeName, OutlookCalendarTimeline.TimelineTypeName);
+                    outlookCalendarTimeline.SourceTypeName = OutlookCalendarTimeline.TimelineTypeName;
                 }
                 else {
                     outlookCalendarTimeline = (OutlookCalendarTimeline) State.EditedTimeline;
