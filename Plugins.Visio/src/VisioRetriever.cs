@@ -37,8 +37,7 @@ namespace Plugins.Visio
                 if (string.IsNullOrEmpty(documentPath))
                     return null;
 
-                var document = new DocumentInfo { Title = Path.GetFileName(documentPath), Path = documentPath, Name = "Document" };
-                return document;
+                return new DocumentInfo { Title = Path.GetFileName(documentPath), Path = documentPath, Name = "Document" };
             }
             finally
             {
