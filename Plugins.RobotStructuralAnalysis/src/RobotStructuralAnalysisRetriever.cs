@@ -13,7 +13,7 @@ namespace Plugins.AutoCAD
     [DocumentRetreiver(DocumentCacheOption = DocumentCacheOption.KeepAliveForFiveMinutesAfterAppCloses)]
     public class RobotStructuralAnalysisRetriever : DocumentRetreiverBase
     {
-        const uint E_PENDING = 0x8001010A;
+        const uint RPC_E_SERVERCALL_RETRYLATER = 0x8001010A;
 
         private readonly Dictionary<string, DocumentInfo> m_lastOpenedDocuments = new Dictionary<string, DocumentInfo>();
 
@@ -22,12 +22,12 @@ namespace Plugins.AutoCAD
             return application.ProcessName.Equals("Robot", StringComparison.InvariantCultureIgnoreCase);
         }
 
-        protected override DocumentInfo GetDocumentInfo(ApplicationInfo application) => GetDocumentNameFromAcadDocument()!;
+        protected override DocumentInfo GetDocumentInfo(ApplicationInfo application) => GetProjectDocument()!;
 
-        private DocumentInfo? GetDocumentNameFromAcadDocument()
+        private DocumentInfo? GetProjectDocument()
         {
             dynamic? app = null;
-            dynamic? acadDoc = null;
+            dynamic? project = null;
             try
             {
                 app = Activator.CreateInstance(Type.GetTypeFromProgID("Robot.Application") ?? MarshalEx.FindProgIdType("Robot.Application"));
@@ -36,8 +36,8 @@ namespace Plugins.AutoCAD
                 if (robot == null || robot.Visible == 0)
                     throw new InvalidOperationException("Robot Structural Analysis is not running.");
 
-                acadDoc = robot?.Project;
-                dynamic? doc = acadDoc != null ? ReflectionDynamicWrapperExtension.AsReflectionDynamic(acadDoc) : null;
+                project = robot?.Project;
+                dynamic? doc = project != null ? ReflectionDynamicWrapperExtension.AsReflectionDynamic(project) : null;
 
                 var name = (string)doc?.FileName;
                 
@@ -55,8 +55,8 @@ namespace Plugins.AutoCAD
             finally
             {
                 // Releasing COM objects, we don't need them anymore.
-                if (acadDoc != null && Marshal.IsComObject(acadDoc))
-                    Marshal.ReleaseComObject(acadDoc);
+                if (project != null && Marshal.IsComObject(project))
+                    Marshal.ReleaseComObject(project);
                 if (app != null && Marshal.IsComObject(app))
                     Marshal.ReleaseComObject(app);
             }
