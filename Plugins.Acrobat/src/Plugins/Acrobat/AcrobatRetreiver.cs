@@ -1,6 +1,11 @@
 using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
 using CyveTor.Client.Tracker.Win.EventTracking.Publishers.ApplicationTracking.Handlers.DocumentTracking;
+using Oblatix.CyveTor.Common.Win32.COM;
 
 namespace Plugins.Acrobat
 {
@@ -17,16 +22,16 @@ namespace Plugins.Acrobat
         
         protected override bool CheckForProcess(ApplicationInfo application)
         {
-            return StringComparisonMatcher.Invoke(ProcessNameProvider.Invoke(application), StringResources.GetString(12272), (StringComparison)NumericTables.GetInt(0));
+            return string.Equals(application.ProcessName, StringResources.GetString(12272), (StringComparison)NumericTables.GetInt(0));
         }
 
         protected override DocumentInfo GetDocumentInfo(ApplicationInfo application)
         {
             if (retrievalFailed) return null;
-            if (!StringEquality.Invoke(lastProcessExe, ProcessExeProvider.Invoke(application)) || !StringEquality.Invoke(lastTitle, application.Title))
+            if (lastProcessExe != application.ExeFileName || lastTitle != application.Title)
             {
-                lastDocumentInfo = DocumentInfoReader.Invoke(this);
-                lastProcessExe = ProcessExeProvider.Invoke(application);
+                lastDocumentInfo = GetDocumentInfo();
+                lastProcessExe = application.ExeFileName;
                 lastTitle = application.Title;
             }
             return lastDocumentInfo;
@@ -41,48 +46,48 @@ namespace Plugins.Acrobat
             object obj5 = null;
             try
             {
-                obj = InstanceCreator.Invoke(TypeResolver.Invoke(StringResources.GetString(12280)));
-                obj2 = ReflectionInvoker.Invoke(obj, StringResources.GetString(12263), (global::System.Reflection.BindingFlags)NumericTables.GetInt(1), null);
-                obj3 = ReflectionInvoker.Invoke(obj2, StringResources.GetString(12050), (global::System.Reflection.BindingFlags)NumericTables.GetInt(1), null);
-                obj4 = ReflectionInvoker.Invoke(obj3, StringResources.GetString(12061), (global::System.Reflection.BindingFlags)NumericTables.GetInt(1), null);
-                obj5 = ReflectionInvoker.Invoke(obj4, StringResources.GetString(12041), (global::System.Reflection.BindingFlags)NumericTables.GetInt(2), null);
+                obj = Activator.CreateInstance(Type.GetTypeFromProgID(StringResources.GetString(12280)) ?? MarshalEx.FindProgIdType(StringResources.GetString(12280)));
+                obj2 = InvokeMember(obj, StringResources.GetString(12263), (BindingFlags)NumericTables.GetInt(1), null);
+                obj3 = InvokeMember(obj2, StringResources.GetString(12050), (BindingFlags)NumericTables.GetInt(1), null);
+                obj4 = InvokeMember(obj3, StringResources.GetString(12061), (BindingFlags)NumericTables.GetInt(1), null);
+                obj5 = InvokeMember(obj4, StringResources.GetString(12041), (BindingFlags)NumericTables.GetInt(2), null);
                 if (obj5 != null)
                 {
-                    string text = ValueToString.Invoke(obj5);
-                    if (StringContains.Invoke(text, StringResources.GetString(12044)))
+                    string text = obj5.ToString();
+                    if (text.Contains(StringResources.GetString(12044)))
                     {
-                        text = StringReplacer.Invoke(SubstringHelper.Invoke(text, NumericTables.GetInt(3), NumericTables.GetInt(3)), StringResources.GetString(12046), CharAtHelper.Invoke(text, NumericTables.GetInt(4)));
-                        text = CharReplacer.Invoke(text, (char)NumericTables.GetInt(5), (char)NumericTables.GetInt(6));
-                        var spp = new DocumentInfo();
-                        DocumentPathSetter.Invoke(spp, PathSanitizer.Invoke(text));
-                        DocumentTitleSetter.Invoke(spp, text);
-                        DocumentTypeSetter.Invoke(spp, StringResources.GetString(12080));
-                        return spp;
+                        text = text.Substring(NumericTables.GetInt(3), NumericTables.GetInt(3)).Replace(StringResources.GetString(12046), text[NumericTables.GetInt(4)].ToString());
+                        text = text.Replace((char)NumericTables.GetInt(5), (char)NumericTables.GetInt(6));
+                        var documentInfo = new DocumentInfo();
+                        documentInfo.Path = string.Concat(text.Where(c => !Path.GetInvalidPathChars().Contains(c)));
+                        documentInfo.Title = text;
+                        documentInfo.Application = StringResources.GetString(12080);
+                        return documentInfo;
                     }
                 }
             }
             catch (Exception ex)
             {
-                ExceptionLogger.Invoke(ex);
+                Oblatix.CyveTor.Shared.Trace.Log(ex);
                 retrievalFailed = NumericTables.GetInt(3) != 0;
             }
             finally
             {
-                if (obj4 != null)
+                if (obj4 != null && Marshal.IsComObject(obj4))
                 {
-                    ObjectDisposer.Invoke(obj4);
+                    Marshal.ReleaseComObject(obj4);
                 }
-                if (obj3 != null)
+                if (obj3 != null && Marshal.IsComObject(obj3))
                 {
-                    ObjectDisposer.Invoke(obj3);
+                    Marshal.ReleaseComObject(obj3);
                 }
-                if (obj2 != null)
+                if (obj2 != null && Marshal.IsComObject(obj2))
                 {
-                    ObjectDisposer.Invoke(obj2);
+                    Marshal.ReleaseComObject(obj2);
                 }
-                if (obj != null)
+                if (obj != null && Marshal.IsComObject(obj))
                 {
-                    ObjectDisposer.Invoke(obj);
+                    Marshal.ReleaseComObject(obj);
                 }
             }
             return null;
@@ -94,7 +99,7 @@ namespace Plugins.Acrobat
             global::System.Reflection.BindingFlags bindingFlags,
             params object[] args)
         {
-            return ReflectionCall.Invoke(TypeOfProvider.Invoke(target), memberName, bindingFlags, null, target, args);
+            return target.GetType().InvokeMember(memberName, bindingFlags, null, target, args);
         }
     }
 }

@@ -8,7 +8,7 @@ namespace Plugins.Acrobat
     {
         public PluginRegistrator(IServiceRegistry serviceRegistry)
         {
-            serviceRegistry.RegisterInstance<IDocumentRetreiver>((IDocumentRetreiver)DocumentRetreiverFactory.Invoke());
+            serviceRegistry.RegisterInstance<IDocumentRetreiver>(new AcrobatRetreiver());
         }
     }
 }
