@@ -21,7 +21,7 @@ namespace Plugins.CustomTitle
         private string localRulesFilePath;
         private RuleEntry[] rulesCache;
 
-        private string filePath_ZZZ_cus_title_csv_json
+        private string CommonRulesFilePath
         {
             get
             {
@@ -35,7 +35,7 @@ namespace Plugins.CustomTitle
             }
         }
 
-        private string localFilePath_ZZZ_cus_title_csv_json
+        private string LocalRulesFilePath
         {
             get
             {
@@ -52,8 +52,8 @@ namespace Plugins.CustomTitle
             {
                 if (this.rulesCache == null)
                 {
-                    this.rulesCache = GetRules(this.filePath_ZZZ_cus_title_csv_json)
-                        .Union(GetRules(this.localFilePath_ZZZ_cus_title_csv_json))
+                    this.rulesCache = GetRules(this.CommonRulesFilePath)
+                        .Union(GetRules(this.LocalRulesFilePath))
                         .ToArray();
                 }
 
@@ -146,10 +146,10 @@ namespace Plugins.CustomTitle
 
                     if (this.jumpListRecentFileRetriever != null)
                     {
-                        var (recentFile, containsKey) = this.jumpListRecentFileRetriever.TryGetRecentFilePath(title, application.ProcessName);
+                        var (recentFile, hasJumpLists) = this.jumpListRecentFileRetriever.TryGetRecentFilePath(title, application.ProcessName);
                         var doc = new DocumentInfo { Title = title, Path = recentFile ?? folderName, PathKind = PathKind.File };
 
-                        if (containsKey && (recentFile != null || this.recentFileCache.ShouldEvenCacheDocWithNoPath))
+                        if (hasJumpLists && (recentFile != null || this.recentFileCache.ShouldEvenCacheDocWithNoPath))
                             this.recentFileCache.Set(application, doc);
 
                         return doc;
@@ -192,7 +192,7 @@ namespace Plugins.CustomTitle
             try
             {
                 this.Stop();
-                this.fileWatcher = new CustomTitleFileWatcher(this.filePath_ZZZ_cus_title_csv_json);
+                this.fileWatcher = new CustomTitleFileWatcher(this.CommonRulesFilePath);
                 this.fileWatcher.Changed += this.fileWatcherOnChanged;
                 this.fileWatcher.Start();
             }
@@ -227,7 +227,7 @@ namespace Plugins.CustomTitle
                 if (File.Exists(filePath))
                     text = File.ReadAllText(filePath);
 
-                var rules = text
+                return text
                     .Split(new[] { "\r\n", "\n", "\r" }, StringSplitOptions.RemoveEmptyEntries)
                     .Where(x => !x.StartsWith("#") && x.IndexOfAny(new[] { ',' }) > 0) // 有指定 csv 分隔符, 才會算是有寫入 _Array.
                     .Select(x =>
@@ -244,8 +244,6 @@ namespace Plugins.CustomTitle
                         };
                     })
                     .ToArray();
-
-                return rules;
             }
             catch (Exception ex)
             {
@@ -261,13 +259,12 @@ namespace Plugins.CustomTitle
                 return null;
 
             string input = parts[index];
-            string m;
+            string part;
             if (input == null)
-                m = null;
+                part = null;
             else
-                m = input.Trim();
+                part = input.Trim();
 
-            string part = m;
             if (part != null && !string.IsNullOrEmpty(part))
                 return part;
 
