@@ -44,17 +44,17 @@ namespace Plugins.BluebeamRevu
                 RefreshCacheIfNecessary(application.ProcessId.Value);
                 var documents = ((IReadOnlyDictionary<int, ReadOnlyDictionary<string, DocumentRecord>>)_documentCache)
                     .GetValueOrDefault(application.ProcessId.Value);
-                var cache = documents == null
+                var document = documents == null
                     ? null
                     : ((IDictionary<string, DocumentRecord>)documents).GetValueOrDefault(documentName.TrimEnd(':'));
-                if (cache == null)
+                if (document == null)
                 {
                     Logging.Instance().DebugError(
                         "No cache found for document [" + documentName + "]");
                     return null;
                 }
 
-                return CreateDocumentInfo(cache);
+                return CreateDocumentInfo(document);
             }
             catch (Exception ex)
             {
