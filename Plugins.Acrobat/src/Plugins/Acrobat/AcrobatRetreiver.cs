@@ -96,7 +96,7 @@ namespace Plugins.Acrobat
         private static object InvokeMember(
             object target,
             string memberName,
-            global::System.Reflection.BindingFlags bindingFlags,
+            BindingFlags bindingFlags,
             params object[] args)
         {
             return target.GetType().InvokeMember(memberName, bindingFlags, null, target, args);
