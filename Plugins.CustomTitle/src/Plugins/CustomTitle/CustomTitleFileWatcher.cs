@@ -9,18 +9,18 @@ namespace Plugins.CustomTitle
 
         private readonly object thisLock = new object();
         private readonly string appFilePath;
-        private readonly string jsonDir;
-        private readonly string csvDir;
+        private readonly string rulesDir;
+        private readonly string parentDir;
         private readonly string appFileName;
         private FileSystemWatcher appFileWatcher;
-        private FileSystemWatcher jsonFileWatcher;
+        private FileSystemWatcher rulesDirWatcher;
 
         public CustomTitleFileWatcher(string path)
         {
             this.appFilePath = path;
             this.appFileName = Path.GetFileName(path);
-            this.jsonDir = Path.GetDirectoryName(path);
-            this.csvDir = Path.GetDirectoryName(this.jsonDir);
+            this.rulesDir = Path.GetDirectoryName(path);
+            this.parentDir = Path.GetDirectoryName(this.rulesDir);
         }
 
         public void Start()
@@ -31,7 +31,7 @@ namespace Plugins.CustomTitle
                 {
                     this.Stop();
 
-                    this.appFileWatcher = new FileSystemWatcher(this.csvDir, this.appFileName);
+                    this.appFileWatcher = new FileSystemWatcher(this.parentDir, this.appFileName);
                     this.appFileWatcher.Changed += this.appFileOnWatcherEvent;
                     this.appFileWatcher.Created += this.appFileOnWatcherEvent;
                     this.appFileWatcher.Deleted += this.appFileOnWatcherEvent;
@@ -39,10 +39,10 @@ namespace Plugins.CustomTitle
                     this.appFileWatcher.IncludeSubdirectories = true;
                     this.appFileWatcher.EnableRaisingEvents = true;
 
-                    this.jsonFileWatcher = new FileSystemWatcher(this.csvDir);
-                    this.jsonFileWatcher.Renamed += this.jsonFileOnRenamed;
-                    this.jsonFileWatcher.IncludeSubdirectories = true;
-                    this.jsonFileWatcher.EnableRaisingEvents = true;
+                    this.rulesDirWatcher = new FileSystemWatcher(this.parentDir);
+                    this.rulesDirWatcher.Renamed += this.rulesDirOnRenamed;
+                    this.rulesDirWatcher.IncludeSubdirectories = true;
+                    this.rulesDirWatcher.EnableRaisingEvents = true;
                 }
                 catch (Exception ex)
                 {
@@ -66,12 +66,12 @@ namespace Plugins.CustomTitle
                     this.appFileWatcher = null;
                 }
 
-                if (this.jsonFileWatcher != null)
+                if (this.rulesDirWatcher != null)
                 {
-                    this.jsonFileWatcher.EnableRaisingEvents = false;
-                    this.jsonFileWatcher.Renamed -= this.jsonFileOnRenamed;
-                    this.jsonFileWatcher.Dispose();
-                    this.jsonFileWatcher = null;
+                    this.rulesDirWatcher.EnableRaisingEvents = false;
+                    this.rulesDirWatcher.Renamed -= this.rulesDirOnRenamed;
+                    this.rulesDirWatcher.Dispose();
+                    this.rulesDirWatcher = null;
                 }
             }
         }
@@ -88,10 +88,10 @@ namespace Plugins.CustomTitle
                 this.raiseChanged();
         }
 
-        private void jsonFileOnRenamed(object sender, RenamedEventArgs e)
+        private void rulesDirOnRenamed(object sender, RenamedEventArgs e)
         {
-            if ((string.Compare(e.OldFullPath, this.jsonDir, StringComparison.OrdinalIgnoreCase) == 0 && File.Exists(Path.Combine(e.FullPath, this.appFileName)))
-                || (string.Compare(e.FullPath, this.jsonDir, StringComparison.OrdinalIgnoreCase) == 0 && File.Exists(Path.Combine(e.FullPath, this.appFileName)))
+            if ((string.Compare(e.OldFullPath, this.rulesDir, StringComparison.OrdinalIgnoreCase) == 0 && File.Exists(Path.Combine(e.FullPath, this.appFileName)))
+                || (string.Compare(e.FullPath, this.rulesDir, StringComparison.OrdinalIgnoreCase) == 0 && File.Exists(Path.Combine(e.FullPath, this.appFileName)))
                 || string.Compare(e.OldFullPath, this.appFilePath, StringComparison.OrdinalIgnoreCase) == 0)
             {
                 this.raiseChanged();

@@ -92,18 +92,18 @@ namespace Plugins.CustomTitle
                     return cachedDoc;
 
                 // 取得最新的命中規則
-                foreach (var rule in this.rules.Where(v => string.Compare(v.Pattern, application.ProcessName, StringComparison.OrdinalIgnoreCase) == 0))
+                foreach (var rule in this.rules.Where(v => string.Compare(v.ProcessName, application.ProcessName, StringComparison.OrdinalIgnoreCase) == 0))
                 {
                     string title = "";
                     string folderName = "";
-                    if (rule.Condition != null)
+                    if (rule.TitleReplacement != null)
                     {
-                        if (!this.TryReplace(application.Title, rule.Substitution, rule.Condition, out title))
+                        if (!this.TryReplace(application.Title, rule.TitlePattern, rule.TitleReplacement, out title))
                             continue;
                     }
                     else
                     {
-                        var match = Regex.Match(application.Title, rule.Substitution);
+                        var match = Regex.Match(application.Title, rule.TitlePattern);
                         if (match.Success && match.Groups.Count >= 2)
                         {
                             for (int i = 1; i < match.Groups.Count; i++)
@@ -115,16 +115,16 @@ namespace Plugins.CustomTitle
                         }
                     }
 
-                    if (rule.Suffix != null)
+                    if (rule.FolderPattern != null)
                     {
-                        if (rule.Label != null)
+                        if (rule.FolderReplacement != null)
                         {
-                            if (!this.TryReplace(application.Title, rule.Suffix, rule.Label, out folderName))
+                            if (!this.TryReplace(application.Title, rule.FolderPattern, rule.FolderReplacement, out folderName))
                                 continue;
                         }
                         else
                         {
-                            var match = Regex.Match(application.Title, rule.Suffix);
+                            var match = Regex.Match(application.Title, rule.FolderPattern);
                             if (match.Success && match.Groups.Count >= 2)
                             {
                                 for (int i = 1; i < match.Groups.Count; i++)
@@ -236,11 +236,11 @@ namespace Plugins.CustomTitle
 
                         return new RuleEntry
                         {
-                            Pattern = values[0].Trim(),
-                            Substitution = values[1].Trim(),
-                            Condition = GetNonEmptyPart(values, 2),
-                            Suffix = GetNonEmptyPart(values, 3),
-                            Label = GetNonEmptyPart(values, 4),
+                            ProcessName = values[0].Trim(),
+                            TitlePattern = values[1].Trim(),
+                            TitleReplacement = GetNonEmptyPart(values, 2),
+                            FolderPattern = GetNonEmptyPart(values, 3),
+                            FolderReplacement = GetNonEmptyPart(values, 4),
                         };
                     })
                     .ToArray();
@@ -274,17 +274,17 @@ namespace Plugins.CustomTitle
         private class RuleEntry
         {
             // 就是 process name
-            public string Pattern { get; set; }
+            public string ProcessName { get; set; }
 
-            public string Substitution { get; set; }
+            public string TitlePattern { get; set; }
 
-            public string Condition { get; set; }
+            public string TitleReplacement { get; set; }
 
             // foller pattern
-            public string Suffix { get; set; }
+            public string FolderPattern { get; set; }
 
             // only for replace folderPatternParser use, patternParser == null 時不作用
-            public string Label { get; set; }
+            public string FolderReplacement { get; set; }
         }
     }
 }
