@@ -93,10 +93,10 @@ namespace ClientPlugins.Timelines.CyveTorDatabase
                             var timestamp = databaseDistinctTimelinesDictionary.Values.Min(t => (int?)timelinesWithTimestamps[t]);
                             var deletedEntitiesQuery = new DbDeletedEntityQuery().WithTimelineIds(timelineIds).WithDeletedAfterTimestamp(timestamp);
                             var deletedEntities = _databaseReader.GetDeletedEntities(connection, deletedEntitiesQuery, databaseDistinctTimelinesDictionary);
-                            var deletedActivityIds = GroupDeletedEntitesByTimeline(deletedEntities.Where(de => de.EntityType == 1));
-                            var deletedGroupIds = GroupDeletedEntitesByTimeline(deletedEntities.Where(de => de.EntityType == 2));
-                            var deletedGroupListIds = GroupDeletedEntitesByTimeline(deletedEntities.Where(de => de.EntityType == 3));
-                            var deletedFolderIds = GroupDeletedEntitesByTimeline(deletedEntities.Where(de => de.EntityType == 4));
+                            var deletedActivityIds = GroupDeletedEntitesByTimeline(deletedEntities.Where(de => de.EntityType == EntityTypes.Activity));
+                            var deletedGroupIds = GroupDeletedEntitesByTimeline(deletedEntities.Where(de => de.EntityType == EntityTypes.Group));
+                            var deletedGroupListIds = GroupDeletedEntitesByTimeline(deletedEntities.Where(de => de.EntityType == EntityTypes.GroupList));
+                            var deletedFolderIds = GroupDeletedEntitesByTimeline(deletedEntities.Where(de => de.EntityType == EntityTypes.Folder));
                             var foldersQuery = new DbFolderQuery().WithTimelineIds(timelineIds).WithUpdatedAfterTimestamp(timestamp);
                             var updatedFolders = GroupEntitiesByTimeline(_databaseReader.GetFolders(connection, foldersQuery, databaseDistinctTimelinesDictionary));
                             folders.AddRange(updatedFolders.SelectMany(kv => kv.Value).Select(f => new KeyValuePair<int, Folder>(f.FolderId, f)));
