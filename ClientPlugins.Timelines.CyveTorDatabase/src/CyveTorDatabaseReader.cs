@@ -35,11 +35,11 @@ namespace ClientPlugins.Timelines.CyveTorDatabase
 			if (dbActivities.Length == 0)
 				return new Activity[0];
 
-			var missingGroupIds = dbActivities.Where(g => g.GroupId.HasValue && !groups.ContainsKey(g.GroupId.Value)).Select(g => g.GroupId.Value).Distinct().ToArray();
+			var missingGroupIds = dbActivities.Where(a => a.GroupId.HasValue && !groups.ContainsKey(a.GroupId.Value)).Select(a => a.GroupId.Value).Distinct().ToArray();
 			if (missingGroupIds.Length > 0)
 				groups.AddRange(GetGroups(connection, new DbGroupQuery().WithGroupIds(missingGroupIds), timelines, folders).Select(g => new KeyValuePair<int, Group>(g.GroupId, g)));
 
-			var missingGroupListIds = dbActivities.Where(g => g.GroupListId.HasValue && !groupLists.ContainsKey(g.GroupListId.Value)).Select(g => g.GroupListId.Value).Distinct().ToArray();
+			var missingGroupListIds = dbActivities.Where(a => a.GroupListId.HasValue && !groupLists.ContainsKey(a.GroupListId.Value)).Select(a => a.GroupListId.Value).Distinct().ToArray();
 			if (missingGroupListIds.Length > 0)
 				groupLists.AddRange(GetGroupLists(connection, new DbGroupListQuery().WithGroupListIds(missingGroupListIds), timelines, folders, groups).Select(gl => new KeyValuePair<int, GroupList>(gl.GroupListId, gl)));
 
@@ -56,8 +56,8 @@ namespace ClientPlugins.Timelines.CyveTorDatabase
 			//max input count in the parameter list
 			if (dbGroupLists.Length > 1000)
 			{
-				var dbGroupListItemIds = new HashSet<int>(dbGroupLists.Select(gl => gl.GroupListId));
-				dbGroupListItemsQuery = new DbGroupListItemsQuery().Enumerate(connection).Where(gl => dbGroupListItemIds.Contains(gl.GroupListId)).OrderBy(gl => gl.GroupListId).ThenBy(gl => gl.DisplayOrder);
+				var groupListIds = new HashSet<int>(dbGroupLists.Select(gl => gl.GroupListId));
+				dbGroupListItemsQuery = new DbGroupListItemsQuery().Enumerate(connection).Where(i => groupListIds.Contains(i.GroupListId)).OrderBy(i => i.GroupListId).ThenBy(i => i.DisplayOrder);
 			}
 			else
 			{
