@@ -15,8 +15,8 @@ namespace ClientPlugins.Timelines.CyveTorDatabase
 
 		public static CyveTorDatabaseTimelineInfo Parse(string sourceAddress, IPE ipe)
 		{
-			var pars = sourceAddress.Split(';');
-			return new CyveTorDatabaseTimelineInfo { Database = new CyveTorDatabaseInfo(pars[0], string.IsNullOrEmpty(pars[1]) ? null : ipe.D(pars[1])), TimelineId = Convert.ToInt32(pars[2]) };
+			var parts = sourceAddress.Split(';');
+			return new CyveTorDatabaseTimelineInfo { Database = new CyveTorDatabaseInfo(parts[0], string.IsNullOrEmpty(parts[1]) ? null : ipe.D(parts[1])), TimelineId = Convert.ToInt32(parts[2]) };
 		}
 	}
 }
