@@ -41,13 +41,13 @@ namespace ClientPlugins.Timelines.CyveTorDatabase
 
                 using (var connection = _databaseReader.OpenConnection(databaseInfo.Path, databaseInfo.Password))
                 {
-                    var queryArguments = new DBQueries.DbActivityQuery()
+                    var activityQuery = new DBQueries.DbActivityQuery()
                         .WithTimelineIds(timelinesById.Keys.ToArray())
                         .WithFromDate(startDate)
                         .WithToDate(endDate)
                         .WithOrderByEndLocalDateDescending(true);
 
-                    var activities = _databaseReader.GetActivities(connection, queryArguments, timelinesById, folders, groups, groupLists);
+                    var activities = _databaseReader.GetActivities(connection, activityQuery, timelinesById, folders, groups, groupLists);
 
                     foreach (var activity in activities.Where(activity => queryMatcher == null || queryMatcher.IsSatisfiedBy(activity, matchAdditionalData)))
                         yield return activity;
