@@ -42,7 +42,7 @@ namespace ClientPlugins.Timelines.CyveTorSqLiteDatabase.DBQueries
 
         public IEnumerable<ReportGroupList> Enumerate(IDbConnection connection)
         {
-            Dictionary<int, int[]> groupListsByIds = null;
+            Dictionary<int, int[]> groupIdsByGroupListId = null;
 
             var paramAlreadyAdded = false;
 
@@ -56,7 +56,7 @@ namespace ClientPlugins.Timelines.CyveTorSqLiteDatabase.DBQueries
                 var listItemQuery = new DbGroupListItemsQuery().WithGroupListIds(GroupListIds);
 
                 // ToDictionary is important here!!!
-                groupListsByIds = listItemQuery.Enumerate(connection)
+                groupIdsByGroupListId = listItemQuery.Enumerate(connection)
                     .GroupBy(x => x.GroupListId)
                     .ToDictionary(x => x.Key, x => x.OrderBy(y => y.DisplayOrder).Select(y => y.GroupId).ToArray());
 
@@ -92,7 +92,7 @@ namespace ClientPlugins.Timelines.CyveTorSqLiteDatabase.DBQueries
                       IsBillable = x.Get<bool?>("IsBillable"),
                       CommonId = x.Get<int?>("CommonId"),
                       SourceId = x.Get<string>("SourceId"),
-                      GroupIds = groupListsByIds.TryGetValue(x.Get<int>("GroupListId"), out var groupIds) ? groupIds : new int[0],
+                      GroupIds = groupIdsByGroupListId.TryGetValue(x.Get<int>("GroupListId"), out var groupIds) ? groupIds : new int[0],
                       CurrentChangeId = new RandomSequence(x.Get<int>("CurrentChangeSequence"), x.Get<int>("CurrentChangeRandomValue")),
                       Other = x.Get<string?>("Other") == null ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<System.Dynamic.ExpandoObject>(x.Get<string?>("Other"))
                   });
