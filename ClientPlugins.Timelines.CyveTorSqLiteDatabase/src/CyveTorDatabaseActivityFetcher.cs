@@ -53,12 +53,12 @@ namespace ClientPlugins.Timelines.CyveTorSqLiteDatabase
 
                     var activityResults = this._databaseReader.GetActivities(connection, timelinesById, activityQuery);
 
-                    var queryFilter =
+                    var matchingActivities =
                         activityResults
                             .SelectMany(x => x.Activities.Values)
                             .Where(activity => queryMatcher == null ||
                                                queryMatcher.IsSatisfiedBy(activity, matchAdditionalData));
-                    foreach (var activity in queryFilter)
+                    foreach (var activity in matchingActivities)
                     {
                         yield return activity;
                     }
