@@ -61,7 +61,7 @@ namespace ClientPlugins.Timelines.CyveTorSqLiteDatabase
 
         private static int? ToColor(string color)
         {
-            return color == null ? (int?)null : ColorHelper.ToRgb(color);
+            return color == null ? null : ColorHelper.ToRgb(color);
         }
     }
 }
