@@ -142,7 +142,7 @@ namespace ClientPlugins.Timelines.CyveTorDatabase
         }
         private static Dictionary<int, string[]> GroupDeletedEntitesByTimeline(IEnumerable<DeletedEntity> deletedEntities)
         {
-            return deletedEntities.GroupBy(da => da.TimelineId).ToDictionary(g => g.Key, g => g.Select(de => de.EntityId.ToString()).ToArray());
+            return deletedEntities.GroupBy(de => de.TimelineId).ToDictionary(g => g.Key, g => g.Select(de => de.EntityId.ToString()).ToArray());
         }
         private static Dictionary<int, TEntity[]> GroupEntitiesByTimeline<TEntity>(IEnumerable<TEntity> entities) where TEntity : TimelineEntity
         {
