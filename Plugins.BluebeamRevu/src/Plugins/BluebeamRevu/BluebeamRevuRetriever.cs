@@ -42,7 +42,7 @@ namespace Plugins.BluebeamRevu
                 }
 
                 RefreshCacheIfNecessary(application.ProcessId.Value);
-                var documents = ((IReadOnlyDictionary<int, ReadOnlyDictionary<string, DocumentRecord>>)_documentCache)
+                var documents = _documentCache
                     .GetValueOrDefault(application.ProcessId.Value);
                 var document = documents == null
                     ? null
@@ -97,8 +97,8 @@ namespace Plugins.BluebeamRevu
                 return;
             }
 
-            if (((IReadOnlyDictionary<int, ReadOnlyDictionary<string, DocumentRecord>>)_documentCache).GetValueOrDefault(processId) != null
-                && file.LastWriteTime == ((IReadOnlyDictionary<int, DateTime>)_documentListLastUpdated).GetValueOrDefault(processId))
+            if (_documentCache.GetValueOrDefault(processId) != null
+                && file.LastWriteTime == _documentListLastUpdated.GetValueOrDefault(processId))
             {
                 return;
             }
