@@ -30,7 +30,7 @@ internal partial class MigrationStartupService
 			int totalActivitiesCount = activitiesCounts.Values.Sum();
 			var activitiesMap = new Dictionary<int, int>();
 
-			using (var transaction = await sourceCoreDatabase.BeginTransaction(cancellationToken).ConfigureAwait(false))
+			using (var transaction = await targetDatabase.BeginTransaction(cancellationToken).ConfigureAwait(false))
 			{
 				foreach (var sourceTimeline in sourceTimelines)
 				{

@@ -39,7 +39,7 @@ internal partial class MigrationStartupService : IStartupService
 {
 	private readonly TargetCoreDatabase coreDatabase;
 	private readonly IDeviceInfoReader deviceInfoReader;
-	private readonly ISqlDatabase sourceCoreDatabase;
+	private readonly ISqlDatabase targetDatabase;
 
 	private readonly ITimelineService timelineService;
 	private readonly IChangeLogEntityKeyIndexDatabase timelinesIndexesDatabase;
@@ -93,7 +93,7 @@ internal partial class MigrationStartupService : IStartupService
 		this.tagSourceInstanceDatabase = tagSourceInstanceDatabase;
 		this.tagCombinationListDatabase = tagCombinationListDatabase;
 		this.textMapper = textMapper;
-		this.sourceCoreDatabase = databaseProvider.Get(new SqlConnectionInfo(globalAppSettings.Get<string>("StorageProvider"), globalAppSettings.Get<string>("ConnectionString"), (SqlConnectionPoolInfo)null));
+		this.targetDatabase = databaseProvider.Get(new SqlConnectionInfo(globalAppSettings.Get<string>("StorageProvider"), globalAppSettings.Get<string>("ConnectionString"), null));
 		this.sourceCoreDatabaseReader = new SourceDatabaseReader(migrateConfiguration.SourceDatabasePath, migrateConfiguration.DatabasePassword);
 	}
 
@@ -139,7 +139,7 @@ internal partial class MigrationStartupService : IStartupService
 				}
 			}
 
-			using (var transaction = await sourceCoreDatabase.BeginTransaction(cancellationToken).ConfigureAwait(false))
+			using (var transaction = await targetDatabase.BeginTransaction(cancellationToken).ConfigureAwait(false))
 			{
 				await coreDatabase.CreateEnvironmentDocumentAsync(transaction, databaseSettings.DatabaseId, cancellationToken).ConfigureAwait(false);
 				transaction.Commit();
@@ -649,9 +649,9 @@ internal partial class MigrationStartupService : IStartupService
 		string schemaKey,
 		ChangeLogSchema changeLogSchema,
 		SourceActivity[] activities,
-		Dictionary<int, int> groupIdSet,
-		Dictionary<int, int> folderIdsByKey,
-		Dictionary<int, int> groupIdsByKey,
+		Dictionary<int, int> foldersMap,
+		Dictionary<int, int> groupsMap,
+		Dictionary<int, int> groupListsMap,
 		Dictionary<int, string> groupsByKeyMap,
 		Dictionary<string, int> entityIdsByExternalKeyMap,
 		Dictionary<string, int> groupListIdsByKeyMap,
@@ -662,7 +662,7 @@ internal partial class MigrationStartupService : IStartupService
 	{
 		cancellationToken.ThrowIfCancellationRequested();
 
-		var groupListIds = activities.Where(a => a.GroupListId.HasValue).Select(a => a.GroupListId.Value).Distinct().Where(id => !groupIdsByKey.ContainsKey(id)).ToArray();
+		var groupListIds = activities.Where(a => a.GroupListId.HasValue).Select(a => a.GroupListId.Value).Distinct().Where(id => !groupListsMap.ContainsKey(id)).ToArray();
 		var groupListsById = new Dictionary<int, SourceGroupList>();
 
 		if (groupListIds.Any())
@@ -681,7 +681,7 @@ internal partial class MigrationStartupService : IStartupService
 
 		var groupIds = activities.Where(a => a.GroupId.HasValue).Select(a => a.GroupId.Value)
 			.Concat(groupListsById.Values.SelectMany(groupList => groupList.GroupIds))
-			.Distinct().Where(id => !folderIdsByKey.ContainsKey(id)).ToArray();
+			.Distinct().Where(id => !groupsMap.ContainsKey(id)).ToArray();
 		var groupsById = new Dictionary<int, SourceGroup>();
 
 		if (groupIds.Any())
@@ -698,7 +698,7 @@ internal partial class MigrationStartupService : IStartupService
 
 		cancellationToken.ThrowIfCancellationRequested();
 
-		var folderIds = groupsById.Values.Where(g => g.FolderId.HasValue).Select(g => g.FolderId.Value).Distinct().Where(id => !groupIdSet.ContainsKey(id)).ToArray();
+		var folderIds = groupsById.Values.Where(g => g.FolderId.HasValue).Select(g => g.FolderId.Value).Distinct().Where(id => !foldersMap.ContainsKey(id)).ToArray();
 		var foldersById = new Dictionary<int, SourceFolder>();
 
 		if (folderIds.Any())
@@ -719,7 +719,7 @@ internal partial class MigrationStartupService : IStartupService
 		{
 			if (activity.GroupId.HasValue)
 			{
-				if (AddGroupChanges(schemaKey, changeLogSchema, activity.GroupId.Value, groupIdSet, folderIdsByKey, groupsByKeyMap, groupsById, foldersById, activitySessions, entityIdsByExternalKeyMap, ref sortKeyPolicy, ref changeLogOrder) == false)
+				if (AddGroupChanges(schemaKey, changeLogSchema, activity.GroupId.Value, foldersMap, groupsMap, groupsByKeyMap, groupsById, foldersById, activitySessions, entityIdsByExternalKeyMap, ref sortKeyPolicy, ref changeLogOrder) == false)
 				{
 					continue;
 				}
@@ -727,13 +727,13 @@ internal partial class MigrationStartupService : IStartupService
 
 			if (activity.GroupListId.HasValue)
 			{
-				if (AddGroupListChanges(schemaKey, changeLogSchema, activity.GroupListId.Value, groupIdSet, folderIdsByKey, groupIdsByKey, groupsByKeyMap, groupListsById, groupsById, foldersById, activitySessions, entityIdsByExternalKeyMap, groupListIdsByKeyMap, ref sortKeyPolicy, ref changeLogOrder) == false)
+				if (AddGroupListChanges(schemaKey, changeLogSchema, activity.GroupListId.Value, foldersMap, groupsMap, groupListsMap, groupsByKeyMap, groupListsById, groupsById, foldersById, activitySessions, entityIdsByExternalKeyMap, groupListIdsByKeyMap, ref sortKeyPolicy, ref changeLogOrder) == false)
 				{
 					continue;
 				}
 			}
 
-			var activityValues = CreateActivityValues(schemaKey, activity, groupsByKeyMap, folderIdsByKey, groupIdsByKey, activitiesMap);
+			var activityValues = CreateActivityValues(schemaKey, activity, groupsByKeyMap, groupsMap, groupListsMap, activitiesMap);
 
 			if (activityValues == null)
 			{
