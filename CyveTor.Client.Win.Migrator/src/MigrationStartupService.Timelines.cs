@@ -19,7 +19,7 @@ internal partial class MigrationStartupService
 	/// Makes a view timeline with its change log for each source timeline that migrates, and writes into the change log
 	/// the changes of the timeline's folders, groups, group lists and activities.
 	/// </summary>
-	private async Task GetViewTimelines(MigrationInfo migrationInfo, CancellationToken cancellationToken)
+	private async Task MigrateTimelines(MigrationInfo migrationInfo, CancellationToken cancellationToken)
 	{
 		using (UseLifetimeDispose("Timelines"))
 		{

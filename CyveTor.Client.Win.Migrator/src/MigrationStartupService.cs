@@ -103,7 +103,7 @@ internal partial class MigrationStartupService : IStartupService
 
 		await UpdateGlobalSettings(cancellationToken).ConfigureAwait(false);
 		await MigrateSettings(migrationInfo, cancellationToken).ConfigureAwait(false);
-		await GetViewTimelines(migrationInfo, cancellationToken).ConfigureAwait(false);
+		await MigrateTimelines(migrationInfo, cancellationToken).ConfigureAwait(false);
 		await MigrateTimesheets(migrationInfo, cancellationToken).ConfigureAwait(false);
 		await MigrateRecentSearches(migrationInfo, cancellationToken).ConfigureAwait(false);
 
@@ -523,14 +523,14 @@ internal partial class MigrationStartupService : IStartupService
 					throw new SourceDataIsInvalidException($"Unable to find folders: {string.Join(",", missingFolders)} in source database");
 				}
 
-				var folderSessions = new List<Change>();
+				var changes = new List<Change>();
 
 				RandomSequence sortKeyPolicy = null;
 				int changeLogOrder = 0;
 
 				foreach (var folder in folderKeys.Select(key => allFolders.Values.First(f => f.Key == key)))
-					AddFolderChanges(schemaKey, folder.FolderId, foldersMap, allFolders, folderSessions, ref sortKeyPolicy, ref changeLogOrder);
-				return folderSessions.ToArray();
+					AddFolderChanges(schemaKey, folder.FolderId, foldersMap, allFolders, changes, ref sortKeyPolicy, ref changeLogOrder);
+				return changes.ToArray();
 			}
 
 			if (schemaKey == ChangeLogSchemas.ComputerUsage.Key)
@@ -551,7 +551,7 @@ internal partial class MigrationStartupService : IStartupService
 					throw new SourceDataIsInvalidException($"Unable to find groups: {string.Join(",", missingGroups)} in source database");
 				}
 
-				var changeSessions = new List<Change>();
+				var changes = new List<Change>();
 				RandomSequence sortKeyPolicy = null;
 				int changeLogOrder = 0;
 				var folderIds = allGroups.Values.Where(t => t.FolderId.HasValue).Select(t => t.FolderId.Value).Distinct().Where(id => !foldersMap.ContainsKey(id)).ToArray();
@@ -564,9 +564,9 @@ internal partial class MigrationStartupService : IStartupService
 
 				foreach (var group in groupKeys.Select(key => allGroups.Values.First(g => g.Key == key)))
 				{
-					AddGroupChanges(schemaKey, changeLogSchema, group.GroupId, foldersMap, groupsMap, groupsByKeyMap, allGroups, folders, changeSessions, entityIdsByExternalKeyMap, ref sortKeyPolicy, ref changeLogOrder);
+					AddGroupChanges(schemaKey, changeLogSchema, group.GroupId, foldersMap, groupsMap, groupsByKeyMap, allGroups, folders, changes, entityIdsByExternalKeyMap, ref sortKeyPolicy, ref changeLogOrder);
 				}
-				return changeSessions.ToArray();
+				return changes.ToArray();
 			}
 
 			return new Change[0];
@@ -713,13 +713,13 @@ internal partial class MigrationStartupService : IStartupService
 			}
 		}
 
-		var activitySessions = new List<Change>();
+		var changes = new List<Change>();
 
 		foreach (var activity in activities)
 		{
 			if (activity.GroupId.HasValue)
 			{
-				if (AddGroupChanges(schemaKey, changeLogSchema, activity.GroupId.Value, foldersMap, groupsMap, groupsByKeyMap, groupsById, foldersById, activitySessions, entityIdsByExternalKeyMap, ref sortKeyPolicy, ref changeLogOrder) == false)
+				if (AddGroupChanges(schemaKey, changeLogSchema, activity.GroupId.Value, foldersMap, groupsMap, groupsByKeyMap, groupsById, foldersById, changes, entityIdsByExternalKeyMap, ref sortKeyPolicy, ref changeLogOrder) == false)
 				{
 					continue;
 				}
@@ -727,7 +727,7 @@ internal partial class MigrationStartupService : IStartupService
 
 			if (activity.GroupListId.HasValue)
 			{
-				if (AddGroupListChanges(schemaKey, changeLogSchema, activity.GroupListId.Value, foldersMap, groupsMap, groupListsMap, groupsByKeyMap, groupListsById, groupsById, foldersById, activitySessions, entityIdsByExternalKeyMap, groupListIdsByKeyMap, ref sortKeyPolicy, ref changeLogOrder) == false)
+				if (AddGroupListChanges(schemaKey, changeLogSchema, activity.GroupListId.Value, foldersMap, groupsMap, groupListsMap, groupsByKeyMap, groupListsById, groupsById, foldersById, changes, entityIdsByExternalKeyMap, groupListIdsByKeyMap, ref sortKeyPolicy, ref changeLogOrder) == false)
 				{
 					continue;
 				}
@@ -745,7 +745,7 @@ internal partial class MigrationStartupService : IStartupService
 
 			var activityChange = new Change(sortKeyPolicy, EntityTypes.Activity, changeLogOrder, activityValues);
 
-			activitySessions.Add(activityChange);
+			changes.Add(activityChange);
 
 			if (changeLogSchema.Key == ChangeLogSchemas.Application.Key)
 			{
@@ -753,7 +753,7 @@ internal partial class MigrationStartupService : IStartupService
 			}
 		}
 
-		return activitySessions.ToArray();
+		return changes.ToArray();
 	}
 
 	private bool AddGroupListChanges(
@@ -814,7 +814,7 @@ internal partial class MigrationStartupService : IStartupService
 		int folderId,
 		Dictionary<int, int> foldersMap,
 		Dictionary<int, SourceFolder> foldersById,
-		List<Change> folderSessions,
+		List<Change> changes,
 		ref RandomSequence sortKeyPolicy,
 		ref int changeLogOrder)
 	{
@@ -826,7 +826,7 @@ internal partial class MigrationStartupService : IStartupService
 		sortKeyPolicy = sortKeyPolicy.GetNext();
 		var folderChange = new Change(sortKeyPolicy, EntityTypes.Folder, ++changeLogOrder, CreateFolderValues(schemaKey, folder));
 
-		folderSessions.Add(folderChange);
+		changes.Add(folderChange);
 		foldersById.Remove(folder.FolderId);
 		foldersMap.Add(folder.FolderId, folderChange.Id);
 
