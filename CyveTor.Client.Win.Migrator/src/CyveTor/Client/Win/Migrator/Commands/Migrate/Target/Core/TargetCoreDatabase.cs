@@ -69,14 +69,12 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
         public async Task<SqlChangeLog> GetChangeLogAsync(IDatabaseTransaction transaction, string changeLogKey, CancellationToken cancellationToken)
         {
             var query = DocumentQuery.All.WhereDocumentId(changeLogKey);
-            var dto = (await _documentDatabase.GetAsync<ChangeLogDto>(transaction, query, cancellationToken).ConfigureAwait(false)).SingleOrDefault();
-            return dto;
+            return (await _documentDatabase.GetAsync<ChangeLogDto>(transaction, query, cancellationToken).ConfigureAwait(false)).SingleOrDefault();
         }
 
         public async Task<SqlChangeLog> UpdateChangeLogAsync(IDatabaseTransaction transaction, SqlChangeLog changeLog, CancellationToken cancellationToken)
         {
-            var dto = await _documentDatabase.UpdateAsync(transaction, (ChangeLogDto)changeLog, cancellationToken).ConfigureAwait(false);
-            return dto;
+            return await _documentDatabase.UpdateAsync(transaction, (ChangeLogDto)changeLog, cancellationToken).ConfigureAwait(false);
         }
 
         public Task CreateEnvironmentDocumentAsync(IDatabaseTransaction transaction, string environmentId, CancellationToken cancellationToken)
@@ -89,7 +87,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
 
         public Task<ViewTimeline> CreateViewTimelineAsync(IDatabaseTransaction transaction, SourceTimeline sourceTimeline, string timelineKey, MigrationInfo migrationInfo, CancellationToken cancellationToken)
         {
-            if (!SourceTimelineHasData(sourceTimeline, timelineKey, migrationInfo, out string keyContext, out string viewKey, out string path, out Dictionary<string, object> properties))
+            if (!TryGetTargetValues(sourceTimeline, timelineKey, migrationInfo, out string viewTimelineKey, out string schemaName, out string sourceAddress, out Dictionary<string, object> properties))
             {
                 return Task.FromResult<ViewTimeline>(null);
             }
@@ -97,13 +95,13 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
             var dto = new ViewTimeline
                       {
                           TimelineId = sourceTimeline.TimelineId,
-                          SchemaName = viewKey,
-                          TimelineKey = keyContext,
+                          SchemaName = schemaName,
+                          TimelineKey = viewTimelineKey,
                           BaseSchemaName = sourceTimeline.GenericTypeName,
                           DisplayOrder = sourceTimeline.DisplayOrder,
                           DisplayName = sourceTimeline.DisplayName,
                           UpdateInterval = sourceTimeline.UpdateInterval,
-                          SourceAddress = path,
+                          SourceAddress = sourceAddress,
                           SourceType = sourceTimeline.SourceTypeName,
                           Properties = properties,
                       };
@@ -120,10 +118,10 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
         }
 
         /// <summary>Whether a source timeline migrates, and as what: its key, schema, source address and properties.</summary>
-        private static bool SourceTimelineHasData(SourceTimeline sourceTimeline, string timelineKey, MigrationInfo migrationInfo,
-            out string keyContext, out string viewKey, out string path, out Dictionary<string, object> properties)
+        private static bool TryGetTargetValues(SourceTimeline sourceTimeline, string timelineKey, MigrationInfo migrationInfo,
+            out string viewTimelineKey, out string schemaName, out string sourceAddress, out Dictionary<string, object> properties)
         {
-            return TimelinePluginsHelper.MigrateTargetValues(sourceTimeline, timelineKey, migrationInfo, out keyContext, out path, out viewKey, out properties);
+            return TimelinePluginsHelper.MigrateTargetValues(sourceTimeline, timelineKey, migrationInfo, out viewTimelineKey, out sourceAddress, out schemaName, out properties);
         }
 
         public Task CreateContentRowAsync(IDatabaseTransaction transaction, string changeLogKey, int contentId, byte[] content, CancellationToken cancellationToken)
