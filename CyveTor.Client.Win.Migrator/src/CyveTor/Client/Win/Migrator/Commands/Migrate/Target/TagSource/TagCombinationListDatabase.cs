@@ -40,7 +40,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource
             documentDatabase.Configure(
                 DocumentConfiguration.Create<TagCombinationListDto>()
                     .WithName("TagCombinationListId")
-                    .WithAutoId(x => ((object)x.TagCombinationListId), false)
+                    .WithAutoId(x => x.TagCombinationListId, false)
                     .WithVersioning()
                     .WithKey(x => x.Timestamp, x => Serializer.DeserializeUtf8<string>(x))
                     .WithUniqueIndex(x => x.Timestamp)

@@ -11,26 +11,26 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshBoo
     {
         public static SourceTagSourceInstanceDocument MigrateDocument(SourceTagSourceInstanceDocument document, SourceDatabaseReader sourceDatabaseReader, CancellationToken cancellationToken)
         {
-            var json = (SourceFreshBooksTagSourceSettings)JsonConvert.DeserializeObject(document.SerializedSettings, typeof(SourceFreshBooksTagSourceSettings));
+            var sourceSettings = (SourceFreshBooksTagSourceSettings)JsonConvert.DeserializeObject(document.SerializedSettings, typeof(SourceFreshBooksTagSourceSettings));
             var documents = sourceDatabaseReader.GetFreshBooksDailyTimeEntryPerProjectDocuments(cancellationToken);
-            var echSettings = new FreshBooksTagSourceSettings
+            var settings = new FreshBooksTagSourceSettings
             {
-                FreshBooksOAuthCredentials = json.FreshBooksOAuthCredentials,
-                ProjectModelItems = json.ProjectModelItems,
-                LastWorkUpdateFrom = json.LastWorkUpdateFrom,
-                LastWorkUpdateTo = json.LastWorkUpdateTo,
-                EnableRounding = json.EnableRounding,
-                NeverRoundToZero = json.NeverRoundToZero,
-                RoundingPrecisionInMinutes = json.RoundingPrecisionInMinutes,
-                RoundingOption = json.RoundingOption,
-                GroupByOption = json.GroupByOption,
-                Documents = documents.Select(im => new FreshBooksDailyTimeEntryPerProjectDocument
+                FreshBooksOAuthCredentials = sourceSettings.FreshBooksOAuthCredentials,
+                ProjectModelItems = sourceSettings.ProjectModelItems,
+                LastWorkUpdateFrom = sourceSettings.LastWorkUpdateFrom,
+                LastWorkUpdateTo = sourceSettings.LastWorkUpdateTo,
+                EnableRounding = sourceSettings.EnableRounding,
+                NeverRoundToZero = sourceSettings.NeverRoundToZero,
+                RoundingPrecisionInMinutes = sourceSettings.RoundingPrecisionInMinutes,
+                RoundingOption = sourceSettings.RoundingOption,
+                GroupByOption = sourceSettings.GroupByOption,
+                Documents = documents.Select(entry => new FreshBooksDailyTimeEntryPerProjectDocument
                 {
-                    Index = im.TimelineObjectKey,
-                    PluginOwnedTimeEntryIds = im.PluginOwnedTimeEntryIds
+                    Index = entry.TimelineObjectKey,
+                    PluginOwnedTimeEntryIds = entry.PluginOwnedTimeEntryIds
                 }).ToArray()
             };
-            document.SerializedSettings = JsonConvert.SerializeObject(echSettings, new JsonSerializerSettings());
+            document.SerializedSettings = JsonConvert.SerializeObject(settings, new JsonSerializerSettings());
             return document;
         }
     }

@@ -9,17 +9,17 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.ServerTa
         public static SourceTagSourceInstanceDocument MigrateDocument(SourceTagSourceInstanceDocument document, MigrationInfo migrationInfo)
         {
             var settings = (SourceServerTagSourceSettings)JsonConvert.DeserializeObject(document.SerializedSettings, typeof(SourceServerTagSourceSettings));
-            ServerTagSourceSettings productSettings;
+            ServerTagSourceSettings targetSettings;
             if (migrationInfo.PrimarySourceServerId == settings.ServerId)
             {
-                productSettings = new ServerTagSourceSettings(string.Empty);
+                targetSettings = new ServerTagSourceSettings(string.Empty);
             }
             else
             {
                 return null;
             }
 
-            document.SerializedSettings = productSettings.ConvertToJson(AppJsonConvenrtSettings.snake_case_naming_strategy);
+            document.SerializedSettings = targetSettings.ConvertToJson(AppJsonConvenrtSettings.snake_case_naming_strategy);
 
             return document;
         }
