@@ -19,11 +19,11 @@ internal class TagShortcutMapper
     public static TagShortcut[] ToTagShortcuts(SourceDatabaseReader sourceDatabaseReader, CancellationToken cancellationToken)
     {
         return sourceDatabaseReader.GetTagShortcuts(cancellationToken)
-            .Select(ip => new TagShortcut
+            .Select(shortcut => new TagShortcut
             {
-                Tags = ip.TagGroups,
-                Notes = ip.Notes,
-                Key = ip.Key
+                Tags = shortcut.TagGroups,
+                Notes = shortcut.Notes,
+                Key = shortcut.Key
             })
             .ToArray();
     }

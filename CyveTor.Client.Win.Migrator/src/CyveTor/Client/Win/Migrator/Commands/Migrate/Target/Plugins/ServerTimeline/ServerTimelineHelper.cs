@@ -15,10 +15,10 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins.ServerTime
 			if (split.Length != 3)
 				return false;
 
-			if (!int.TryParse(split[0], out var serverIndex))
+			if (!int.TryParse(split[0], out var sourceServerId))
 				return false;
 
-			if (!migrationInfo.SourceServerIdToTargetServerIdMap.TryGetValue(serverIndex, out var serverId))
+			if (!migrationInfo.SourceServerIdToTargetServerIdMap.TryGetValue(sourceServerId, out var serverId))
 				return false;
 
 			var serverTimelineKey = split[2];
