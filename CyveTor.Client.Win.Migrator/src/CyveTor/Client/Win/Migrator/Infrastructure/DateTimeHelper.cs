@@ -6,7 +6,7 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure
 {
     public static class DateTimeHelper
     {
-        private const string Iso860FormatString = "yyyy'-'MM'-'dd'T'HH':'mm':'ss.FFFFFFFK";
+        private const string Iso8601FormatString = "yyyy'-'MM'-'dd'T'HH':'mm':'ss.FFFFFFFK";
 
         public static DateTime GetMinTime(DateTime time1, DateTime time2)
         {
@@ -25,7 +25,7 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure
 
         public static string FormatIso8601(this DateTimeOffset time)
         {
-            return time.ToString(Iso860FormatString, System.Globalization.CultureInfo.InvariantCulture);
+            return time.ToString(Iso8601FormatString, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public static string ToSqlString(this DateTime time)
@@ -56,7 +56,7 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure
 
         public static DateTime ParseJsonDateTime(this string time)
         {
-            if (DateTime.TryParseExact(time, Iso860FormatString, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal, out DateTime result))
+            if (DateTime.TryParseExact(time, Iso8601FormatString, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal, out DateTime result))
                 return result;
 
             return DateTime.Parse(time, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal);
@@ -64,7 +64,7 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure
 
         public static DateTimeOffset ParseJsonDateTimeOffset(this string time)
         {
-            if (DateTimeOffset.TryParseExact(time, Iso860FormatString, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal, out DateTimeOffset result))
+            if (DateTimeOffset.TryParseExact(time, Iso8601FormatString, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal, out DateTimeOffset result))
                 return result;
 
             return DateTimeOffset.Parse(time, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal);
