@@ -69,7 +69,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate
             var migrateConfiguration = new MigrateConfiguration(
                 _sourceDatabasePath, _databasePassword);
 
-            SetupConfigurations(migrateConfiguration, cancellationToken);
+            UpgradeSourceDatabase(migrateConfiguration, cancellationToken);
 
             var containerBuilder = new ContainerBuilder();
             containerBuilder.RegisterInstance(migrateConfiguration);
@@ -77,7 +77,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate
 
             ConsoleWriter.Write(new ConsoleEntry.Info("Initializing database..."));
 
-            using (var box = ConsoleWriter.Progress.Marquee("Initializing database", null))
+            using (var marquee = ConsoleWriter.Progress.Marquee("Initializing database", null))
             {
                 var reportProgress = _progressReport.GetReporter(
                     new FileInfo(_sourceDatabasePath).Length, 3d);
@@ -112,7 +112,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate
             return StartupServiceStartResult.Success;
         }
 
-        private void SetupConfigurations(MigrateConfiguration migrateConfiguration, CancellationToken cancellationToken)
+        private void UpgradeSourceDatabase(MigrateConfiguration migrateConfiguration, CancellationToken cancellationToken)
         {
             SqlCeDatabaseUpgrader.Upgrade(
                 SqlCeConnectionStringHelper.Create(

@@ -7,7 +7,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate
     public class ProgressReport : IDisposable
     {
         private readonly List<ProgressSample> details;
-        private          int                  currentExtractProgress;
+        private          int                  reportedProgress;
 
         public Action<long> GetReporter(long totalValue, double totalPct)
         {
@@ -33,12 +33,12 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate
 
         private void Report(int progress)
         {
-            if (currentExtractProgress == progress)
+            if (reportedProgress == progress)
             {
                 return;
             }
 
-            currentExtractProgress = progress;
+            reportedProgress = progress;
             Console.WriteLine(
                 progress);
         }
