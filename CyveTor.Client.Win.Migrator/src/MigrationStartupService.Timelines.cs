@@ -71,7 +71,7 @@ internal partial class MigrationStartupService
 		Dictionary<int, SourceFolder> foldersById,
 		List<Change> changes,
 		Dictionary<string, int> entityIdsByExternalKeyMap,
-		ref RandomSequence sortKeyPolicy,
+		ref RandomSequence sortKey,
 		ref int changeLogOrder)
 	{
 		if (!groupsById.TryGetValue(groupId, out var group))
@@ -79,7 +79,7 @@ internal partial class MigrationStartupService
 			return groupsMap.ContainsKey(groupId);
 		}
 
-		if (group.FolderId.HasValue && AddFolderChanges(schemaKey, group.FolderId.Value, foldersMap, foldersById, changes, ref sortKeyPolicy, ref changeLogOrder) == false)
+		if (group.FolderId.HasValue && AddFolderChanges(schemaKey, group.FolderId.Value, foldersMap, foldersById, changes, ref sortKey, ref changeLogOrder) == false)
 		{
 			group = group.WithoutFolder();
 		}
@@ -96,8 +96,8 @@ internal partial class MigrationStartupService
 			return true;
 		}
 
-		sortKeyPolicy = sortKeyPolicy.GetNext();
-		var groupChange = new Change(sortKeyPolicy, EntityTypes.Group, ++changeLogOrder, groupValues);
+		sortKey = sortKey.GetNext();
+		var groupChange = new Change(sortKey, EntityTypes.Group, ++changeLogOrder, groupValues);
 
 		changes.Add(groupChange);
 		entityIdsByExternalKeyMap.Add(groupExternalKey, groupChange.Id);

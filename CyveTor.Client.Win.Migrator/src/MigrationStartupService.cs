@@ -525,11 +525,11 @@ internal partial class MigrationStartupService : IStartupService
 
 				var changes = new List<Change>();
 
-				RandomSequence sortKeyPolicy = null;
+				RandomSequence sortKey = null;
 				int changeLogOrder = 0;
 
 				foreach (var folder in folderKeys.Select(key => allFolders.Values.First(f => f.Key == key)))
-					AddFolderChanges(schemaKey, folder.FolderId, foldersMap, allFolders, changes, ref sortKeyPolicy, ref changeLogOrder);
+					AddFolderChanges(schemaKey, folder.FolderId, foldersMap, allFolders, changes, ref sortKey, ref changeLogOrder);
 				return changes.ToArray();
 			}
 
@@ -552,7 +552,7 @@ internal partial class MigrationStartupService : IStartupService
 				}
 
 				var changes = new List<Change>();
-				RandomSequence sortKeyPolicy = null;
+				RandomSequence sortKey = null;
 				int changeLogOrder = 0;
 				var folderIds = allGroups.Values.Where(t => t.FolderId.HasValue).Select(t => t.FolderId.Value).Distinct().Where(id => !foldersMap.ContainsKey(id)).ToArray();
 				var folders = new Dictionary<int, SourceFolder>();
@@ -564,7 +564,7 @@ internal partial class MigrationStartupService : IStartupService
 
 				foreach (var group in groupKeys.Select(key => allGroups.Values.First(g => g.Key == key)))
 				{
-					AddGroupChanges(schemaKey, changeLogSchema, group.GroupId, foldersMap, groupsMap, groupsByKeyMap, allGroups, folders, changes, entityIdsByExternalKeyMap, ref sortKeyPolicy, ref changeLogOrder);
+					AddGroupChanges(schemaKey, changeLogSchema, group.GroupId, foldersMap, groupsMap, groupsByKeyMap, allGroups, folders, changes, entityIdsByExternalKeyMap, ref sortKey, ref changeLogOrder);
 				}
 				return changes.ToArray();
 			}
@@ -577,7 +577,7 @@ internal partial class MigrationStartupService : IStartupService
 		string schemaKey,
 		int timelineId,
 		Dictionary<int, int> foldersMap,
-		RandomSequence sortKeyPolicy,
+		RandomSequence sortKey,
 		int changeLogOrder,
 		CancellationToken cancellationToken)
 	{
@@ -595,7 +595,7 @@ internal partial class MigrationStartupService : IStartupService
 			var folders = new List<Change>();
 
 			foreach (var folder in cacheFolders)
-				AddFolderChanges(schemaKey, folder.FolderId, foldersMap, cacheFolders.Where(f => folderIds.Contains(f.FolderId)).ToDictionary(f => f.FolderId), folders, ref sortKeyPolicy, ref changeLogOrder);
+				AddFolderChanges(schemaKey, folder.FolderId, foldersMap, cacheFolders.Where(f => folderIds.Contains(f.FolderId)).ToDictionary(f => f.FolderId), folders, ref sortKey, ref changeLogOrder);
 
 			return folders.ToArray();
 		}
@@ -656,7 +656,7 @@ internal partial class MigrationStartupService : IStartupService
 		Dictionary<string, int> entityIdsByExternalKeyMap,
 		Dictionary<string, int> groupListIdsByKeyMap,
 		Dictionary<int, int> activitiesMap,
-		RandomSequence sortKeyPolicy,
+		RandomSequence sortKey,
 		int changeLogOrder,
 		CancellationToken cancellationToken)
 	{
@@ -719,7 +719,7 @@ internal partial class MigrationStartupService : IStartupService
 		{
 			if (activity.GroupId.HasValue)
 			{
-				if (AddGroupChanges(schemaKey, changeLogSchema, activity.GroupId.Value, foldersMap, groupsMap, groupsByKeyMap, groupsById, foldersById, changes, entityIdsByExternalKeyMap, ref sortKeyPolicy, ref changeLogOrder) == false)
+				if (AddGroupChanges(schemaKey, changeLogSchema, activity.GroupId.Value, foldersMap, groupsMap, groupsByKeyMap, groupsById, foldersById, changes, entityIdsByExternalKeyMap, ref sortKey, ref changeLogOrder) == false)
 				{
 					continue;
 				}
@@ -727,7 +727,7 @@ internal partial class MigrationStartupService : IStartupService
 
 			if (activity.GroupListId.HasValue)
 			{
-				if (AddGroupListChanges(schemaKey, changeLogSchema, activity.GroupListId.Value, foldersMap, groupsMap, groupListsMap, groupsByKeyMap, groupListsById, groupsById, foldersById, changes, entityIdsByExternalKeyMap, groupListIdsByKeyMap, ref sortKeyPolicy, ref changeLogOrder) == false)
+				if (AddGroupListChanges(schemaKey, changeLogSchema, activity.GroupListId.Value, foldersMap, groupsMap, groupListsMap, groupsByKeyMap, groupListsById, groupsById, foldersById, changes, entityIdsByExternalKeyMap, groupListIdsByKeyMap, ref sortKey, ref changeLogOrder) == false)
 				{
 					continue;
 				}
@@ -740,10 +740,10 @@ internal partial class MigrationStartupService : IStartupService
 				continue;
 			}
 
-			sortKeyPolicy = sortKeyPolicy.GetNext();
+			sortKey = sortKey.GetNext();
 			changeLogOrder = changeLogOrder + 1;
 
-			var activityChange = new Change(sortKeyPolicy, EntityTypes.Activity, changeLogOrder, activityValues);
+			var activityChange = new Change(sortKey, EntityTypes.Activity, changeLogOrder, activityValues);
 
 			changes.Add(activityChange);
 
@@ -770,7 +770,7 @@ internal partial class MigrationStartupService : IStartupService
 		List<Change> changes,
 		Dictionary<string, int> entityIdsByExternalKeyMap,
 		Dictionary<string, int> groupListIdsByKeyMap,
-		ref RandomSequence sortKeyPolicy,
+		ref RandomSequence sortKey,
 		ref int changeLogOrder)
 	{
 		if (!groupListsById.TryGetValue(groupListId, out var groupList))
@@ -780,7 +780,7 @@ internal partial class MigrationStartupService : IStartupService
 
 		foreach (int groupId in groupList.GroupIds)
 		{
-			if (AddGroupChanges(schemaKey, changeLogSchema, groupId, foldersMap, groupsMap, groupsByKeyMap, groupsById, foldersById, changes, entityIdsByExternalKeyMap, ref sortKeyPolicy, ref changeLogOrder) == false)
+			if (AddGroupChanges(schemaKey, changeLogSchema, groupId, foldersMap, groupsMap, groupsByKeyMap, groupsById, foldersById, changes, entityIdsByExternalKeyMap, ref sortKey, ref changeLogOrder) == false)
 			{
 				return false;
 			}
@@ -798,8 +798,8 @@ internal partial class MigrationStartupService : IStartupService
 			return true;
 		}
 
-		sortKeyPolicy = sortKeyPolicy.GetNext();
-		var groupListChange = new Change(sortKeyPolicy, EntityTypes.GroupList, ++changeLogOrder, groupListValues);
+		sortKey = sortKey.GetNext();
+		var groupListChange = new Change(sortKey, EntityTypes.GroupList, ++changeLogOrder, groupListValues);
 
 		changes.Add(groupListChange);
 		groupListIdsByKeyMap.Add(groupListExternalKey, groupListChange.Id);
@@ -815,7 +815,7 @@ internal partial class MigrationStartupService : IStartupService
 		Dictionary<int, int> foldersMap,
 		Dictionary<int, SourceFolder> foldersById,
 		List<Change> changes,
-		ref RandomSequence sortKeyPolicy,
+		ref RandomSequence sortKey,
 		ref int changeLogOrder)
 	{
 		if (!foldersById.TryGetValue(folderId, out var folder))
@@ -823,8 +823,8 @@ internal partial class MigrationStartupService : IStartupService
 			return foldersMap.ContainsKey(folderId);
 		}
 
-		sortKeyPolicy = sortKeyPolicy.GetNext();
-		var folderChange = new Change(sortKeyPolicy, EntityTypes.Folder, ++changeLogOrder, CreateFolderValues(schemaKey, folder));
+		sortKey = sortKey.GetNext();
+		var folderChange = new Change(sortKey, EntityTypes.Folder, ++changeLogOrder, CreateFolderValues(schemaKey, folder));
 
 		changes.Add(folderChange);
 		foldersById.Remove(folder.FolderId);
