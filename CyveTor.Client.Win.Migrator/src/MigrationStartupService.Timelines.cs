@@ -21,7 +21,7 @@ internal partial class MigrationStartupService
 	/// </summary>
 	private async Task MigrateTimelines(MigrationInfo migrationInfo, CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Timelines"))
+		using (MeasureOperation("Timelines"))
 		{
 			Log("Migrating timelines");
 
@@ -133,7 +133,7 @@ internal partial class MigrationStartupService
 		return Serializer.SerializeUtf8(changes);
 	}
 
-	private static IDisposable UseLifetimeDispose(string name)
+	private static IDisposable MeasureOperation(string name)
 	{
 		return ApplicationOperationMonitor.Instance.CreateRootOperation(name);
 	}

@@ -115,7 +115,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private async Task UpdateGlobalSettings(CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Global settings"))
+		using (MeasureOperation("Global settings"))
 		{
 			var databaseSettings = sourceCoreDatabaseReader.GetDatabaseSettings(cancellationToken);
 
@@ -156,7 +156,7 @@ internal partial class MigrationStartupService : IStartupService
 		Dictionary<int, int> activitiesMap,
 		CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Timeline"))
+		using (MeasureOperation("Timeline"))
 		{
 			Log("Migrating timeline: {0}", timeline.Schema.Key);
 
@@ -208,7 +208,7 @@ internal partial class MigrationStartupService : IStartupService
 
 			Func<Task> writeChanges = async () =>
 			{
-				using (UseLifetimeDispose("Write changes"))
+				using (MeasureOperation("Write changes"))
 				{
 					var result = await WriteChanges(transaction, changesQueue, lastBatchId, changeLog.BatchSize, changeLog.ChangeLog.Name, false, cancellationToken).ConfigureAwait(false);
 
@@ -219,7 +219,7 @@ internal partial class MigrationStartupService : IStartupService
 			};
 
 			Task writeTask = null;
-			IDisposable readLifetime = UseLifetimeDispose("Read activities");
+			IDisposable readLifetime = MeasureOperation("Read activities");
 
 			try
 			{
@@ -228,7 +228,7 @@ internal partial class MigrationStartupService : IStartupService
 					readLifetime.Dispose();
 					readLifetime = null;
 
-					using (UseLifetimeDispose("Convert activities"))
+					using (MeasureOperation("Convert activities"))
 					{
 						var activityChanges = MigrateActivities(sourceTimeline.TypeName, timeline.Schema, activities, foldersMap, groupsMap, groupListsMap, groupsByKeyMap, entityIdsByExternalKeyMap, groupListIdsByKeyMap, activitiesMap, lastSortKey, lastId, cancellationToken);
 
@@ -239,7 +239,7 @@ internal partial class MigrationStartupService : IStartupService
 						EnumerableHelper.Each(activityChanges, collectChange);
 					}
 
-					using (UseLifetimeDispose("Wait for write"))
+					using (MeasureOperation("Wait for write"))
 					{
 						if (writeTask != null)
 						{
@@ -249,7 +249,7 @@ internal partial class MigrationStartupService : IStartupService
 
 					writeTask = Task.Run(writeChanges, cancellationToken);
 
-					readLifetime = UseLifetimeDispose("Read activities");
+					readLifetime = MeasureOperation("Read activities");
 				}
 			}
 			finally
@@ -257,7 +257,7 @@ internal partial class MigrationStartupService : IStartupService
 				readLifetime?.Dispose();
 			}
 
-			using (UseLifetimeDispose("Wait for write"))
+			using (MeasureOperation("Wait for write"))
 			{
 				if (writeTask != null)
 				{
@@ -265,7 +265,7 @@ internal partial class MigrationStartupService : IStartupService
 				}
 			}
 
-			using (UseLifetimeDispose("Write remaining changes"))
+			using (MeasureOperation("Write remaining changes"))
 			{
 				var result = await WriteChanges(transaction, changesQueue, lastBatchId, changeLog.BatchSize, changeLog.ChangeLog.Name, true, cancellationToken).ConfigureAwait(false);
 
@@ -301,7 +301,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private async Task MigrateStatistics(CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Statistics"))
+		using (MeasureOperation("Statistics"))
 		{
 			Log("Migrating statistics");
 
@@ -314,7 +314,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private async Task MigrateTimesheets(MigrationInfo migrationInfo, CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Timesheets"))
+		using (MeasureOperation("Timesheets"))
 		{
 			Log("Migrating timesheets");
 
@@ -327,7 +327,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private async Task MigrateActiveTags(CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Active tags"))
+		using (MeasureOperation("Active tags"))
 		{
 			Log("Migrating active tags");
 
@@ -363,7 +363,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private async Task MigrateRecentSearches(MigrationInfo migrationInfo, CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Recent searches"))
+		using (MeasureOperation("Recent searches"))
 		{
 			Log("Migrating recent searches");
 
@@ -378,7 +378,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private async Task MigrateQuickBooksSettings(CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("QuickBooks settings"))
+		using (MeasureOperation("QuickBooks settings"))
 		{
 			Log("Migrating QuickBooks settings");
 
@@ -393,7 +393,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private async Task ImportDynamicSettings(MigrationInfo migrationInfo, CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Dynamic settings"))
+		using (MeasureOperation("Dynamic settings"))
 		{
 			Log("Migrating dynamic settings");
 
@@ -410,7 +410,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private void MigrateTagShortcuts(ref DynamicSettings settings, CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Tag shortcuts"))
+		using (MeasureOperation("Tag shortcuts"))
 		{
 			var shortcuts = TagShortcutMapper.ToTagShortcuts(sourceCoreDatabaseReader, cancellationToken);
 
@@ -423,7 +423,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private void MigratePinnedTags(ref DynamicSettings settings, CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Pinned tags"))
+		using (MeasureOperation("Pinned tags"))
 		{
 			var pinnedTags = PinnedTagMapper.MapPinnedTags(sourceCoreDatabaseReader, cancellationToken);
 
@@ -436,7 +436,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private void MigrateDisplayedTags(ref DynamicSettings settings, CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Displayed tags"))
+		using (MeasureOperation("Displayed tags"))
 		{
 			var displayedTags = sourceCoreDatabaseReader.ReadIntSetting("DisplayedTags", cancellationToken);
 			if (displayedTags == null || displayedTags == 0) return;
@@ -446,7 +446,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private void MigrateClientInfo(MigrationInfo migrationInfo, ref DynamicSettings settings, CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Clientinfo"))
+		using (MeasureOperation("Clientinfo"))
 		{
 			var clientInfo = ServerMigrator.MigrateServerSettings(sourceCoreDatabaseReader, textMapper, migrationInfo, cancellationToken);
 
@@ -473,7 +473,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private async Task MigrateTagSources(MigrationInfo migrationInfo, CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Tag sources"))
+		using (MeasureOperation("Tag sources"))
 		{
 			Log("Migrating tag sources");
 
@@ -505,7 +505,7 @@ internal partial class MigrationStartupService : IStartupService
 		Dictionary<string, int> entityIdsByExternalKeyMap,
 		CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Changes"))
+		using (MeasureOperation("Changes"))
 		{
 			if (schemaKey == ChangeLogSchemas.Document.Key)
 			{
@@ -581,7 +581,7 @@ internal partial class MigrationStartupService : IStartupService
 		int changeLogOrder,
 		CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Compute cached changelog folders"))
+		using (MeasureOperation("Compute cached changelog folders"))
 		{
 			var cacheFolders = sourceCoreDatabaseReader.GetFolders(timelineId, cancellationToken).ToArray();
 
