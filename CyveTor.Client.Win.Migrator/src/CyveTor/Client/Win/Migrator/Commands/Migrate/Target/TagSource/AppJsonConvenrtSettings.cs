@@ -6,7 +6,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource
     /// <summary>How tag source settings are written in the new database: their members in snake_case.</summary>
     public static class AppJsonConvenrtSettings
     {
-        public static readonly JsonSerializerSettings snake_case_naming_strategy = new JsonSerializerSettings
+        public static readonly JsonSerializerSettings SnakeCaseSettings = new JsonSerializerSettings
         {
             ContractResolver = new DefaultContractResolver { NamingStrategy = new SnakeCaseNamingStrategy() }
         };

@@ -74,7 +74,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource
             result.Name = sourceDocument.Name;
             result.StartingTags = sourceDocument.StartingTags;
             result.IsApprovedTagSource = sourceDocument.IsApprovedTagSource;
-            result.Settings = JsonConvert.DeserializeObject<System.Dynamic.ExpandoObject>(sourceDocument.SerializedSettings ?? string.Empty, AppJsonConvenrtSettings.snake_case_naming_strategy);
+            result.Settings = JsonConvert.DeserializeObject<System.Dynamic.ExpandoObject>(sourceDocument.SerializedSettings ?? string.Empty, AppJsonConvenrtSettings.SnakeCaseSettings);
 
             return result;
         }

@@ -19,7 +19,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.ServerTa
                 return null;
             }
 
-            document.SerializedSettings = targetSettings.ConvertToJson(AppJsonConvenrtSettings.snake_case_naming_strategy);
+            document.SerializedSettings = targetSettings.ConvertToJson(AppJsonConvenrtSettings.SnakeCaseSettings);
 
             return document;
         }
