@@ -19,9 +19,9 @@ internal partial class MigrationStartupService
 	/// Makes a view timeline with its change log for each source timeline that migrates, and writes into the change log
 	/// the changes of the timeline's folders, groups, group lists and activities.
 	/// </summary>
-	private async Task GetViewTimelines(MigrationInfo migrationInfo, CancellationToken cancellationToken)
+	private async Task MigrateTimelines(MigrationInfo migrationInfo, CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Timelines"))
+		using (MeasureOperation("Timelines"))
 		{
 			Log("Migrating timelines");
 
@@ -30,7 +30,7 @@ internal partial class MigrationStartupService
 			int totalActivitiesCount = activitiesCounts.Values.Sum();
 			var activitiesMap = new Dictionary<int, int>();
 
-			using (var transaction = await sourceCoreDatabase.BeginTransaction(cancellationToken).ConfigureAwait(false))
+			using (var transaction = await targetDatabase.BeginTransaction(cancellationToken).ConfigureAwait(false))
 			{
 				foreach (var sourceTimeline in sourceTimelines)
 				{
@@ -71,7 +71,7 @@ internal partial class MigrationStartupService
 		Dictionary<int, SourceFolder> foldersById,
 		List<Change> changes,
 		Dictionary<string, int> entityIdsByExternalKeyMap,
-		ref RandomSequence sortKeyPolicy,
+		ref RandomSequence sortKey,
 		ref int changeLogOrder)
 	{
 		if (!groupsById.TryGetValue(groupId, out var group))
@@ -79,7 +79,7 @@ internal partial class MigrationStartupService
 			return groupsMap.ContainsKey(groupId);
 		}
 
-		if (group.FolderId.HasValue && AddFolderChanges(schemaKey, group.FolderId.Value, foldersMap, foldersById, changes, ref sortKeyPolicy, ref changeLogOrder) == false)
+		if (group.FolderId.HasValue && AddFolderChanges(schemaKey, group.FolderId.Value, foldersMap, foldersById, changes, ref sortKey, ref changeLogOrder) == false)
 		{
 			group = group.WithoutFolder();
 		}
@@ -96,8 +96,8 @@ internal partial class MigrationStartupService
 			return true;
 		}
 
-		sortKeyPolicy = sortKeyPolicy.GetNext();
-		var groupChange = new Change(sortKeyPolicy, EntityTypes.Group, ++changeLogOrder, groupValues);
+		sortKey = sortKey.GetNext();
+		var groupChange = new Change(sortKey, EntityTypes.Group, ++changeLogOrder, groupValues);
 
 		changes.Add(groupChange);
 		entityIdsByExternalKeyMap.Add(groupExternalKey, groupChange.Id);
@@ -133,7 +133,7 @@ internal partial class MigrationStartupService
 		return Serializer.SerializeUtf8(changes);
 	}
 
-	private static IDisposable UseLifetimeDispose(string name)
+	private static IDisposable MeasureOperation(string name)
 	{
 		return ApplicationOperationMonitor.Instance.CreateRootOperation(name);
 	}

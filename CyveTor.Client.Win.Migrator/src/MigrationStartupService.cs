@@ -39,7 +39,7 @@ internal partial class MigrationStartupService : IStartupService
 {
 	private readonly TargetCoreDatabase coreDatabase;
 	private readonly IDeviceInfoReader deviceInfoReader;
-	private readonly ISqlDatabase sourceCoreDatabase;
+	private readonly ISqlDatabase targetDatabase;
 
 	private readonly ITimelineService timelineService;
 	private readonly IChangeLogEntityKeyIndexDatabase timelinesIndexesDatabase;
@@ -93,7 +93,7 @@ internal partial class MigrationStartupService : IStartupService
 		this.tagSourceInstanceDatabase = tagSourceInstanceDatabase;
 		this.tagCombinationListDatabase = tagCombinationListDatabase;
 		this.textMapper = textMapper;
-		this.sourceCoreDatabase = databaseProvider.Get(new SqlConnectionInfo(globalAppSettings.Get<string>("StorageProvider"), globalAppSettings.Get<string>("ConnectionString"), (SqlConnectionPoolInfo)null));
+		this.targetDatabase = databaseProvider.Get(new SqlConnectionInfo(globalAppSettings.Get<string>("StorageProvider"), globalAppSettings.Get<string>("ConnectionString"), null));
 		this.sourceCoreDatabaseReader = new SourceDatabaseReader(migrateConfiguration.SourceDatabasePath, migrateConfiguration.DatabasePassword);
 	}
 
@@ -103,7 +103,7 @@ internal partial class MigrationStartupService : IStartupService
 
 		await UpdateGlobalSettings(cancellationToken).ConfigureAwait(false);
 		await MigrateSettings(migrationInfo, cancellationToken).ConfigureAwait(false);
-		await GetViewTimelines(migrationInfo, cancellationToken).ConfigureAwait(false);
+		await MigrateTimelines(migrationInfo, cancellationToken).ConfigureAwait(false);
 		await MigrateTimesheets(migrationInfo, cancellationToken).ConfigureAwait(false);
 		await MigrateRecentSearches(migrationInfo, cancellationToken).ConfigureAwait(false);
 
@@ -115,7 +115,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private async Task UpdateGlobalSettings(CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Global settings"))
+		using (MeasureOperation("Global settings"))
 		{
 			var databaseSettings = sourceCoreDatabaseReader.GetDatabaseSettings(cancellationToken);
 
@@ -139,7 +139,7 @@ internal partial class MigrationStartupService : IStartupService
 				}
 			}
 
-			using (var transaction = await sourceCoreDatabase.BeginTransaction(cancellationToken).ConfigureAwait(false))
+			using (var transaction = await targetDatabase.BeginTransaction(cancellationToken).ConfigureAwait(false))
 			{
 				await coreDatabase.CreateEnvironmentDocumentAsync(transaction, databaseSettings.DatabaseId, cancellationToken).ConfigureAwait(false);
 				transaction.Commit();
@@ -156,7 +156,7 @@ internal partial class MigrationStartupService : IStartupService
 		Dictionary<int, int> activitiesMap,
 		CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Timeline"))
+		using (MeasureOperation("Timeline"))
 		{
 			Log("Migrating timeline: {0}", timeline.Schema.Key);
 
@@ -208,7 +208,7 @@ internal partial class MigrationStartupService : IStartupService
 
 			Func<Task> writeChanges = async () =>
 			{
-				using (UseLifetimeDispose("Write changes"))
+				using (MeasureOperation("Write changes"))
 				{
 					var result = await WriteChanges(transaction, changesQueue, lastBatchId, changeLog.BatchSize, changeLog.ChangeLog.Name, false, cancellationToken).ConfigureAwait(false);
 
@@ -219,7 +219,7 @@ internal partial class MigrationStartupService : IStartupService
 			};
 
 			Task writeTask = null;
-			IDisposable readLifetime = UseLifetimeDispose("Read activities");
+			IDisposable readLifetime = MeasureOperation("Read activities");
 
 			try
 			{
@@ -228,7 +228,7 @@ internal partial class MigrationStartupService : IStartupService
 					readLifetime.Dispose();
 					readLifetime = null;
 
-					using (UseLifetimeDispose("Convert activities"))
+					using (MeasureOperation("Convert activities"))
 					{
 						var activityChanges = MigrateActivities(sourceTimeline.TypeName, timeline.Schema, activities, foldersMap, groupsMap, groupListsMap, groupsByKeyMap, entityIdsByExternalKeyMap, groupListIdsByKeyMap, activitiesMap, lastSortKey, lastId, cancellationToken);
 
@@ -239,7 +239,7 @@ internal partial class MigrationStartupService : IStartupService
 						EnumerableHelper.Each(activityChanges, collectChange);
 					}
 
-					using (UseLifetimeDispose("Wait for write"))
+					using (MeasureOperation("Wait for write"))
 					{
 						if (writeTask != null)
 						{
@@ -249,7 +249,7 @@ internal partial class MigrationStartupService : IStartupService
 
 					writeTask = Task.Run(writeChanges, cancellationToken);
 
-					readLifetime = UseLifetimeDispose("Read activities");
+					readLifetime = MeasureOperation("Read activities");
 				}
 			}
 			finally
@@ -257,7 +257,7 @@ internal partial class MigrationStartupService : IStartupService
 				readLifetime?.Dispose();
 			}
 
-			using (UseLifetimeDispose("Wait for write"))
+			using (MeasureOperation("Wait for write"))
 			{
 				if (writeTask != null)
 				{
@@ -265,7 +265,7 @@ internal partial class MigrationStartupService : IStartupService
 				}
 			}
 
-			using (UseLifetimeDispose("Write remaining changes"))
+			using (MeasureOperation("Write remaining changes"))
 			{
 				var result = await WriteChanges(transaction, changesQueue, lastBatchId, changeLog.BatchSize, changeLog.ChangeLog.Name, true, cancellationToken).ConfigureAwait(false);
 
@@ -301,7 +301,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private async Task MigrateStatistics(CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Statistics"))
+		using (MeasureOperation("Statistics"))
 		{
 			Log("Migrating statistics");
 
@@ -314,7 +314,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private async Task MigrateTimesheets(MigrationInfo migrationInfo, CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Timesheets"))
+		using (MeasureOperation("Timesheets"))
 		{
 			Log("Migrating timesheets");
 
@@ -327,7 +327,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private async Task MigrateActiveTags(CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Active tags"))
+		using (MeasureOperation("Active tags"))
 		{
 			Log("Migrating active tags");
 
@@ -363,7 +363,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private async Task MigrateRecentSearches(MigrationInfo migrationInfo, CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Recent searches"))
+		using (MeasureOperation("Recent searches"))
 		{
 			Log("Migrating recent searches");
 
@@ -378,7 +378,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private async Task MigrateQuickBooksSettings(CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("QuickBooks settings"))
+		using (MeasureOperation("QuickBooks settings"))
 		{
 			Log("Migrating QuickBooks settings");
 
@@ -393,7 +393,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private async Task ImportDynamicSettings(MigrationInfo migrationInfo, CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Dynamic settings"))
+		using (MeasureOperation("Dynamic settings"))
 		{
 			Log("Migrating dynamic settings");
 
@@ -410,7 +410,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private void MigrateTagShortcuts(ref DynamicSettings settings, CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Tag shortcuts"))
+		using (MeasureOperation("Tag shortcuts"))
 		{
 			var shortcuts = TagShortcutMapper.ToTagShortcuts(sourceCoreDatabaseReader, cancellationToken);
 
@@ -423,7 +423,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private void MigratePinnedTags(ref DynamicSettings settings, CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Pinned tags"))
+		using (MeasureOperation("Pinned tags"))
 		{
 			var pinnedTags = PinnedTagMapper.MapPinnedTags(sourceCoreDatabaseReader, cancellationToken);
 
@@ -436,7 +436,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private void MigrateDisplayedTags(ref DynamicSettings settings, CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Displayed tags"))
+		using (MeasureOperation("Displayed tags"))
 		{
 			var displayedTags = sourceCoreDatabaseReader.ReadIntSetting("DisplayedTags", cancellationToken);
 			if (displayedTags == null || displayedTags == 0) return;
@@ -446,7 +446,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private void MigrateClientInfo(MigrationInfo migrationInfo, ref DynamicSettings settings, CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Clientinfo"))
+		using (MeasureOperation("Clientinfo"))
 		{
 			var clientInfo = ServerMigrator.MigrateServerSettings(sourceCoreDatabaseReader, textMapper, migrationInfo, cancellationToken);
 
@@ -473,7 +473,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private async Task MigrateTagSources(MigrationInfo migrationInfo, CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Tag sources"))
+		using (MeasureOperation("Tag sources"))
 		{
 			Log("Migrating tag sources");
 
@@ -505,7 +505,7 @@ internal partial class MigrationStartupService : IStartupService
 		Dictionary<string, int> entityIdsByExternalKeyMap,
 		CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Changes"))
+		using (MeasureOperation("Changes"))
 		{
 			if (schemaKey == ChangeLogSchemas.Document.Key)
 			{
@@ -523,14 +523,14 @@ internal partial class MigrationStartupService : IStartupService
 					throw new SourceDataIsInvalidException($"Unable to find folders: {string.Join(",", missingFolders)} in source database");
 				}
 
-				var folderSessions = new List<Change>();
+				var changes = new List<Change>();
 
-				RandomSequence sortKeyPolicy = null;
+				RandomSequence sortKey = null;
 				int changeLogOrder = 0;
 
 				foreach (var folder in folderKeys.Select(key => allFolders.Values.First(f => f.Key == key)))
-					AddFolderChanges(schemaKey, folder.FolderId, foldersMap, allFolders, folderSessions, ref sortKeyPolicy, ref changeLogOrder);
-				return folderSessions.ToArray();
+					AddFolderChanges(schemaKey, folder.FolderId, foldersMap, allFolders, changes, ref sortKey, ref changeLogOrder);
+				return changes.ToArray();
 			}
 
 			if (schemaKey == ChangeLogSchemas.ComputerUsage.Key)
@@ -551,8 +551,8 @@ internal partial class MigrationStartupService : IStartupService
 					throw new SourceDataIsInvalidException($"Unable to find groups: {string.Join(",", missingGroups)} in source database");
 				}
 
-				var changeSessions = new List<Change>();
-				RandomSequence sortKeyPolicy = null;
+				var changes = new List<Change>();
+				RandomSequence sortKey = null;
 				int changeLogOrder = 0;
 				var folderIds = allGroups.Values.Where(t => t.FolderId.HasValue).Select(t => t.FolderId.Value).Distinct().Where(id => !foldersMap.ContainsKey(id)).ToArray();
 				var folders = new Dictionary<int, SourceFolder>();
@@ -564,9 +564,9 @@ internal partial class MigrationStartupService : IStartupService
 
 				foreach (var group in groupKeys.Select(key => allGroups.Values.First(g => g.Key == key)))
 				{
-					AddGroupChanges(schemaKey, changeLogSchema, group.GroupId, foldersMap, groupsMap, groupsByKeyMap, allGroups, folders, changeSessions, entityIdsByExternalKeyMap, ref sortKeyPolicy, ref changeLogOrder);
+					AddGroupChanges(schemaKey, changeLogSchema, group.GroupId, foldersMap, groupsMap, groupsByKeyMap, allGroups, folders, changes, entityIdsByExternalKeyMap, ref sortKey, ref changeLogOrder);
 				}
-				return changeSessions.ToArray();
+				return changes.ToArray();
 			}
 
 			return new Change[0];
@@ -577,11 +577,11 @@ internal partial class MigrationStartupService : IStartupService
 		string schemaKey,
 		int timelineId,
 		Dictionary<int, int> foldersMap,
-		RandomSequence sortKeyPolicy,
+		RandomSequence sortKey,
 		int changeLogOrder,
 		CancellationToken cancellationToken)
 	{
-		using (UseLifetimeDispose("Compute cached changelog folders"))
+		using (MeasureOperation("Compute cached changelog folders"))
 		{
 			var cacheFolders = sourceCoreDatabaseReader.GetFolders(timelineId, cancellationToken).ToArray();
 
@@ -595,7 +595,7 @@ internal partial class MigrationStartupService : IStartupService
 			var folders = new List<Change>();
 
 			foreach (var folder in cacheFolders)
-				AddFolderChanges(schemaKey, folder.FolderId, foldersMap, cacheFolders.Where(f => folderIds.Contains(f.FolderId)).ToDictionary(f => f.FolderId), folders, ref sortKeyPolicy, ref changeLogOrder);
+				AddFolderChanges(schemaKey, folder.FolderId, foldersMap, cacheFolders.Where(f => folderIds.Contains(f.FolderId)).ToDictionary(f => f.FolderId), folders, ref sortKey, ref changeLogOrder);
 
 			return folders.ToArray();
 		}
@@ -649,20 +649,20 @@ internal partial class MigrationStartupService : IStartupService
 		string schemaKey,
 		ChangeLogSchema changeLogSchema,
 		SourceActivity[] activities,
-		Dictionary<int, int> groupIdSet,
-		Dictionary<int, int> folderIdsByKey,
-		Dictionary<int, int> groupIdsByKey,
+		Dictionary<int, int> foldersMap,
+		Dictionary<int, int> groupsMap,
+		Dictionary<int, int> groupListsMap,
 		Dictionary<int, string> groupsByKeyMap,
 		Dictionary<string, int> entityIdsByExternalKeyMap,
 		Dictionary<string, int> groupListIdsByKeyMap,
 		Dictionary<int, int> activitiesMap,
-		RandomSequence sortKeyPolicy,
+		RandomSequence sortKey,
 		int changeLogOrder,
 		CancellationToken cancellationToken)
 	{
 		cancellationToken.ThrowIfCancellationRequested();
 
-		var groupListIds = activities.Where(a => a.GroupListId.HasValue).Select(a => a.GroupListId.Value).Distinct().Where(id => !groupIdsByKey.ContainsKey(id)).ToArray();
+		var groupListIds = activities.Where(a => a.GroupListId.HasValue).Select(a => a.GroupListId.Value).Distinct().Where(id => !groupListsMap.ContainsKey(id)).ToArray();
 		var groupListsById = new Dictionary<int, SourceGroupList>();
 
 		if (groupListIds.Any())
@@ -681,7 +681,7 @@ internal partial class MigrationStartupService : IStartupService
 
 		var groupIds = activities.Where(a => a.GroupId.HasValue).Select(a => a.GroupId.Value)
 			.Concat(groupListsById.Values.SelectMany(groupList => groupList.GroupIds))
-			.Distinct().Where(id => !folderIdsByKey.ContainsKey(id)).ToArray();
+			.Distinct().Where(id => !groupsMap.ContainsKey(id)).ToArray();
 		var groupsById = new Dictionary<int, SourceGroup>();
 
 		if (groupIds.Any())
@@ -698,7 +698,7 @@ internal partial class MigrationStartupService : IStartupService
 
 		cancellationToken.ThrowIfCancellationRequested();
 
-		var folderIds = groupsById.Values.Where(g => g.FolderId.HasValue).Select(g => g.FolderId.Value).Distinct().Where(id => !groupIdSet.ContainsKey(id)).ToArray();
+		var folderIds = groupsById.Values.Where(g => g.FolderId.HasValue).Select(g => g.FolderId.Value).Distinct().Where(id => !foldersMap.ContainsKey(id)).ToArray();
 		var foldersById = new Dictionary<int, SourceFolder>();
 
 		if (folderIds.Any())
@@ -713,13 +713,13 @@ internal partial class MigrationStartupService : IStartupService
 			}
 		}
 
-		var activitySessions = new List<Change>();
+		var changes = new List<Change>();
 
 		foreach (var activity in activities)
 		{
 			if (activity.GroupId.HasValue)
 			{
-				if (AddGroupChanges(schemaKey, changeLogSchema, activity.GroupId.Value, groupIdSet, folderIdsByKey, groupsByKeyMap, groupsById, foldersById, activitySessions, entityIdsByExternalKeyMap, ref sortKeyPolicy, ref changeLogOrder) == false)
+				if (AddGroupChanges(schemaKey, changeLogSchema, activity.GroupId.Value, foldersMap, groupsMap, groupsByKeyMap, groupsById, foldersById, changes, entityIdsByExternalKeyMap, ref sortKey, ref changeLogOrder) == false)
 				{
 					continue;
 				}
@@ -727,25 +727,25 @@ internal partial class MigrationStartupService : IStartupService
 
 			if (activity.GroupListId.HasValue)
 			{
-				if (AddGroupListChanges(schemaKey, changeLogSchema, activity.GroupListId.Value, groupIdSet, folderIdsByKey, groupIdsByKey, groupsByKeyMap, groupListsById, groupsById, foldersById, activitySessions, entityIdsByExternalKeyMap, groupListIdsByKeyMap, ref sortKeyPolicy, ref changeLogOrder) == false)
+				if (AddGroupListChanges(schemaKey, changeLogSchema, activity.GroupListId.Value, foldersMap, groupsMap, groupListsMap, groupsByKeyMap, groupListsById, groupsById, foldersById, changes, entityIdsByExternalKeyMap, groupListIdsByKeyMap, ref sortKey, ref changeLogOrder) == false)
 				{
 					continue;
 				}
 			}
 
-			var activityValues = CreateActivityValues(schemaKey, activity, groupsByKeyMap, folderIdsByKey, groupIdsByKey, activitiesMap);
+			var activityValues = CreateActivityValues(schemaKey, activity, groupsByKeyMap, groupsMap, groupListsMap, activitiesMap);
 
 			if (activityValues == null)
 			{
 				continue;
 			}
 
-			sortKeyPolicy = sortKeyPolicy.GetNext();
+			sortKey = sortKey.GetNext();
 			changeLogOrder = changeLogOrder + 1;
 
-			var activityChange = new Change(sortKeyPolicy, EntityTypes.Activity, changeLogOrder, activityValues);
+			var activityChange = new Change(sortKey, EntityTypes.Activity, changeLogOrder, activityValues);
 
-			activitySessions.Add(activityChange);
+			changes.Add(activityChange);
 
 			if (changeLogSchema.Key == ChangeLogSchemas.Application.Key)
 			{
@@ -753,7 +753,7 @@ internal partial class MigrationStartupService : IStartupService
 			}
 		}
 
-		return activitySessions.ToArray();
+		return changes.ToArray();
 	}
 
 	private bool AddGroupListChanges(
@@ -770,7 +770,7 @@ internal partial class MigrationStartupService : IStartupService
 		List<Change> changes,
 		Dictionary<string, int> entityIdsByExternalKeyMap,
 		Dictionary<string, int> groupListIdsByKeyMap,
-		ref RandomSequence sortKeyPolicy,
+		ref RandomSequence sortKey,
 		ref int changeLogOrder)
 	{
 		if (!groupListsById.TryGetValue(groupListId, out var groupList))
@@ -780,7 +780,7 @@ internal partial class MigrationStartupService : IStartupService
 
 		foreach (int groupId in groupList.GroupIds)
 		{
-			if (AddGroupChanges(schemaKey, changeLogSchema, groupId, foldersMap, groupsMap, groupsByKeyMap, groupsById, foldersById, changes, entityIdsByExternalKeyMap, ref sortKeyPolicy, ref changeLogOrder) == false)
+			if (AddGroupChanges(schemaKey, changeLogSchema, groupId, foldersMap, groupsMap, groupsByKeyMap, groupsById, foldersById, changes, entityIdsByExternalKeyMap, ref sortKey, ref changeLogOrder) == false)
 			{
 				return false;
 			}
@@ -798,8 +798,8 @@ internal partial class MigrationStartupService : IStartupService
 			return true;
 		}
 
-		sortKeyPolicy = sortKeyPolicy.GetNext();
-		var groupListChange = new Change(sortKeyPolicy, EntityTypes.GroupList, ++changeLogOrder, groupListValues);
+		sortKey = sortKey.GetNext();
+		var groupListChange = new Change(sortKey, EntityTypes.GroupList, ++changeLogOrder, groupListValues);
 
 		changes.Add(groupListChange);
 		groupListIdsByKeyMap.Add(groupListExternalKey, groupListChange.Id);
@@ -814,8 +814,8 @@ internal partial class MigrationStartupService : IStartupService
 		int folderId,
 		Dictionary<int, int> foldersMap,
 		Dictionary<int, SourceFolder> foldersById,
-		List<Change> folderSessions,
-		ref RandomSequence sortKeyPolicy,
+		List<Change> changes,
+		ref RandomSequence sortKey,
 		ref int changeLogOrder)
 	{
 		if (!foldersById.TryGetValue(folderId, out var folder))
@@ -823,10 +823,10 @@ internal partial class MigrationStartupService : IStartupService
 			return foldersMap.ContainsKey(folderId);
 		}
 
-		sortKeyPolicy = sortKeyPolicy.GetNext();
-		var folderChange = new Change(sortKeyPolicy, EntityTypes.Folder, ++changeLogOrder, CreateFolderValues(schemaKey, folder));
+		sortKey = sortKey.GetNext();
+		var folderChange = new Change(sortKey, EntityTypes.Folder, ++changeLogOrder, CreateFolderValues(schemaKey, folder));
 
-		folderSessions.Add(folderChange);
+		changes.Add(folderChange);
 		foldersById.Remove(folder.FolderId);
 		foldersMap.Add(folder.FolderId, folderChange.Id);
 
